@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AchievementsTest : MonoBehaviour {
+
+	void Update () {
+	}
+}

@@ -1,0 +1,7 @@
+public enum AlertLevel
+{
+    None,
+    Low,
+    Medium,
+    High
+}

@@ -1,0 +1,8 @@
+public enum AmmoType
+{
+    None,
+    Ballistic,
+    Energy,
+    Projectile,
+    Bio
+}

@@ -1,0 +1,10 @@
+public enum ArmorSlotType
+{
+    None,
+    Head,
+    Torso,
+    LeftArm,
+    RightArm,
+    LeftLeg,
+    RightLeg
+}

@@ -1,0 +1,8 @@
+public enum AttackResult
+{
+    None,
+    Hit,
+    Critical,
+    Dodge,
+    Miss
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public abstract class CharacterEditButton : ButtonUI, ICharacter
+{
+	protected Character character;
+
+	public virtual void SetCharacter(Character details)
+	{
+		character = details;
+	}
+}

@@ -1,0 +1,6 @@
+public enum ChipFunctionality
+{
+    None,
+    Stealth,
+    Map
+}

@@ -1,0 +1,7 @@
+public enum CoverType
+{
+    None,
+    Light,
+    Medium,
+    Heavy
+}

@@ -1,0 +1,7 @@
+public enum CoverUtilization
+{
+    None,
+    Flanked,
+    Half,
+    Full
+}

@@ -1,0 +1,9 @@
+public enum DamageType
+{
+    None,
+    Electric,
+    Piercing,
+    Fire,
+    Explosive,
+    Corrosive
+}

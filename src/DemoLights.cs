@@ -1,0 +1,6 @@
+using Random = UnityEngine.Random;
+
+public class DemoLights : UnityEngine.MonoBehaviour
+{
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DisableOnSwitch : MonoBehaviour
+{
+    void Awake()
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+public enum EncounterRewardType
+{
+    None,
+    Money,
+    Fuel,
+    Armor,
+    Weapon,
+    Hostage,
+    Companion,
+    Equipment,
+    Medical
+}

@@ -1,0 +1,6 @@
+namespace GameEvents
+{
+	public class ColorBlindChangedEvent: GameEvent { }
+
+	public class ShowDebugLogChangedEvent : GameEvent { }
+}

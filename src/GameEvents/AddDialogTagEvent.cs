@@ -1,0 +1,5 @@
+namespace GameEvents {
+    public class AddDialogTagEvent : GameEvent {
+        public string Tag;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameEvents
+{
+    public class ClearPathEvent : GameEvent
+    {
+        public bool KeepTargetNode;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace GameEvents {
+    public class DamageImpactEvent : GameEvent {
+        public DamageEvent DamageEvent;
+    }
+}

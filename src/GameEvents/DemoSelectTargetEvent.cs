@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameEvents
+{
+    public class DemoSelectTargetEvent : GameEvent
+    {
+        public GameObject Target;
+    }
+}

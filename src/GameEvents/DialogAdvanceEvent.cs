@@ -1,0 +1,5 @@
+namespace GameEvents {
+    public class DialogAdvanceEvent : GameEvent {
+
+    }
+}

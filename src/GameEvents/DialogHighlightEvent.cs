@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace GameEvents {
+    public class DialogHighlightEvent : GameEvent {
+        public string Object;
+        public bool Waiting;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace GameEvents {
+    public class EndDialogEvent : GameEvent {
+        public IEntity Speaker;
+    }
+}

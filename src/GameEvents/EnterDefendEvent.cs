@@ -1,0 +1,7 @@
+namespace GameEvents
+{
+    public class EnterDefendEvent : GameEvent 
+	{ 
+		public Character Character;
+	}
+}

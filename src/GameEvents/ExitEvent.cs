@@ -1,0 +1,5 @@
+namespace GameEvents {
+    public class QuitEvent : GameEvent { }
+
+    public class ExitEvent : GameEvent { }
+}

@@ -1,0 +1,6 @@
+namespace GameEvents
+{
+	public class LaunchMissionEvent : GameEvent {
+		public Mission Mission;
+	}
+}

@@ -1,0 +1,7 @@
+namespace GameEvents { 
+	public class LevelUpEvent : GameEvent {
+		public Character Character;
+		public CharacterStats StatsChange;
+		public bool NewClass;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace GameEvents
+{
+	public class LevelUpPlayerEvent : GameEvent 
+	{ 
+		public int Previous;
+
+		public Action OnConfirm;
+	}
+}

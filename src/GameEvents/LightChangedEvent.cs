@@ -1,0 +1,8 @@
+namespace GameEvents
+{
+    public class LightChangedEvent : GameEvent
+    {
+        public LightSource Light;
+        public bool IsOn;
+    }
+}

@@ -1,0 +1,4 @@
+namespace GameEvents
+{
+	public class LoadMissionsEvent : GameEvent { }
+}

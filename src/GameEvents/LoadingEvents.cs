@@ -1,0 +1,7 @@
+namespace GameEvents {
+    public class ShowLoadingEvent : GameEvent { }
+
+    public class ClearLoadingEvent : GameEvent { }
+
+    public class SceneStartEvent : GameEvent { }
+}

@@ -1,0 +1,5 @@
+namespace GameEvents {
+	public class MapExploredEvent : GameEvent{
+		public GridVector Pos;
+	}
+}

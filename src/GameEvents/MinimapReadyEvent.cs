@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace GameEvents
+{
+    public class MinimapReadyEvent : GameEvent
+    {
+        public RenderTexture Minimap;
+        public bool IsZoomed;
+    }
+}

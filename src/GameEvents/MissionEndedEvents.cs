@@ -1,0 +1,10 @@
+namespace GameEvents
+{
+	public class ArenaMissionEndedEvent : GameEvent {
+		public Mission Mission;
+	}
+
+	public class RetryMissionEvent : GameEvent { 
+		public Mission Mission;
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace GameEvents
+{
+	public class PauseActionEvent : GameEvent
+	{
+		public Action Action;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameEvents
+{
+    public class SwitchControllerEvent : GameEvent
+    {
+        public InputConsolidated.InputType InputType;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameEvents
+{
+    public class SwitchInputEvent : GameEvent
+    {
+        public InputConsolidated.InputType InputType;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine; 
+
+public class IconLink : ScriptableObject
+{ 
+	public Sprite Icon;
+	public string Link;
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using DialogDataAsset;
+
+public class NPCAsset : ScriptableObject
+{
+
+	public string Name;
+
+	public TextAsset Dialog;
+
+	public VoicePack Voice;
+
+	public CharacterBody.GenderType Gender;
+
+	public EquipmentAsset[] InventoryRand;
+
+	public EquipmentAsset[] Inventory;
+
+}

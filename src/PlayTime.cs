@@ -1,0 +1,29 @@
+using System.Diagnostics;
+
+public class PlayTime {
+
+    private Stopwatch playStopWatch;
+    private float actualTime;
+
+    public void Start() {
+
+        actualTime = 0f;
+        Resume();
+    }
+
+    public float Stop() {
+
+        Pause();
+        return actualTime;
+    }
+
+    public void Pause() {
+
+        playStopWatch.Stop();
+        actualTime += playStopWatch.ElapsedMilliseconds;
+    }
+
+    public void Resume() {
+        playStopWatch = Stopwatch.StartNew();
+    }
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class SceneState
+{
+    public string Name;
+    public string SavePointId;
+}

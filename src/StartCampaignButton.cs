@@ -1,0 +1,10 @@
+using UnityEngine;
+using static GameEvents.Events;
+
+public class StartCampaignButton : ButtonUI
+{
+    protected override void onClick()
+    {
+        Events.instance.Raise(new ShowScreenEvent<PanelScreenManager.Screen>());
+    }
+}
