@@ -11,6 +11,8 @@ public class ArenaInput : MonoBehaviour {
 
     public static ArenaInput instance;
 
+    public const string ActionDebugKill = "Debug Kill", ActionDebugKillAll = "Debug Kill All", ActionDebugKillAllButOne = "Debug Kill All But One", ActionDebugUnlockAll = "Debug Unlock All";
+
     [SerializeField]
     Vector2 move;
     [SerializeField]

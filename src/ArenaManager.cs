@@ -447,7 +447,7 @@ public class ArenaManager : MonoBehaviour {
 			if (sightedBy != null && toShow != null) {
 				Events.instance.Raise(new CinematicEvent() {
 					Cinematic = new Cinematic() {
-						CinematicType = GameState.instance.IsNewEnemy(toShow) ? Cinematic.Type.NewEnemySighted : Cinematic.Type.EnemySighted,
+						CinematicType = GameState.instance.IsNewEnemy(toShow) ? Cinematic.Type.NewEnemySighted : Cinematic.Type.EnemySpotted,
 						FocusOn = Cinematic.Focus.Target,
 						PanTime = 0.5f,
 						ExtraDelay = GameState.instance.IsNewEnemy(toShow) ? 1.5f : 1f,
@@ -815,7 +815,7 @@ public class ArenaManager : MonoBehaviour {
 
     private void onLootVisible(LootVisibleEvent e) {
 	    Character sightedBy = getSightedBy(e.Entity.Position);
-	    VoicePack.Phrase phrase = e.Entity is Character ? VoicePack.Phrase.PrisonerFound : VoicePack.Phrase.LootFound;
+	    VoicePack.Phrase phrase = e.Entity is Character ? VoicePack.Phrase.CompanionVisible : VoicePack.Phrase.LootFound;
 	    if (e.Entity is Character) {
             Events.instance.Raise(new CinematicEvent() {
                 Cinematic = new Cinematic() {

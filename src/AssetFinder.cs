@@ -830,7 +830,7 @@ public static class AssetFinder
         }
     }
 
-    public static IEnumerable<EquipmentAsset> GetEquipment(int tier, IEnumerable<EquipmentAsset> current, EquipmentType type, bool tierOnly)
+    public static IEnumerable<EquipmentAsset> GetEquipment(int tier, IEnumerable<EquipmentAsset> current, EquipmentType type = EquipmentType.None, bool tierOnly = true)
     {
         return AllEquipment
             .Where(e => e.Tier > 0 && (tierOnly ? e.Tier == tier : e.Tier <= tier))
@@ -845,7 +845,7 @@ public static class AssetFinder
         if (GameState.instance == null)
         {   //without game state show all weapons
             return AllCharacterClasses
-                .Where(x => x.Class != Weapon.ClassType.None && !x.Locked)
+                .Where(x => x.Class != Character.ClassType.None && !x.Locked)
                 .SelectMany(c => c.Weapons)
                 .Contains(klass);
         }

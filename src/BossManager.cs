@@ -1,6 +1,6 @@
 using System.Linq;
 
-public class BossManager : StaticManager
+public class BossManager : MissionManagerStatic
 {
     protected override void spawnBoss() => spawnBoss(mission.BossRoomAsset, spawnPoints.Where(s => s.CompareTag("Boss Spawn Point")).Select(s => s.transform).GetRandom());
 

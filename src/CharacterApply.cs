@@ -511,7 +511,7 @@ public class CharacterApply: MonoBehaviour, ICharacter
         {
             character.UseItem((IUsable)e.Attacker.Weapon);
         }
-        else if (e.Attacker is Character && e.Move.ActionType == Move.Action.Primary && !character.HasStatusEffect(CharacterStatus.Effect.Stunned))
+        else if (e.Attacker is Character && e.Move.ActionType == Move.Action.Turn && !character.HasStatusEffect(CharacterStatus.Effect.Stunned))
         {
             if (e.Target == character
                 && e.Attacker is Character

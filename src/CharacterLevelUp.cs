@@ -4,6 +4,7 @@ using UnityEngine;
 using GameEvents;
 using TMPro;
 using I2.Loc;
+using StatTypes = PlayerStat.Type;
 
 public class CharacterLevelUp : MonoBehaviour {
 	[SerializeField] TextMeshProUGUI pointsLeftDisplay;

@@ -50,7 +50,7 @@ public static class CharacterUtils
         else
         {
             // Find everything this character can equip
-            equipment = equipment.Where(i => i.CanEquip(character));
+            equipment = equipment.Where(i => i.CanEquip(character)).ToList();
             bestItems = equipment.Where(i => i.Asset.CharacterClass == character.Class);
 
             if (!bestItems.Any())

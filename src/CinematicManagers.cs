@@ -285,11 +285,11 @@ public class AlertLevelManager : MonoBehaviour
     {
         if (AlertLevelManager.currentLevel == level)
             return;
-        GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.AlertLevelChangedEvent()
+        GameEvents.Events.instance.Raise(new GameEvents.AlertLevelChangedEvent()
         {
             AlertLevel = level
         });
-        GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.MapGridRefreshEvent());
+        GameEvents.Events.instance.Raise(new GameEvents.MapGridRefreshEvent());
     }
 
     private void OnEnable() => GameEvents.Events.instance.AddListener<GameEvents.AlertLevelChangedEvent>(new GameEvents.Events.EventDelegate<GameEvents.AlertLevelChangedEvent>(this.onAlertLevelChanged));
@@ -366,9 +366,9 @@ public class CinematicManager : MonoBehaviour
 
     private void onCinematicDialogEnd(GameEvents.CinematicDialogEndEvent e) => this.endCutscene();
 
-    private void playCutscene() => GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.CinematicStartEvent());
+    private void playCutscene() => GameEvents.Events.instance.Raise(new GameEvents.CinematicStartEvent());
 
-    private void endCutscene() => GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.CinematicEndEvent());
+    private void endCutscene() => GameEvents.Events.instance.Raise(new GameEvents.CinematicEndEvent());
 
     private IEnumerator runCinematic()
     {
@@ -387,7 +387,7 @@ public class CinematicManager : MonoBehaviour
                         cinematic.OnSkipComplete();
                     else if (cinematic.OnComplete != null)
                         cinematic.OnComplete();
-                    GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.CinematicEndEvent()
+                    GameEvents.Events.instance.Raise(new GameEvents.CinematicEndEvent()
                     {
                         Cinematic = cinematic
                     });
@@ -399,36 +399,36 @@ public class CinematicManager : MonoBehaviour
                     if (!this.isUiHidden)
                     {
                         this.isUiHidden = true;
-                        GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.HideHUDEvent()
+                        GameEvents.Events.instance.Raise(new GameEvents.HideHUDEvent()
                         {
                             Visible = false
                         });
                     }
-                    GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.CinematicStartEvent()
+                    GameEvents.Events.instance.Raise(new GameEvents.CinematicStartEvent()
                     {
                         Cinematic = cinematic
                     });
                     if (cinematic.OnStart != null)
                         cinematic.OnStart();
                     if (cinematic.SpotlightsOn && cinematic.Origin != null)
-                        GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.SpotlightOnEvent()
+                        GameEvents.Events.instance.Raise(new GameEvents.SpotlightOnEvent()
                         {
                             Target = cinematic.Origin
                         });
                     if (cinematic.SpotlightsOn && cinematic.Targets != null)
                     {
                         foreach (IEntity target in cinematic.Targets)
-                            GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.SpotlightOnEvent()
+                            GameEvents.Events.instance.Raise(new GameEvents.SpotlightOnEvent()
                             {
                                 Target = target
                             });
                     }
-                    GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.CinematicShowMessageEvent()
+                    GameEvents.Events.instance.Raise(new GameEvents.CinematicShowMessageEvent()
                     {
                         Cinematic = cinematic
                     });
                     if (cinematic.CinematicType == GameEvents.Cinematic.Type.EnemySpotted || cinematic.CinematicType == GameEvents.Cinematic.Type.NewEnemySighted)
-                        GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.FireRumbleEvent()
+                        GameEvents.Events.instance.Raise(new GameEvents.FireRumbleEvent()
                         {
                             RumbleDuration = 0.5f,
                             RumbleStrength = 0.1f
@@ -436,7 +436,7 @@ public class CinematicManager : MonoBehaviour
                     switch (cinematic.FocusOn)
                     {
                         case GameEvents.Cinematic.Focus.Both:
-                            GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.FocusOnTargetEvent()
+                            GameEvents.Events.instance.Raise(new GameEvents.FocusOnTargetEvent()
                             {
                                 Origin = cinematic.OriginLocation.Value,
                                 Target = cinematic.TargetLocations.FirstOrDefault<Vector3>(),
@@ -449,7 +449,7 @@ public class CinematicManager : MonoBehaviour
                             {
                                 if (GameState.CurrentMission.IsVisible(cinematic.OriginLocation.Value))
                                 {
-                                    GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.FocusOnEvent()
+                                    GameEvents.Events.instance.Raise(new GameEvents.FocusOnEvent()
                                     {
                                         Location = new Vector3?(cinematic.OriginLocation.Value),
                                         PanTime = new float?(cinematic.PanTime),
@@ -460,7 +460,7 @@ public class CinematicManager : MonoBehaviour
                             }
                             break;
                         case GameEvents.Cinematic.Focus.Target:
-                            GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.FocusOnEvent()
+                            GameEvents.Events.instance.Raise(new GameEvents.FocusOnEvent()
                             {
                                 Location = new Vector3?(cinematic.TargetLocations.First<Vector3>()),
                                 PanTime = new float?(cinematic.PanTime),
@@ -493,19 +493,19 @@ public class CinematicManager : MonoBehaviour
                         yield return (object) null;
                     if (cinematic.OnComplete != null)
                         cinematic.OnComplete();
-                    GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.CinematicHideMessageEvent()
+                    GameEvents.Events.instance.Raise(new GameEvents.CinematicHideMessageEvent()
                     {
                         Cinematic = cinematic
                     });
                     if (cinematic.SpotlightsOn && cinematic.Origin != null)
-                        GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.SpotlightOffEvent()
+                        GameEvents.Events.instance.Raise(new GameEvents.SpotlightOffEvent()
                         {
                             Target = cinematic.Origin
                         });
                     if (cinematic.SpotlightsOn && cinematic.Targets != null)
                     {
                         foreach (IEntity target in cinematic.Targets)
-                            GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.SpotlightOffEvent()
+                            GameEvents.Events.instance.Raise(new GameEvents.SpotlightOffEvent()
                             {
                                 Target = target
                             });
@@ -518,7 +518,7 @@ public class CinematicManager : MonoBehaviour
                         {
                             if (BattleManager.CurrentAttacker != null && BattleManager.CurrentAttacker.IsVisible)
                             {
-                                GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.FocusOnEvent()
+                                GameEvents.Events.instance.Raise(new GameEvents.FocusOnEvent()
                                 {
                                     Character = BattleManager.CurrentAttacker
                                 });
@@ -526,7 +526,7 @@ public class CinematicManager : MonoBehaviour
                             }
                             else if (cinematic.OriginLocation.HasValue)
                             {
-                                GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.FocusOnEvent()
+                                GameEvents.Events.instance.Raise(new GameEvents.FocusOnEvent()
                                 {
                                     Location = cinematic.OriginLocation
                                 });
@@ -541,7 +541,7 @@ public class CinematicManager : MonoBehaviour
                             yield return (object) new WaitForSeconds(seconds);
                         }
                     }
-                    GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.CinematicEndEvent()
+                    GameEvents.Events.instance.Raise(new GameEvents.CinematicEndEvent()
                     {
                         Cinematic = cinematic
                     });
@@ -552,7 +552,7 @@ public class CinematicManager : MonoBehaviour
             if (this.isUiHidden)
             {
                 this.isUiHidden = false;
-                GameEvents.Events.instance.Raise((GameEvents.Event) new GameEvents.HideHUDEvent()
+                GameEvents.Events.instance.Raise(new GameEvents.HideHUDEvent()
                 {
                     Visible = true
                 });

@@ -1,5 +1,6 @@
 using UnityEngine;
 using TMPro;
+using GameEvents;
 using static GameEvents.Events;
 
 public class ConfirmModal : Modal

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Map = Assets.Scripts.Gameplay.Battle.Map.Map;
 
 public class CultistRitualDemo : DemoManager {
     [SerializeField] protected CharacterAsset[] sacrificeAssets;

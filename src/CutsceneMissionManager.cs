@@ -5,7 +5,7 @@ using UnityEngine;
 using FogSystem;
 using GameEvents;
 
-public abstract class CutsceneMissionManager : StaticManager
+public abstract class CutsceneMissionManager : MissionManagerStatic
 {
     [SerializeField] private GameObject[] playerSpawnPoints = null;
     [SerializeField] private GameObject[] npcSpawnPoints = null;

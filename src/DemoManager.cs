@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public abstract class DemoManager : StaticManager, IMission
+public abstract class DemoManager : MissionManagerStatic, IMission
 {
     [SerializeField]
     protected ThemeAsset theme;

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using Map = Assets.Scripts.Gameplay.Battle.Map.Map;
 using DG.Tweening;
 
 public class DispersalDemo : DemoManager {

@@ -40,7 +40,7 @@ public class FireConfirmUI : ActionConfirmUI {
 	private void setFireValues(HitChance summary) {
 		showDefaultAction();
 		Character attacker = (Character)summary.Attacker;
-		IDisplay weapon = attacker.Weapon;
+		IDisplay weapon = (IDisplay)attacker.Weapon;
 		if (ammoDisplay != null) {
 			ammoDisplay.SendMessage("SetCharacter", attacker);
 		}

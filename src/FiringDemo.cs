@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using Map = Assets.Scripts.Gameplay.Battle.Map.Map;
 
 public class FiringDemo : DemoManager {
     

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Map = Assets.Scripts.Gameplay.Battle.Map.Map;
 using DG.Tweening;
 
 public class FogTestDemo : DemoManager {

@@ -1,7 +1,7 @@
 using AI;
 using System.Linq;
 using UnityEngine;
-using static GameEvents;
+using GameEvents;
 
 public class FollowManager : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using SubAssets;
 using DG.Tweening;
 using I2.Loc;
 using UnityEngine.CrashReportHandler;

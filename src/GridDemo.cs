@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Map = Assets.Scripts.Gameplay.Battle.Map.Map;
 
 public class GridDemo : DemoManager {
     

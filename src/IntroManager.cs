@@ -8,7 +8,7 @@ using UnityEngine.Playables;
 using Random = UnityEngine.Random;
 
 #pragma warning disable CS0649
-public class IntroManager : StaticManager
+public class IntroManager : MissionManagerStatic
 {
 	public class IntroLines
 	{

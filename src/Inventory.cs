@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using FullSerializer;
 using UnityEngine;
 
-[Serializable][fsObject(Processor = typeof(FullSerializer.SerializableProcessor))]
+[Serializable][fsObject(Processor = typeof(SerializableProcessor))]
 public class Inventory : ISerializable
 {
 	[SerializeField] List<IEquipment> equipment;

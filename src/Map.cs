@@ -7,7 +7,7 @@ using FullSerializer;
 using TextureMaps;
 using GameEvents;
 
-[fsObject(Processor = typeof(FullSerializer.SerializableProcessor))]
+[fsObject(Processor = typeof(SerializableProcessor))]
 public class Map : ISerializable
 {
 	[SerializeField] private string serializedMap;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Map = Assets.Scripts.Gameplay.Battle.Map.Map;
 
 public class MechDemo : DemoManager {
     [SerializeField] private TrailerCameraPoint battleOnePoint;

@@ -879,7 +879,7 @@ public class Mission : ISerializable, IDisplay, IScreenNode, IRoomElements, ISce
     {
         get
         {
-            return $"outcome_{EncounterOutcome.Outcome.ToString().ToLower()}_{(EncounterOutcome.Class != MissionEncounter.ClassType.None ? "class" : "generic")}_{EncounterOutcome.Alert.ToString().ToLower()}_{EncounterOutcome.Reward.ToString().ToLower()}";
+            return $"outcome_{EncounterOutcome.Outcome.ToString().ToLower()}_{(EncounterOutcome.Class != Character.ClassType.None ? "class" : "generic")}_{EncounterOutcome.Alert.ToString().ToLower()}_{EncounterOutcome.Reward.ToString().ToLower()}";
         }
     }
 

@@ -814,9 +814,9 @@ public abstract class MissionManager : MonoBehaviour, IMission
         yield return null;
         yield return null;
 
-        var start = Environment.TickCount;
+        var start = System.Environment.TickCount;
         yield return StartCoroutine(BoardManager.instance.Setup());
-        Debug.LogFormat("BoardManager took {0} s", Environment.TickCount - start);
+        Debug.LogFormat("BoardManager took {0} s", System.Environment.TickCount - start);
 
         yield return null;
         yield return null;
@@ -917,7 +917,7 @@ public abstract class MissionManager : MonoBehaviour, IMission
     protected virtual void spawnEnemies()
     {
         spawnEnemies(new List<CharacterAsset>(mission.EnemyRoomAssets), getEnemySpawnPoints(mission.CurrentStep));
-        if (mission.Scenario.TurretSpawnPattern != MissionScenario.SpawnPattern.None)
+        if (mission.Scenario.TurretSpawnPattern != Scenario.SpawnPattern.None)
         {
             spawnEnemies(new List<CharacterAsset>(mission.TurretRoomAssets), getEnemySpawnPoints(mission.CurrentStep));
         }

@@ -1,9 +1,78 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public abstract class MissionManagerStatic : MissionManager, IMission
 {
     [SerializeField] protected Tiled2Unity.TiledMap map;
+    protected Room room;
+
+    // A map made by hand is the mission's one room: its set pieces, the theme, the sub and the rewards.
+    public override IEnumerator SetupMission()
+    {
+        room = createRoom(mission, map);
+        yield return null;
+
+        if (mission != null)
+        {
+            spawner.SpawnElements(mission, room);
+            yield return null;
+            themeMission(mission);
+            spawnSub();
+            spawnRewards();
+        }
+    }
+
+    public override void StartMonitoring()
+    {
+        showMissionStepIntro();
+    }
+
+    protected Room createRoom(Mission mission, Tiled2Unity.TiledMap map)
+    {
+        return new Room { Map = map, RoomType = Room.Type.General, Enemies = new List<Character>(), Connections = new List<Room>() };
+    }
+
+    // the objective's sub waits by the map's set piece point
+    protected virtual void spawnSub()
+    {
+        if (GameState.CurrentObjective != null && GameState.CurrentObjective.Inventory.Sub != null)
+        {
+            spawner.SpawnElement(GameState.CurrentObjective.Inventory.Sub.SubPrefab, getSubLocation(false));
+        }
+    }
+
+    // the mission's rewards, the first one the primary loot, at the loot points farthest from the entry
+    protected virtual void spawnRewards()
+    {
+        if (mission.Rewards == null)
+        {
+            return;
+        }
+
+        var spawns = spawnPoints.Where(s => s.CompareTag("Loot Spawn Point")).OrderByDescending(s => (s.transform.position - entryPoint).sqrMagnitude).ToList();
+        for (int i = 0; i < mission.Rewards.Count && i < spawns.Count; i++)
+        {
+            if (primaryLoot == null)
+            {
+                primaryLoot = mission.Rewards[i];
+                lootPoint = spawns[i].transform.position;
+            }
+            spawner.SpawnLoot(mission.Rewards[i], spawns[i].transform.position, Utils.GetRandom<GameObject>(mission.GetLootPrefabs(Room.Type.Loot)), true);
+        }
+    }
+
+    protected Character spawnEnemy(CharacterAsset asset, Transform spawnPoint, bool isBoss)
+    {
+        var enemy = spawner.SpawnEnemy(asset, spawnPoint.position, isBoss);
+        if (isBoss)
+        {
+            boss = enemy;
+        }
+        ArenaManager.AddPod(new List<Character> { enemy }, null);
+        return enemy;
+    }
 
     protected override void Awake()
     {

@@ -108,7 +108,7 @@ public class MissionRewardUtils
     public List<MissionReward> GetRewards()
     {
         List<MissionReward> rewards = new List<MissionReward>();
-        if (Mission.Scenario.LootRoomLocation != LootRoomAsset.RoomLocation.None)
+        if (Mission.Scenario.LootRoomLocation != ProceduralMap.RoomLocation.None)
         {
             rewards.Add(getPrimaryReward());
         }

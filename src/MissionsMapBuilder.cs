@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Core.Constants;
 using System.Collections.Generic;
 using UnityEngine;
 

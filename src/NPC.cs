@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GameEvents;
 using UnityEngine;
-using DialogDataAsset;
 using Dialog;
 
 public class NPC : IEntity, IPortrait

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DialogDataAsset;
 
 public class NPCAsset : ScriptableObject
 {

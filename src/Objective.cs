@@ -46,7 +46,8 @@ public class Objective : ISerializable, IDisplay {
         InProgress,
         Completed,
         Aborted,
-        Failed
+        Failed,
+        CompleteWithFailures
     }
 
     #endregion

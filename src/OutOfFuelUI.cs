@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using GameEvents;
 using static GameEvents.Events;
 
 public class OutOfFuelUI : MonoBehaviour
@@ -155,7 +156,7 @@ public class OutOfFuelUI : MonoBehaviour
     private void showTooltip()
     {
         if (!beaconButton.Interactable) return;
-        if (GameState.CurrentObjective != null && GameState.CurrentObjective.Asset.StartPoint == StarMode.Type.Waypoint)
+        if (GameState.CurrentObjective != null && GameState.CurrentObjective.Asset.StartPoint == Objective.Start.Home)
             Events.instance.Raise(new ShowTutorialBoxEvent() { Key = "OutOfFuel", Settings = new BoxAutoPosition.Settings() { AnchorPosition = new Vector2(-167f, 116f) } });
         else
             Events.instance.Raise(new ShowTutorialBoxEvent() { Key = "OutOfFuelEnemy", Settings = new BoxAutoPosition.Settings() { AnchorPosition = new Vector2(-167f, 116f) } });

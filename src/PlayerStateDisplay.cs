@@ -1,6 +1,7 @@
 using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
+using GameEvents;
 using static GameEvents.Events;
 using DG.Tweening;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-public class ProceduralTesting : ProceduralManager
+public class ProceduralTesting : MissionManagerStatic
 {
     [SerializeField]
     private int seed;

@@ -254,7 +254,7 @@ public class SaveData : ISerializable
     {
         if (WorldMap.ContainsObjective(objective) && !objective.Active)
         {
-            if (objective.Asset.StartPoint == ObjectiveAsset.StartPointType.CommandCenter)
+            if (objective.Asset.StartPoint == Objective.Start.Home)
             {
                 //Set up team inventory
                 foreach (var character in Inventory.Team)
@@ -616,7 +616,7 @@ public class SaveData : ISerializable
         }
         else if (missionState == Mission.State.Success && mission.Objective != null &&
                  mission.Objective == WorldMap.CurrentObjective && mission.Objective.Active &&
-                 mission.Objective.Asset.StartPoint == ObjectiveAsset.StartPointType.CommandCenter)
+                 mission.Objective.Asset.StartPoint == Objective.Start.Home)
         {
             var state = mission.Failed ? Objective.Status.CompleteWithFailures : Objective.Status.Completed;
             ProcessObjective(mission.Objective, state);

@@ -492,7 +492,8 @@ public class Scenario
         Goal,
         Investigate,
         InvestigateSignal,
-        FindSub
+        FindSub,
+        Complete = None // no step left
     }
 
     public enum SpawnPattern

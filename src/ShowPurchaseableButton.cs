@@ -1,6 +1,5 @@
 using I2.Loc;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using I2.Loc;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

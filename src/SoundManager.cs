@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
-using static GameEvents;
+using GameEvents;
 
 public class SoundManager : MonoBehaviour
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameEvents;
 using static GameEvents.Events;
 
 public class StartCampaignButton : ButtonUI

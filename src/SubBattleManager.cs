@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class SubBattleManager : StaticManager
+public class SubBattleManager : MissionManagerStatic
 {
     protected override void spawnEnemies()
     {

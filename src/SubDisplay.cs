@@ -47,7 +47,7 @@ public class SubDisplay : MonoBehaviour {
 			costHolder.SetActive(sub.IsRented);
 		}
 		if(special) {
-			special.SetActive(sub.Special != Sub.Specials.None);
+			special.SetActive(sub.Special != Sub.SpecialAbility.None);
 		}
 		if(costDisplay && costDisplay.gameObject.activeInHierarchy) {
 			costDisplay.text = sub.CostRent.ToString();

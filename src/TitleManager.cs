@@ -9,7 +9,7 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 using Debug = UnityEngine.Debug;
 
-public class TitleManager : StaticManager
+public class TitleManager : MissionManagerStatic
 {
     private static TitleManager instance;
     [SerializeField]

@@ -4,7 +4,7 @@ using System.Linq;
 using Tacticsoft;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static GameEvents;
+using GameEvents;
 
 public class TutorialManager : MonoBehaviour
 {

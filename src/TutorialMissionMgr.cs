@@ -6,7 +6,7 @@ using UnityEngine;
 using TeamUtility.IO;
 using UnityEngine.UI;
 
-public class TutorialMissionMgr : StaticManager
+public class TutorialMissionMgr : MissionManagerStatic
 {
     [System.Serializable]
     private class PodSpawnPoints

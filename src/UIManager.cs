@@ -101,7 +101,7 @@ public class UIManager : MonoBehaviour
             scaler.matchWidthOrHeight = 1f;
         }
         // fix for HD so buttons aren't so small
-        else if(ScreenResolutionManager.CurrentScreen == ScreenResolutionManager.ScreenSize.r1080)
+        else if(ScreenResolutionManager.CurrentScreen == ScreenResolutionManager.ScreenSize.r1080p)
         {
             scaler.referenceResolution = new Vector2(1920, 1080);
         }

@@ -177,7 +177,7 @@ public class UIUtils : MonoBehaviour
             } 
             catch (ArgumentException e)
             {
-                Debug.LogError(e.ToString());
+                UnityEngine.Debug.LogError(e.ToString());
             }
         }
         return mapping;

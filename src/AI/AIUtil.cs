@@ -231,14 +231,14 @@ namespace AI {
 			return r;
 		}
 
-		public static IEnumerator ComputePathDistances(IEnumerable<WalkOption> options) {
+		public static IEnumerator ComputePathDistances(this IEnumerable<WalkOption> options) {
 			foreach (var o in options) {
 				var coroutine = o.ComputePathDistance();
 				while (coroutine.MoveNext()) yield return coroutine.Current;
 			}
 		}
 
-		public static IEnumerator ComputeMoves(IEnumerable<IMoveOption> options) {
+		public static IEnumerator ComputeMoves(this IEnumerable<IMoveOption> options) {
 			foreach (var o in options) {
 				var coroutine = o.ComputeMove();
 				while (coroutine.MoveNext()) yield return coroutine.Current;
@@ -295,7 +295,7 @@ namespace AI {
 			return Mathf.Max(Mathf.Abs(a.x - b.x), Mathf.Abs(a.y - b.y), Mathf.Abs(a.z - b.z));
 		}
 
-		public static bool IsOccupied(Vector3 position) {
+		public static bool IsOccupied(this Vector3 position) {
 			if (BattleManager.Participants.Any(t => { return Vector3.Distance(position, t.Position) < 0.5f; })) return true;
 
 			if (ArenaManager.Turrets.Any(t => { return Vector3.Distance(position, t.Position) < 0.5f; })) return true;
@@ -386,7 +386,7 @@ namespace AI {
 			}
 		}
 
-		public static bool IsExploredAndNotDoor(Vector3 testPos, Door[] allDoors) {
+		public static bool IsExploredAndNotDoor(this Vector3 testPos, Door[] allDoors) {
 			var map = GameState.CurrentMission?.Map;
 			if (map == null) {
 				return false;
@@ -415,7 +415,7 @@ namespace AI {
 			return Move.MovesToSteps(character, 1) / 2;
 		}
 
-		public static IEnumerable<WalkOption> FilterCover(IEnumerable<WalkOption> allCover, Vector3[] whitelist = null, Vector3[] blacklist = null) {
+		public static IEnumerable<WalkOption> FilterCover(this IEnumerable<WalkOption> allCover, Vector3[] whitelist = null, Vector3[] blacklist = null) {
 			return allCover
 			       .Select(o => new {o, grouping = CoverGrouping . New(o.Character, o.TilePos)})
 			       .Select(a => new {a, allowedByWhitelist = whitelist == null || whitelist.Any(dir => a.grouping.GetSingleCover().Direction.Approximately(dir))})

@@ -11,7 +11,7 @@ namespace AI
         public bool CanEndTurn { get; private set; }
         public int MinDistance { get; private set; }
 
-        public static ApproachOption New(Character character, Vector3 target, bool canEndTurn, int minDistance = 0)
+        public static ApproachOption New(Character character, Vector3 target, bool canEndTurn = true, int minDistance = 0)
         {
             ApproachOption op = new ApproachOption();
             op.Init(character, target, canEndTurn, minDistance);

@@ -36,7 +36,7 @@ namespace AI
             return op;
         }
 
-        public static WalkOption New(Character character, Vector3 tilePos, bool endsTurn)
+        public static WalkOption New(Character character, Vector3 tilePos, bool endsTurn = false)
         {
             WalkOption op = new WalkOption();
             op.Init(character, tilePos, endsTurn);

@@ -1,0 +1,11 @@
+using System.Collections;
+
+namespace AI
+{
+	public interface IMoveOption
+	{
+		Move Move { get; }
+
+		IEnumerator ComputeMove();
+	}
+}

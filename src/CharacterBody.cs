@@ -1,0 +1,15 @@
+/// <summary>
+/// The body a character is drawn with.
+/// </summary>
+public class CharacterBody
+{
+	public enum GenderType
+	{
+		Female,
+		Male,
+		None,
+		Android,
+		Turret,
+		Null,
+	}
+}

@@ -1,0 +1,8 @@
+// The difficulty chosen for a campaign; None until the player picks one.
+public enum GameMode
+{
+	None,
+	Easy,
+	Normal,
+	Explore
+}

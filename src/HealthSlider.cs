@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// Shows the health left of a damageable object (cover, turrets) on a slider, hidden while it is whole.
+public class HealthSlider : MonoBehaviour
+{
+	[SerializeField] Slider slider;
+
+	void Awake()
+	{
+		if (slider == null)
+		{
+			slider = GetComponentInChildren<Slider>();
+		}
+	}
+
+	public void SetHealth(int health, int healthMax)
+	{
+		if (slider)
+		{
+			slider.minValue = 0;
+			slider.maxValue = healthMax;
+			slider.value = health;
+		}
+		gameObject.SetActive(health > 0 && health < healthMax);
+	}
+}

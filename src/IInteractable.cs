@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Something on the board a character can interact with: doors, loot boxes, activation nodes.
+/// </summary>
+public interface IInteractable
+{
+	bool CanInteract { get; }
+	bool CanAutoInteract(Character actor);
+	void Interact(Transform child = null);
+}

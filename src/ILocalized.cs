@@ -1,0 +1,5 @@
+public interface ILocalized
+{
+	string NameCode { get; set; }
+	string DescCode { get; set; }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A map screen's content: its nodes, where the team starts and stands, its size and background.
+/// </summary>
+public interface IScreenMap
+{
+	IScreenNode StartNode { get; }
+	IScreenNode CurrentNode { get; set; }
+	List<IScreenNode> Nodes { get; }
+	Vector2 GridArea { get; }
+	Sprite Background { get; }
+	Sprite HoverBackground { get; }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// A node drawn on a map screen: a zone on the world map, a map area on a zone map, a mission on an area map.
+/// </summary>
+public interface IScreenNode
+{
+	string NodeName { get; }
+	string[] NodeConnections { get; }
+	Vector2 Position { get; }
+	Vector2 GridLocation { get; }
+	Vector2 Direction { get; set; }
+	bool Locked { get; set; }
+	bool Completed { get; }
+	Objective Objective { get; }
+	GameObject Object { get; set; }
+	void CompleteNode();
+	void Reset();
+}

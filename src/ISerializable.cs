@@ -1,0 +1,6 @@
+// Saved objects: called by SerializableProcessor around FullSerializer's (de)serialisation.
+public interface ISerializable
+{
+	void OnSerializing();
+	void OnDeserialized();
+}

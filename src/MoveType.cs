@@ -1,0 +1,10 @@
+public enum MoveType
+{
+	Walk,
+	Attack,
+	Overwatch,
+	Reload,
+	Item,
+	Defend,
+	PutOutFire
+}

@@ -1,0 +1,8 @@
+public enum Strategy
+{
+	Default,
+	None,
+	Safe,
+	Medium,
+	Aggressive
+}

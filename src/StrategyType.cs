@@ -1,0 +1,7 @@
+public enum StrategyType
+{
+	None,
+	Positioning,
+	Offense,
+	Defense
+}

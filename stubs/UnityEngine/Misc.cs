@@ -1,0 +1,92 @@
+// Stand-in for Unity's LayerMask, Gizmos, MissingReferenceException and CrashReportHandler (UnityEngine).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct LayerMask
+	{
+		// Unity's built-in layers, then the game's own layers from 8 up.
+		static readonly string[] names = BuildNames();
+
+		static string[] BuildNames()
+		{
+			string[] n = new string[32];
+			n[0] = "Default";
+			n[1] = "TransparentFX";
+			n[2] = "Ignore Raycast";
+			n[4] = "Water";
+			n[5] = "UI";
+			string[] game = { "WallCollision", "CeilingCollision", "DoorCollision", "DoorBlockCollision", "Environment" };
+			for (int i = 0; i < game.Length; i++) n[8 + i] = game[i];
+			return n;
+		}
+
+		int mask;
+
+		public int value { get => mask; set => mask = value; }
+
+		public static implicit operator int(LayerMask m) => m.mask;
+		public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
+
+		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
+
+		public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(names, layerName);
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int m = 0;
+			foreach (string n in layerNames)
+			{
+				int l = NameToLayer(n);
+				if (l >= 0) m |= 1 << l;
+			}
+			return m;
+		}
+	}
+
+	/// <summary>Editor drawing: nothing is drawn, the colour and matrix are kept.</summary>
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawRay(Vector3 from, Vector3 direction) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+		public static void DrawSphere(Vector3 center, float radius) { }
+	}
+
+	public class UnityException : Exception
+	{
+		public UnityException() { }
+		public UnityException(string message) : base(message) { }
+		public UnityException(string message, Exception inner) : base(message, inner) { }
+	}
+
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException() { }
+		public MissingReferenceException(string message) : base(message) { }
+		public MissingReferenceException(string message, Exception inner) : base(message, inner) { }
+	}
+}
+
+namespace UnityEngine.CrashReportHandler
+{
+	public static class CrashReportHandler
+	{
+		static readonly Dictionary<string, string> metadata = new Dictionary<string, string>();
+
+		public static bool enableCaptureExceptions { get; set; } = true;
+
+		public static void SetUserMetadata(string key, string value)
+		{
+			if (value == null) metadata.Remove(key);
+			else metadata[key] = value;
+		}
+
+		public static string GetUserMetadata(string key) => metadata.TryGetValue(key, out string v) ? v : null;
+	}
+}
