@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -15,7 +14,7 @@ public static class Player
 	public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 	{
 		// the managers that Loader instantiates, and the splash
-		{ "Start", new[] { "GameManager", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "LoadingModal", "ConventionManager", "AchievementsManager", "StartUI" } },
+		{ "Start", new[] { "LoadingModal", "GameManager", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "ConventionManager", "AchievementsManager", "StartUI" } },
 		{ "Title", new[] { "AstarPath", "TitleManager" } },
 		{ "Intro", new[] { "IntroManager" } },
 		{ "Prolog", new[] { "CutsceneManager", "PrologManager" } },
@@ -59,8 +58,7 @@ public static class Player
 		}
 	}
 
-	static Type Find(string name) =>
-		AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+	static Type Find(string name) => typeof(GameManager).Assembly.GetType(name) ?? typeof(Camera).Assembly.GetType(name);
 
 	/// <summary>Reads the player's lines and runs the loop; returns when told to quit or the input ends.</summary>
 	public static void Run(TextReader input)

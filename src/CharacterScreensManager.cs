@@ -53,6 +53,9 @@ public class CharacterScreensManager : ScreenManager<CharacterScreensManager.Scr
 
 	void onShowCharacter(ShowCharacterEvent e)
 	{
-		SetCharacter(e.Character);
+		if (e.Character != null)
+		{
+			SetCharacter(e.Character);
+		}
 	}
 }

@@ -31,6 +31,7 @@ public class GameState : MonoBehaviour
 	private bool isTempSave;
 
 	// kept while a new game waits for its mode, to come back to on cancel
+	private bool newGamePending;
 	private SaveData previousSaveData;
 	private SerializedFile<SaveData> previousFile;
 	private int previousSlot = -1;
@@ -68,6 +69,8 @@ public class GameState : MonoBehaviour
 		}
 
 		saveSlots = Enumerable.Repeat<SaveData>(null, SlotCount).ToList();
+		// the server's address is among the app settings: known before GameManager checks the connection
+		WebAPI.Request.Server = appSettings.Server;
 	}
 
 	// the play time counts while a game is under way
@@ -104,6 +107,10 @@ public class GameState : MonoBehaviour
 		Events.instance.AddListener<TutorialCompletedEvent>(onTutorialCompleted);
 		Events.instance.AddListener<ClearPromoModalEvent>(onClearPromoModal);
 		Events.instance.AddListener<AddConventionScoreEvent>(onAddConventionScore);
+		Events.instance.AddListener<CompleteTransactionEvent>(onCompleteTransaction);
+		Events.instance.AddListener<BuyPurchaseableEvent>(onBuyPurchaseable);
+		Events.instance.AddListener<RemoveCharacterEvent>(onRemoveCharacter);
+		Events.instance.AddListener<AddNewRewardEvent>(onAddNewReward);
 	}
 
 	private void OnDisable()
@@ -131,6 +138,10 @@ public class GameState : MonoBehaviour
 		Events.instance.RemoveListener<TutorialCompletedEvent>(onTutorialCompleted);
 		Events.instance.RemoveListener<ClearPromoModalEvent>(onClearPromoModal);
 		Events.instance.RemoveListener<AddConventionScoreEvent>(onAddConventionScore);
+		Events.instance.RemoveListener<CompleteTransactionEvent>(onCompleteTransaction);
+		Events.instance.RemoveListener<BuyPurchaseableEvent>(onBuyPurchaseable);
+		Events.instance.RemoveListener<RemoveCharacterEvent>(onRemoveCharacter);
+		Events.instance.RemoveListener<AddNewRewardEvent>(onAddNewReward);
 	}
 
 	#region Save data
@@ -168,7 +179,6 @@ public class GameState : MonoBehaviour
 					Debug.LogWarningFormat("settings file unreadable, using defaults: {0}", ex.Message);
 					settingsFile.New();
 				}
-				WebAPI.Request.Server = settingsFile.Data.Server;
 			}
 			return settingsFile.Data;
 		}
@@ -207,7 +217,6 @@ public class GameState : MonoBehaviour
 	// reads every slot (the one in play stays the same object)
 	public IEnumerator LoadSlotsAsync()
 	{
-		var settings = appSettings;
 		for (int slot = 0; slot < SlotCount; slot++)
 		{
 			if (slot == currentSlot && SaveData != null && !isTempSave)
@@ -291,6 +300,7 @@ public class GameState : MonoBehaviour
 			previousFile = file;
 			previousSlot = currentSlot;
 			play(saveFile, new SaveData(), slot);
+			newGamePending = true;
 		}
 		else if (e.Type == GameManager.GameType.Continue)
 		{
@@ -317,12 +327,19 @@ public class GameState : MonoBehaviour
 		}
 		SaveData.GameMode = e.GameMode;
 		SaveData.Initialize();
+		newGamePending = false;
 		previousSaveData = null;
 		previousFile = null;
 	}
 
+	// the new game is called off before it began: its slot keeps what it had, the game before comes back
 	private void onCancelNewGame(CancelNewGameEvent e)
 	{
+		if (!newGamePending)
+		{
+			return;
+		}
+
 		if (currentSlot >= 0)
 		{
 			saveSlots[currentSlot] = CanLoad(currentSlot) ? load(slotFile(currentSlot)) : null;
@@ -330,6 +347,11 @@ public class GameState : MonoBehaviour
 		file = previousFile;
 		SaveData = previousSaveData;
 		currentSlot = previousSlot;
+		if (currentSlot >= 0 && SaveData != null)
+		{
+			saveSlots[currentSlot] = SaveData;
+		}
+		newGamePending = false;
 		previousSaveData = null;
 		previousFile = null;
 	}
@@ -571,6 +593,130 @@ public class GameState : MonoBehaviour
 	private void onTutorialCompleted(TutorialCompletedEvent e)
 	{
 		DoTutorial = false;
+	}
+
+	// an encounter's item reward goes to the objective's inventory
+	private void onAddNewReward(AddNewRewardEvent e)
+	{
+		if (SaveData != null && e.Reward != null)
+		{
+			SaveData.AddNewRewardToObjective(e.Reward);
+		}
+	}
+
+	#endregion
+
+	#region Merchant
+
+	// the deal is closed: the balance is paid (sales have a negative cost), then each item changes hands
+	private void onCompleteTransaction(CompleteTransactionEvent e)
+	{
+		var total = e.Purchases.Sum(p => p.Cost);
+		if (CurrentObjective != null)
+		{
+			Events.instance.Raise(new ResourceChangedEvent { Resource = Objective.Resource.Credits, Value = -total, ShowNotification = false });
+		}
+		else if (BaseInventory != null)
+		{
+			BaseInventory.DepositCredits(-total);
+		}
+
+		foreach (var purchase in e.Purchases)
+		{
+			Events.instance.Raise(new BuyPurchaseableEvent { Purchaseable = purchase });
+		}
+
+		if (SaveData != null)
+		{
+			SaveData.RecruitsAdded = true;
+		}
+		Events.instance.Raise(new SaveStateEvent());
+	}
+
+	// what the player owns goes to the merchant, the rest comes to the player
+	private void onBuyPurchaseable(BuyPurchaseableEvent e)
+	{
+		var purchase = e.Purchaseable;
+		var reward = purchase as MissionReward;
+
+		if (purchase is IEquipment && Inventory != null && Inventory.Contains((IEquipment)purchase))
+		{
+			sell((IEquipment)purchase);
+		}
+		else if (purchase is IEquipment || (reward != null && reward.Equipment != null))
+		{
+			receive(purchase is IEquipment ? (IEquipment)purchase : reward.Equipment);
+		}
+		else if (purchase is Character || (reward != null && reward.Character != null))
+		{
+			recruit(purchase is Character ? (Character)purchase : reward.Character);
+		}
+		else if (reward != null && reward.Fuel > 0)
+		{
+			Events.instance.Raise(new ResourceChangedEvent { Resource = Objective.Resource.Fuel, Value = reward.Fuel, ShowNotification = false });
+		}
+	}
+
+	private void sell(IEquipment item)
+	{
+		if (CurrentObjective != null)
+		{
+			CurrentObjective.Inventory.SellEquipment((Equipment)item);
+		}
+		else
+		{
+			var holder = BaseInventory.Team.FirstOrDefault(c => c.HasEquipment(item));
+			if (holder != null)
+			{
+				holder.RemoveItem((Equipment)item);
+			}
+			BaseInventory.Equipment.Remove(item);
+		}
+	}
+
+	private void receive(IEquipment item)
+	{
+		if (CurrentObjective != null)
+		{
+			CurrentObjective.Inventory.AddEquipment(item);
+		}
+		else if (BaseInventory != null)
+		{
+			BaseInventory.Equipment.Add(item);
+		}
+		if (SaveData != null)
+		{
+			SaveData.LogEquipment(item);
+		}
+	}
+
+	private void recruit(Character character)
+	{
+		if (SaveData == null)
+		{
+			return;
+		}
+		if (CurrentObjective != null)
+		{
+			SaveData.AddCompanionToTeam(character);
+		}
+		else
+		{
+			BaseInventory.AddTeamMember(character);
+		}
+	}
+
+	// a crew member left the team (volunteered for fuel when out of it)
+	private void onRemoveCharacter(RemoveCharacterEvent e)
+	{
+		if (CurrentObjective != null)
+		{
+			CurrentObjective.Inventory.RemoveTeamMember(e.Character);
+		}
+		else if (BaseInventory != null)
+		{
+			BaseInventory.Team.Remove(e.Character);
+		}
 	}
 
 	#endregion

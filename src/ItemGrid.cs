@@ -25,6 +25,10 @@ public class ItemGrid : MonoBehaviour
 			parent = transform;
 		}
 		grid = parent.GetComponent<GridLayoutGroup>();
+		if (grid == null)
+		{
+			grid = GetComponentInChildren<GridLayoutGroup>();
+		}
 	}
 
 	protected GameObject addToGrid()

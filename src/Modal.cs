@@ -23,6 +23,12 @@ public class Modal : MonoBehaviour
 		}
 	}
 
+	// The window is up (for ModalManager, which reuses a free modal or stacks a copy).
+	public bool IsShowing
+	{
+		get { return visible && modal != null && modal.activeInHierarchy; }
+	}
+
 	protected virtual void Awake()
 	{
 		if (modal == null)

@@ -144,7 +144,10 @@ public class ObjectiveBuilder
 		{
 			return difficulty;
 		}
-		return (Mission.Difficulty)Random.Range((int)Zone.MinDifficulty, (int)Zone.MaxDifficulty + 1);
+		// none set on the asset: one of the zone's difficulties, Easy at least
+		var min = Mathf.Max((int)Mission.Difficulty.Easy, (int)Zone.MinDifficulty);
+		var max = Mathf.Max(min, (int)Zone.MaxDifficulty);
+		return (Mission.Difficulty)Random.Range(min, max + 1);
 	}
 
 	/// <summary>

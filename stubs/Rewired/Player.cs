@@ -126,9 +126,13 @@ namespace Rewired
 		ActionState query(string actionName)
 		{
 			sync();
+			if (string.IsNullOrEmpty(actionName))
+			{
+				return null;
+			}
 			if (ReInput.mapping.GetAction(actionName) == null)
 			{
-				if (reportedUnknown.Add(actionName ?? ""))
+				if (reportedUnknown.Add(actionName))
 				{
 					Debug.LogError("Rewired: The Action \"" + actionName + "\" does not exist.");
 				}

@@ -164,6 +164,28 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Unity's serializer never leaves a serialized field null: arrays and lists come empty, strings "", serializable
+		/// classes as new instances (to a few levels); references to Objects stay null.</summary>
+		internal static void FillSerializedDefaults(object target, int depth = 0)
+		{
+			if (depth > 6) return;
+			for (Type t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !IsSerialized(f) || f.GetValue(target) != null) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(target, "");
+					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+					else if (!ft.IsValueType && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						object value = Activator.CreateInstance(ft, true);
+						FillSerializedDefaults(value, depth + 1);
+						f.SetValue(target, value);
+					}
+				}
+		}
+
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) return false;

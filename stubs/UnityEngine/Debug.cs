@@ -27,7 +27,7 @@ namespace UnityEngine
 			if (WriteToConsole)
 			{
 				string prefix = type == LogType.Log ? "[Log] " : type == LogType.Warning ? "[Warning] " : type == LogType.Exception ? "[Exception] " : type == LogType.Assert ? "[Assert] " : "[Error] ";
-				Console.Out.WriteLine(prefix + message);
+				Console.Out.WriteLine(prefix + message + (type == LogType.Exception && stackTrace != "" ? "\n" + stackTrace : ""));
 			}
 			LogHook?.Invoke(message, type);
 			Application.RaiseLog(message, stackTrace, type);

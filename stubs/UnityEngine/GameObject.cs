@@ -84,6 +84,7 @@ namespace UnityEngine
 					if (t != null && GetComponent(t) == null)
 						AddComponent(t);
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.FillSerializedDefaults(c);
 			AttachComponent(c);
 			EngineLoop.ComponentAdded(c);
 			return c;

@@ -138,6 +138,7 @@ namespace UnityEngine
 			so.name = Path.GetFileNameWithoutExtension(file);
 			cache[key] = so;
 			Populate(so, type, json);
+			Cloner.FillSerializedDefaults(so);
 			ScriptableObject.Register(so);
 			return so;
 		}

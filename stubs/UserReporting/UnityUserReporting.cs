@@ -103,7 +103,7 @@ namespace Unity.Cloud.UserReporting.Plugin
 				report.DeviceMetadata.Add(new UserReportNamedValue("Platform", Application.platform.ToString()));
 				report.DeviceMetadata.Add(new UserReportNamedValue("Version", Application.version));
 				report.DeviceMetadata.Add(new UserReportNamedValue("OperatingSystem", System.Runtime.InteropServices.RuntimeInformation.OSDescription));
-				report.DeviceMetadata.Add(new UserReportNamedValue("ProcessorCount", Environment.ProcessorCount.ToString()));
+				report.DeviceMetadata.Add(new UserReportNamedValue("ProcessorCount", System.Environment.ProcessorCount.ToString()));
 				report.DeviceMetadata.Add(new UserReportNamedValue("ScreenSize", Screen.width + "x" + Screen.height));
 				report.Screenshots.AddRange(screenshots);
 				screenshots.Clear();
