@@ -14,7 +14,7 @@ public static class Player
 	public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 	{
 		// the managers that Loader instantiates, and the splash
-		{ "Start", new[] { "LoadingModal", "GameManager", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "ConventionManager", "AchievementsManager", "StartUI" } },
+		{ "Start", new[] { "GameState", "LoadingModal", "GameManager", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "ConventionManager", "AchievementsManager", "StartUI" } },
 		{ "Title", new[] { "AstarPath", "TitleManager" } },
 		{ "Intro", new[] { "IntroManager" } },
 		{ "Prolog", new[] { "CutsceneManager", "PrologManager" } },

@@ -6,7 +6,8 @@ using UnityEngine.UI;
 
 // The game's button: raises OnClick when clicked (mouse or controller), shows its state by colour (default, hovered or
 // selected, disabled), can pulse or bounce to draw the eye, and asks for help text when hovered or selected.
-public class ButtonUI : MonoBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler
+public class ButtonUI : MonoBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler,
+	ISubmitHandler
 {
 	const float pulseSpeed = 1.5f;
 	const float animatedScale = 1.06f;
@@ -216,6 +217,15 @@ public class ButtonUI : MonoBehaviour, ISelectHandler, IDeselectHandler, IPointe
 
 	// Without a Button on this object the click comes straight from the event system.
 	public void OnPointerClick(PointerEventData eventData)
+	{
+		if (button == null && interactable)
+		{
+			onClick();
+		}
+	}
+
+	// Submit (controller/keyboard confirm on the selected button), likewise only without a Button.
+	public void OnSubmit(BaseEventData eventData)
 	{
 		if (button == null && interactable)
 		{

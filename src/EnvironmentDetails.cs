@@ -6,7 +6,7 @@ using I2.Loc;
 
 [fsObject(Processor = typeof(SerializableProcessor))]
 [Serializable]
-public class EnvironmentDetails : IEntity, ISerializable
+public class EnvironmentDetails : IEntity, ISerializable, IDamageable
 {
     private Stats stats = null;
 

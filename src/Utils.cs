@@ -89,18 +89,22 @@ public static class Utils
 		}
 	}
 
-	// each child that holds variations shows one of them, picked at random
+	// below the parent, each object named "Random..." holds variations (of a tile layer, a wall, a prop): one of them shows
 	public static void EnableRandomLayers(Transform parent)
 	{
-		foreach (Transform layer in parent)
+		foreach (Transform child in parent)
 		{
-			if (layer.childCount > 0)
+			if (child.name.StartsWith("Random", StringComparison.OrdinalIgnoreCase) && child.childCount > 0)
 			{
-				var pick = UnityEngine.Random.Range(0, layer.childCount);
-				for (int i = 0; i < layer.childCount; i++)
+				var pick = UnityEngine.Random.Range(0, child.childCount);
+				for (int i = 0; i < child.childCount; i++)
 				{
-					layer.GetChild(i).gameObject.SetActive(i == pick);
+					child.GetChild(i).gameObject.SetActive(i == pick);
 				}
+			}
+			else
+			{
+				EnableRandomLayers(child);
 			}
 		}
 	}

@@ -6,7 +6,7 @@ namespace UnityEngine.EventSystems
 {
 	public class EventSystem : UIBehaviour
 	{
-		// Enabled event systems, the most recently enabled first.
+		// Enabled event systems, the most recently enabled first (destroyed ones are dropped when met).
 		static readonly List<EventSystem> m_EventSystems = new List<EventSystem>();
 
 		[SerializeField] GameObject m_FirstSelected;
@@ -19,7 +19,11 @@ namespace UnityEngine.EventSystems
 
 		public static EventSystem current
 		{
-			get { return m_EventSystems.Count > 0 ? m_EventSystems[0] : null; }
+			get
+			{
+				m_EventSystems.RemoveAll(e => e == null);
+				return m_EventSystems.Count > 0 ? m_EventSystems[0] : null;
+			}
 			set
 			{
 				int index = m_EventSystems.IndexOf(value);
@@ -92,6 +96,7 @@ namespace UnityEngine.EventSystems
 		{
 			raycastResults.Clear();
 			List<KeyValuePair<Graphic, List<int>>> hits = new List<KeyValuePair<Graphic, List<int>>>();
+			Graphic.activeGraphics.RemoveAll(g => g == null);
 			foreach (Graphic graphic in Graphic.activeGraphics)
 			{
 				if (graphic.Raycast(eventData.position))

@@ -127,6 +127,7 @@ namespace UnityEngine.UI
 
 		internal static void RebuildAll()
 		{
+			LayoutGroup.activeGroups.RemoveAll(g => g == null);
 			foreach (LayoutGroup group in LayoutGroup.activeGroups.ToArray()) group.SetLayout();
 		}
 	}
