@@ -5,23 +5,35 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public static class Player
 {
-	/// <summary>What each scene holds: the game's classes, one GameObject each (scene names as the game's code names them).</summary>
+	/// <summary>What each scene holds: the game's classes, one GameObject each, or several classes on one GameObject
+	/// written "A+B" (scene names as the game's code names them).</summary>
 	public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 	{
-		// the managers that Loader instantiates, and the splash
-		{ "Start", new[] { "GameState", "LoadingModal", "GameManager", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "ConventionManager", "AchievementsManager", "StartUI" } },
-		{ "Title", new[] { "AstarPath", "TitleManager" } },
+		// the managers that Loader instantiates, the game state, and the splash
+		{ "Start", new[] { "LoadingModal", "GameManager", "GameState", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "ConventionManager", "AchievementsManager", "StartUI" } },
+		{ "Title", new[] { "AstarPath", "TitleManager+SpawnManager" } },
 		{ "Intro", new[] { "IntroManager" } },
 		{ "Prolog", new[] { "CutsceneManager", "PrologManager" } },
 		{ "Prolog2", new[] { "CutsceneManager", "PrologTwoManager" } },
 		{ "Base", new[] { "PanelScreenManager", "ObjectiveScreensManager", "CharacterScreensManager" } },
-		{ "Arena", new[] { "AstarPath", "MissionManagerStatic", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager" } },
-		{ "Arena_Tutorial", new[] { "AstarPath", "TutorialMissionMgr", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager" } },
+		// a hand-made arena (the sub-to-sub "Arena_Floating"); the procedural arena's manager is not in the tree
+		{ "Arena", new[] { "AstarPath", "SubBattleManager+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager" } },
+		{ "Arena_Tutorial", new[] { "AstarPath", "TutorialMissionMgr+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager" } },
+	};
+
+	/// <summary>What a scene's objects take from the scene file besides their classes: serialized references, and the few
+	/// objects the code looks for (a map's size, spawn points, a character prefab). Tiles, art and layout are not written.</summary>
+	static readonly Dictionary<string, Action<Dictionary<string, GameObject>>> Wiring = new Dictionary<string, Action<Dictionary<string, GameObject>>>
+	{
+		{ "Title", WireTitle },
+		{ "Arena", WireArena },
+		{ "Arena_Tutorial", WireArena },
 	};
 
 	/// <summary>Sets the folders, opens the "Start" scene and creates its objects.</summary>
@@ -35,7 +47,8 @@ public static class Player
 		Populate("Start");
 	}
 
-	/// <summary>Adds the objects the named scene holds; a scene not in the table holds what its kind holds.</summary>
+	/// <summary>Adds the objects the named scene holds; a scene not in the table holds what its kind holds. As a scene
+	/// file does, all objects are made and wired first and woken (Awake, OnEnable) after, in the table's order.</summary>
 	public static void Populate(string scene)
 	{
 		string key = Scenes.ContainsKey(scene) ? scene : scene.Contains("Arena") ? "Arena" : null;
@@ -44,18 +57,142 @@ public static class Player
 			Debug.LogWarning("Player: scene " + scene + " holds nothing known here");
 			return;
 		}
-		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-		foreach (string name in Scenes[key])
+		var made = new Dictionary<string, GameObject>();
+		GameObject camera = Inactive("Main Camera", made);
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		Inactive("EventSystem", made).AddComponent<UnityEngine.EventSystems.EventSystem>();
+		var classes = new List<GameObject>();
+		foreach (string entry in Scenes[key])
 		{
-			Type type = Find(name);
-			if (type == null)
+			string[] names = entry.Split('+');
+			GameObject go = Inactive(names[0], made);
+			classes.Add(go);
+			foreach (string name in names)
 			{
-				Debug.LogWarning("Player: " + name + " is not in the build");
-				continue;
+				Type type = Find(name);
+				if (type == null)
+				{
+					Debug.LogWarning("Player: " + name + " is not in the build");
+					continue;
+				}
+				go.AddComponent(type);
+				if (typeof(MissionManager).IsAssignableFrom(type))
+					go.tag = "Mission Manager";
 			}
-			new GameObject(name).AddComponent(type);
 		}
+		if (Wiring.TryGetValue(key, out var wire))
+			wire(made);
+		// the scene's layout first (the managers look for it when they wake), then the managers in the table's order
+		foreach (GameObject go in made.Values)
+			if (!classes.Contains(go) && go.name != "Prefabs")
+				go.SetActive(true);
+		foreach (GameObject go in classes)
+			go.SetActive(true);
+	}
+
+	static GameObject Inactive(string name, Dictionary<string, GameObject> made)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		made[name] = go;
+		return go;
+	}
+
+	/// <summary>Sets a serialized field, as the scene file would.</summary>
+	static void Set(Component target, string field, object value)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			var info = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+			if (info != null)
+			{
+				info.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	/// <summary>A map of this size in tiles (its tiles are art, not written), lying from the origin to the right and down,
+	/// with player spawn points, and an A* grid over it.</summary>
+	static Tiled2Unity.TiledMap Map(Dictionary<string, GameObject> made, int wide, int high, params (string tag, Vector2 at)[] spawns)
+	{
+		GameObject go = Inactive("Map", made);
+		var map = go.AddComponent<Tiled2Unity.TiledMap>();
+		map.NumTilesWide = wide;
+		map.NumTilesHigh = high;
+		map.TileWidth = 1;
+		map.TileHeight = 1;
+		foreach (var (tag, at) in spawns)
+		{
+			var point = new GameObject(tag) { tag = tag };
+			point.transform.SetParent(go.transform);
+			point.transform.position = at;
+			point.AddComponent<ArenaSpawnPoint>();
+		}
+		if (made.TryGetValue("AstarPath", out GameObject astarObject))
+		{
+			var grid = (Pathfinding.GridGraph)astarObject.GetComponent<AstarPath>().data.AddGraph(typeof(Pathfinding.GridGraph));
+			grid.SetDimensions(wide, high, 1f);
+			grid.center = new Vector3(wide / 2f, -high / 2f, 0f);
+			grid.collision.diameter = 0.5f;
+			grid.collision.mask = LayerMask.GetMask("WallCollision", "CeilingCollision", "Water", "DoorCollision", "DoorBlockCollision");
+		}
+		return map;
+	}
+
+	/// <summary>A character prefab: the game's character classes on an object kept under an inactive holder, as a prefab
+	/// asset is never woken itself; its clones are. Its body layers are art and are not written.</summary>
+	static GameObject CharacterPrefab(Dictionary<string, GameObject> made, string name, string tag, params Type[] input)
+	{
+		if (!made.TryGetValue("Prefabs", out GameObject holder))
+			holder = Inactive("Prefabs", made);
+		var go = new GameObject(name) { tag = tag };
+		go.transform.SetParent(holder.transform);
+		go.AddComponent<Animator>();
+		go.AddComponent<BoxCollider2D>();
+		go.AddComponent<CharacterLayers>();
+		go.AddComponent<CharacterBattle>();
+		foreach (Type t in input)
+			go.AddComponent(t);
+		return go;
+	}
+
+	// The title: the mission manager's map (its size only), the spots the crew stands on, the runner that wanders
+	// between them, and the crew's prefab. Its theme (ThemeAsset: art) is not written, so the room stays unthemed.
+	static void WireTitle(Dictionary<string, GameObject> made)
+	{
+		const string player = "PlayerSpawnPoint";
+		var map = Map(made, 24, 14, (player, new Vector2(4.5f, -4.5f)), (player, new Vector2(10.5f, -9.5f)), (player, new Vector2(16.5f, -4.5f)), (player, new Vector2(20.5f, -10.5f)));
+		GameObject runner = Inactive("Runner", made);
+		runner.transform.position = new Vector3(2.5f, -2.5f, 0f);
+		var title = made["TitleManager"].GetComponent<TitleManager>();
+		Set(title, "map", map);
+		Set(title, "runner", runner.transform);
+		Set(title, "playerPrefab", CharacterPrefab(made, "Player", "Player", typeof(PlayerInput)));
+		made["Main Camera"].AddComponent<CameraFollow>();
+		Debug.Log("Player: Title holds a 24x14 map without tiles, 4 player spawn points, the runner and the crew's prefab; no theme (art), so the room stays unthemed");
+	}
+
+	// An arena: the mission manager's map with the spawn points its code looks for by tag (crew, enemies, the sub's set
+	// piece, loot), the character prefabs ArenaManager spawns, and the camera's follower. The goal and exit prefabs,
+	// the tiles and the room's theme are not written.
+	static void WireArena(Dictionary<string, GameObject> made)
+	{
+		const string player = "PlayerSpawnPoint", enemy = "Enemy Spawn Point";
+		var map = Map(made, 20, 14,
+			(player, new Vector2(2.5f, -10.5f)), (player, new Vector2(3.5f, -11.5f)), (player, new Vector2(4.5f, -10.5f)), (player, new Vector2(3.5f, -12.5f)),
+			(enemy, new Vector2(15.5f, -3.5f)), (enemy, new Vector2(16.5f, -6.5f)), (enemy, new Vector2(12.5f, -2.5f)),
+			("Setpiece Spawn", new Vector2(1.5f, -12.5f)), ("Loot Spawn Point", new Vector2(17.5f, -2.5f)), ("Boss Spawn Point", new Vector2(17.5f, -4.5f)));
+		var manager = made.Values.Select(go => go.GetComponent<MissionManagerStatic>()).First(m => m != null);
+		Set(manager, "map", map);
+		var arena = made["ArenaManager"].GetComponent<ArenaManager>();
+		Set(arena, "playerPrefab", CharacterPrefab(made, "Player", "Player", typeof(PlayerInput), typeof(FollowCommander)));
+		Set(arena, "enemyPrefab", CharacterPrefab(made, "Enemy", "Enemy", typeof(EnemyCommander)));
+		Set(arena, "turretPrefab", CharacterPrefab(made, "Turret", "Turret", typeof(EnemyCommander)));
+		made["Main Camera"].AddComponent<CameraFollow>();
+		Debug.Log("Player: " + SceneManager.GetActiveScene().name + " holds a 20x14 map without tiles, its spawn points and the character prefabs; no goal or exit prefab, no theme (art)");
 	}
 
 	static Type Find(string name) => typeof(GameManager).Assembly.GetType(name) ?? typeof(Camera).Assembly.GetType(name);

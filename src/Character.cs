@@ -834,6 +834,8 @@ public class Character : IEntity, IStats, IPortrait, IDamageable, IPurchaseable,
 				return Mathf.RoundToInt(VisibleRange);
 			case PlayerStat.Type.StatusDefenseChance:
 				return StatCalculator.GetStatusDefenseChance(this);
+			case PlayerStat.Type.Initiative:
+				return StatCalculator.GetInitiative(this);
 			default:
 				return GetStatValue(stat) + equipmentStatValue(stat, true) + skillStatValue(stat) + passiveStatValue(stat);
 		}
@@ -870,9 +872,12 @@ public class Character : IEntity, IStats, IPortrait, IDamageable, IPurchaseable,
 			.Sum(i => i.GetStatValue(stat));
 	}
 
+	/// <summary>
+	/// Bonus of the passive skills; an active skill's stats count only while it is used (PassiveEffects)
+	/// </summary>
 	private int skillStatValue(PlayerStat.Type stat)
 	{
-		return getSkills().Where(s => s.Stats != null).Sum(s => s.Stats.GetStatValue(stat));
+		return getSkills().Where(s => !s.Active && s.Stats != null).Sum(s => s.Stats.GetStatValue(stat));
 	}
 
 	/// <summary>

@@ -14,9 +14,10 @@ public static class Layers
 	public static readonly int Environment = LayerMask.NameToLayer("Environment");
 	public static readonly int Character = LayerMask.NameToLayer("Character");
 
+	// cover objects, and walls and ceilings (BoardManager makes these heavy cover where no cover object stands)
 	public static bool IsCover(int layer)
 	{
-		return layer == Cover;
+		return layer == Cover || layer == WallCollision || layer == CeilingCollision;
 	}
 
 	// walls a character can't see or walk through

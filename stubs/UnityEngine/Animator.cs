@@ -1,5 +1,7 @@
-// Stand-in for Unity's Animator, AnimatorStateInfo, AnimationClip and RuntimeAnimatorController (UnityEngine): parameters and the played state are kept; nothing is animated.
+// Stand-in for Unity's Animator, AnimatorStateInfo, AnimationClip and RuntimeAnimatorController (UnityEngine): a state machine of states and transitions on the parameters the code sets, stepped once a frame; nothing is animated.
+using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace UnityEngine
 {
@@ -9,9 +11,58 @@ namespace UnityEngine
 		public float length;
 	}
 
+	/// <summary>
+	/// The states and transitions an Animator runs (Unity's AnimatorController asset, as data). Read from JSON (Resources gives it
+	/// when a RuntimeAnimatorController is asked for): "defaultState", "states" [{name, length (seconds, default 1)}], "transitions"
+	/// [{from (a state, or "Any State"), to, conditions [{parameter, mode, threshold}], hasExitTime, exitTime (normalized)}].
+	/// Condition modes are Unity's: If / IfNot (a bool, or a trigger set), Greater, Less, Equals, NotEqual (an int or float against
+	/// threshold). Transitions are instant; any-state transitions never go to the state already current.
+	/// </summary>
 	public class RuntimeAnimatorController : Object
 	{
-		public AnimationClip[] animationClips = new AnimationClip[0];
+		public string defaultState;
+		public List<State> states = new List<State>();
+		public List<Transition> transitions = new List<Transition>();
+
+		public const string AnyState = "Any State";
+
+		AnimationClip[] clips;
+
+		// Each state plays a clip of its name and length.
+		[JsonIgnore]
+		public AnimationClip[] animationClips => clips ??= states.ConvertAll(s => new AnimationClip { name = s.name, length = s.length }).ToArray();
+
+		public class State
+		{
+			public string name;
+			public float length = 1f;
+		}
+
+		public class Transition
+		{
+			public string from;
+			public string to;
+			public List<Condition> conditions = new List<Condition>();
+			public bool hasExitTime;
+			public float exitTime;
+		}
+
+		public class Condition
+		{
+			public string parameter;
+			public string mode;
+			public float threshold;
+		}
+
+		public static RuntimeAnimatorController FromJson(string json)
+		{
+			return JsonConvert.DeserializeObject<RuntimeAnimatorController>(json);
+		}
+
+		internal State Find(string name)
+		{
+			return states.Find(s => s.name == name) ?? throw new ArgumentException("Animator controller " + this.name + " has no state " + name);
+		}
 	}
 
 	public struct AnimatorStateInfo
@@ -36,17 +87,37 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
+		static readonly List<Animator> live = new List<Animator>();
+
+		// Unity updates animators once a frame after Update and before LateUpdate.
+		static Animator()
+		{
+			EngineLoop.OnFrame += UpdateAll;
+		}
+
+		static void UpdateAll()
+		{
+			live.RemoveAll(a => a.isDestroyed);
+			foreach (Animator a in live.ToArray())
+				if (a.isActiveAndEnabled)
+					a.Evaluate();
+		}
+
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		readonly HashSet<string> triggers = new HashSet<string>();
 
-		string stateName;
+		RuntimeAnimatorController.State state;
 		float stateStartTime;
-		float stateStartNormalized;
 
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
+
+		public Animator()
+		{
+			live.Add(this);
+		}
 
 		// The animator is set up while its object is active and it is enabled.
 		public bool isInitialized { get { return isActiveAndEnabled; } }
@@ -63,39 +134,66 @@ namespace UnityEngine
 		public int GetInteger(string name) { return ints.TryGetValue(name, out int v) ? v : 0; }
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
+		// A trigger stays set until a transition that tests it is taken, or it is reset.
 		public void SetTrigger(string name) { triggers.Add(name); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
-		// A set trigger stays set until reset (no state machine consumes it here).
-		public bool IsTriggerSet(string name) { return triggers.Contains(name); }
 
-		// Enters the named state at the given normalized time.
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
+		float normalizedTime => state == null ? 0f : (Time.time - stateStartTime) * speed / state.length;
+
+		void enter(RuntimeAnimatorController.State next)
 		{
-			this.stateName = stateName;
+			state = next;
 			stateStartTime = Time.time;
-			stateStartNormalized = normalizedTime;
 		}
 
-		// The length of a state: the controller's clip of the same name, else one second.
-		float stateLength(string name)
+		// One step: the default state first, then at most one transition, any-state transitions before the current state's.
+		void Evaluate()
 		{
-			if (runtimeAnimatorController != null && name != null)
-				foreach (AnimationClip clip in runtimeAnimatorController.animationClips)
-					if (clip != null && clip.name == name && clip.length > 0f)
-						return clip.length;
-			return 1f;
+			RuntimeAnimatorController controller = runtimeAnimatorController;
+			if (controller == null)
+				return;
+			if (state == null)
+			{
+				enter(controller.Find(controller.defaultState));
+				return;
+			}
+			foreach (bool anyState in new[] { true, false })
+				foreach (RuntimeAnimatorController.Transition t in controller.transitions)
+				{
+					bool fromHere = anyState ? t.from == RuntimeAnimatorController.AnyState && t.to != state.name : t.from == state.name;
+					if (!fromHere || (t.hasExitTime && normalizedTime < t.exitTime) || !t.conditions.TrueForAll(holds))
+						continue;
+					foreach (RuntimeAnimatorController.Condition c in t.conditions)
+						triggers.Remove(c.parameter);
+					enter(controller.Find(t.to));
+					return;
+				}
+		}
+
+		bool holds(RuntimeAnimatorController.Condition c)
+		{
+			float value = ints.TryGetValue(c.parameter, out int i) ? i : GetFloat(c.parameter);
+			switch (c.mode)
+			{
+				case "If": return GetBool(c.parameter) || triggers.Contains(c.parameter);
+				case "IfNot": return !GetBool(c.parameter) && !triggers.Contains(c.parameter);
+				case "Greater": return value > c.threshold;
+				case "Less": return value < c.threshold;
+				case "Equals": return value == c.threshold;
+				case "NotEqual": return value != c.threshold;
+				default: throw new FormatException("Animator: unknown condition mode " + c.mode);
+			}
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			float length = stateLength(stateName);
 			return new AnimatorStateInfo
 			{
-				stateName = stateName,
-				fullPathHash = stateName == null ? 0 : StringToHash("Base Layer." + stateName),
-				shortNameHash = stateName == null ? 0 : StringToHash(stateName),
-				normalizedTime = stateName == null ? 0f : stateStartNormalized + (Time.time - stateStartTime) * speed / length,
-				length = length,
+				stateName = state?.name,
+				fullPathHash = state == null ? 0 : StringToHash("Base Layer." + state.name),
+				shortNameHash = state == null ? 0 : StringToHash(state.name),
+				normalizedTime = normalizedTime,
+				length = state == null ? 0f : state.length,
 				speed = speed
 			};
 		}

@@ -113,9 +113,12 @@ namespace UnityEngine
 			return condition();
 		}
 
-		/// <summary>Destroys every object (no callbacks); clears coroutines, queued actions, time, scenes, input and the Resources cache; for tests.</summary>
+		/// <summary>Destroys every object (OnDisable, OnDestroy, as Unity does: nothing is left listening on static events); clears
+		/// coroutines, queued actions, time, scenes, input and the Resources cache; for tests.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in gameObjects.ToArray())
+				DestroyGameObject(go);
 			foreach (GameObject go in gameObjects.ToArray())
 			{
 				foreach (Component c in go.components) c.isDestroyed = true;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources (UnityEngine): assets read from a folder of text and JSON files.
+// Stand-in for Unity's Resources (UnityEngine): assets read from a folder of text and JSON files (ScriptableObjects, animator controllers).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -103,6 +103,8 @@ namespace UnityEngine
 		{
 			bool json = file.EndsWith(".json", StringComparison.OrdinalIgnoreCase);
 			string key = KeyOf(file);
+			if (json && typeof(RuntimeAnimatorController).IsAssignableFrom(wanted))
+				return LoadAnimatorController(file, key);
 			if (typeof(TextAsset).IsAssignableFrom(wanted) || !json)
 			{
 				if (!wanted.IsAssignableFrom(typeof(TextAsset))) return null;
@@ -117,6 +119,17 @@ namespace UnityEngine
 			if (cache.TryGetValue(key, out Object cached))
 				return wanted.IsInstanceOfType(cached) ? cached : null;
 			return LoadScriptableObject(file, key, wanted);
+		}
+
+		// An animator controller's states and transitions (see RuntimeAnimatorController).
+		static Object LoadAnimatorController(string file, string key)
+		{
+			if (cache.TryGetValue(key, out Object cached))
+				return cached as RuntimeAnimatorController;
+			RuntimeAnimatorController controller = RuntimeAnimatorController.FromJson(File.ReadAllText(file));
+			controller.name = Path.GetFileNameWithoutExtension(file);
+			cache[key] = controller;
+			return controller;
 		}
 
 		// The JSON may name its type in "$type" (a class name); otherwise the asked type is used if it is concrete.

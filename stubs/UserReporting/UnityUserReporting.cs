@@ -1,5 +1,4 @@
-// Stand-in for Unity User Reporting's client (Unity.Cloud.UserReporting.Plugin): reports are built from the game's calls and, with no
-// reporting server, sending writes them as JSON under Application.persistentDataPath/UserReports/.
+// Stand-in for Unity User Reporting's client (Unity.Cloud.UserReporting.Plugin): with no reporting server, a sent report is written as JSON under persistentDataPath/UserReports/.
 using System;
 using System.Collections;
 using System.Collections.Generic;
