@@ -77,6 +77,9 @@ public static class Player
 					continue;
 				}
 				go.AddComponent(type);
+				// its phases are the states of its Animator, which runs the scene's controller asset (here data)
+				if (type == typeof(BattleManager))
+					go.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/BattleManager");
 				if (typeof(MissionManager).IsAssignableFrom(type))
 					go.tag = "Mission Manager";
 			}
@@ -150,10 +153,11 @@ public static class Player
 			holder = Inactive("Prefabs", made);
 		var go = new GameObject(name) { tag = tag };
 		go.transform.SetParent(holder.transform);
-		go.AddComponent<Animator>();
+		go.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/CharacterBattle");
 		go.AddComponent<BoxCollider2D>();
 		go.AddComponent<CharacterLayers>();
 		go.AddComponent<CharacterBattle>();
+		go.AddComponent<CharacterMove>();
 		foreach (Type t in input)
 			go.AddComponent(t);
 		return go;

@@ -472,13 +472,10 @@ public class GameState : MonoBehaviour
 		Events.instance.Raise(new LaunchMissionEvent { Mission = mission });
 	}
 
+	// a dialog's "launch" names no mission: the current one
 	private void onLaunchMission(LaunchMissionEvent e)
 	{
-		var mission = e.Mission;
-		if (mission.Objective == null)
-		{
-			mission.Objective = CurrentObjective;
-		}
+		var mission = e.Mission ?? CurrentMission;
 		CurrentMission = mission;
 		returningMission = null;
 
@@ -502,6 +499,8 @@ public class GameState : MonoBehaviour
 			return;
 		}
 
+		// the battle is over: its state (success, failed, aborted) counts from now
+		mission.TacticalCompleted = true;
 		SaveData.ProcessMission(mission);
 		returningMission = mission;
 

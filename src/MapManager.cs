@@ -323,11 +323,11 @@ public class MapManager : MonoBehaviour
 
 	void onClearMap(ClearMapEvent e)
 	{
+		// the map stays known: MapAreaScreenUI reads it (ExitMapAreaEvent) right after clearing it
 		if (map != null && e.Map == map)
 		{
 			DOTween.Kill(this);
 			clearMap();
-			map = null;
 		}
 	}
 }

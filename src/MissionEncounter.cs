@@ -79,7 +79,7 @@ public class MissionEncounter : IDisplay {
     }
 
     public override int GetHashCode() {
-      return ((((Body != null ? Body.GetHashCode() : 0) * 397) ^ (int) Type) * 397 ^
+      return ((((Body != null ? Body.Aggregate(17, (h, c) => h * 31 + c) : 0) * 397) ^ (int) Type) * 397 ^
               (int) Faction) * 397 ^ (int) Facility;
     }
 
@@ -128,7 +128,7 @@ public class MissionEncounter : IDisplay {
   public class TemplateBody {
     public string ID { get { return GetHashCode().ToString(); } }
     public override int GetHashCode() {
-      return Body == null ? 0 : Body.GetHashCode();
+      return Body == null ? 0 : Body.Aggregate(17, (h, c) => h * 31 + c);
     }
 
     public string Title { get; set; }

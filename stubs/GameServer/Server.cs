@@ -64,7 +64,7 @@ namespace GameServer
 			{
 				lock (fileLock)
 				{
-					return JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(SettingsFile))
+					return (File.Exists(SettingsFile) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(SettingsFile)) : null)
 						?? new Dictionary<string, string>();
 				}
 			}

@@ -92,11 +92,11 @@ namespace Unity.Cloud.UserReporting.Plugin
 			};
 		}
 
-		// Builds a report with the device's metadata and the screenshots taken since the last report; the thumbnail
-		// is the last screenshot at 256 pixels at most.
+		// Builds a report with the device's metadata and the screenshots taken since the last report (at the end of the
+		// frame, after the screenshots asked before it); the thumbnail is the last screenshot at 256 pixels at most.
 		public void CreateUserReport(Action<UserReport> callback)
 		{
-			frameActions.Add(() =>
+			endOfFrameActions.Add(() =>
 			{
 				UserReport report = new UserReport { ProjectIdentifier = projectIdentifier };
 				report.DeviceMetadata.Add(new UserReportNamedValue("Platform", Application.platform.ToString()));

@@ -59,6 +59,59 @@ public class InputTests : Scene
 	}
 
 	[Fact]
+	public void TheLastControllerUsedSetsTheInputMethod()
+	{
+		Assert.Equal(InputConsolidated.InputType.MouseKeyboard, InputConsolidated.CurrentInputMethod);
+		var pad = ReInput.Feed.ConnectJoystick("Pad", System.Guid.NewGuid());
+		Assert.True(InputConsolidated.IsControllerConnected);
+		var switches = new System.Collections.Generic.List<InputConsolidated.InputType>();
+		Events.instance.AddListener<SwitchInputEvent>(e => switches.Add(e.InputType));
+
+		ReInput.Feed.Press("Confirm", pad);
+		EngineLoop.Step();
+		Assert.True(InputConsolidated.IsControllerInUse);
+		Assert.True(InputConsolidated.IsButtonDown("Confirm", Layer.Game));
+		ReInput.Feed.Press("Cancel");
+		EngineLoop.Step(2);
+		ReInput.Feed.DisconnectJoystick(pad);
+		Assert.False(InputConsolidated.IsControllerConnected);
+		Assert.Equal(new[] { InputConsolidated.InputType.Controller, InputConsolidated.InputType.MouseKeyboard }, switches);
+	}
+
+	[Fact]
+	public void OpenMainMenuOpensTheMenuOverTheGameAndClosesItAgain()
+	{
+		UnityEngine.SceneManagement.SceneManager.SetActiveSceneByName("Arena");
+		var menu = new GameObject("MenuUIModal");
+		menu.SetActive(false);
+		var window = new GameObject("Window");
+		window.transform.SetParent(menu.transform);
+		window.SetActive(false);
+		var main = new GameObject("MainMenu");
+		main.transform.SetParent(window.transform);
+		foreach (var name in System.Enum.GetNames(typeof(MainMenu.Screen)))
+		{
+			new GameObject(name).transform.SetParent(main.transform);
+		}
+		main.AddComponent<MainMenu>();
+		menu.AddComponent<MenuUIModal>();
+		menu.SetActive(true);
+		EngineLoop.Step();
+
+		ReInput.Feed.Press("Open Main Menu");
+		EngineLoop.Step(2);
+		Assert.True(MainMenu.IsOpen);
+		Assert.True(main.transform.Find("Team").gameObject.activeSelf);
+		Assert.Equal(Layer.Modal, InputConsolidated.CurrentInputLayer);
+
+		ReInput.Feed.Press("Open Main Menu");
+		EngineLoop.Step(2);
+		Assert.False(MainMenu.IsOpen);
+		Assert.False(window.activeSelf);
+		Assert.Equal(Layer.Game, InputConsolidated.CurrentInputLayer);
+	}
+
+	[Fact]
 	public void NoButtonIsDownWhileLoading()
 	{
 		Events.instance.Raise(new ShowLoadingEvent());

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameEvents;
 using UnityEngine;
 using Xunit;
 
-public class ItemTests : Scene
+public class ItemTests : SaveScene
 {
 	static Equipment item(string id) => (Equipment)Utils.CreateEquipmentInstance(AssetFinder.AllEquipment.First(a => a.ID == id));
 
@@ -68,9 +67,6 @@ public class ItemTests : Scene
 	[Fact]
 	public void ADealAtTheBaseIsPaidAndTheItemsChangeHands()
 	{
-		var saves = Path.Combine(Path.GetTempPath(), "h12-items-" + System.Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(saves);
-		Application.SetPersistentDataPath(saves);
 		var state = Make<GameState>();
 		EngineLoop.Step();
 		Events.instance.Raise(new SetGameModeEvent { GameMode = GameMode.Easy });

@@ -48,11 +48,9 @@ public class UITests : Scene
 		Assert.Equal(credited, shown);
 	}
 
-	[Fact]
-	public void AConfirmOpensOnTheInputStackAndItsAnswerClosesItOff()
+	// The shared confirm modal, as the scene holds it under the ModalManager.
+	static (GameObject window, ButtonUI yes) confirmModal()
 	{
-		var basePanel = Make<UIPanel>("Base");
-		InputConsolidated.AddPanel(basePanel);
 		var manager = new GameObject("Modals");
 		var modal = child(manager, "ConfirmModal");
 		modal.SetActive(false);
@@ -66,18 +64,27 @@ public class UITests : Scene
 		Wire(confirm, "confirmNoMessage", ui<TextMeshProUGUI>(window, "NoText"));
 		manager.AddComponent<ModalManager>();
 		EngineLoop.Step();
+		return (window, yes);
+	}
+
+	[Fact]
+	public void AConfirmOpensOnTheInputStackAndItsAnswerClosesItOff()
+	{
+		var basePanel = Make<UIPanel>("Base");
+		InputConsolidated.AddPanel(basePanel);
+		var (window, yes) = confirmModal();
 
 		bool? answer = null;
 		Events.instance.Raise(new OpenConfirmEvent { Message = "Quit?", Action = ok => answer = ok });
 		EngineLoop.Step();
-		Assert.True(window.activeSelf);
+		Assert.True(window.activeInHierarchy);
 		Assert.Same(window, InputConsolidated.CurrentPanel.gameObject);
 		Assert.Equal(InputConsolidated.InputLayer.Modal, InputConsolidated.CurrentInputLayer);
 
 		click(yes);
 		EngineLoop.Step();
 		Assert.True(answer);
-		Assert.False(window.activeSelf);
+		Assert.False(window.activeInHierarchy);
 		Assert.Same(basePanel, InputConsolidated.CurrentPanel);
 
 		Events.instance.Raise(new OpenConfirmEvent { Message = "Again?", Action = ok => answer = ok });
@@ -85,8 +92,28 @@ public class UITests : Scene
 		InputConsolidated.CurrentPanel.OnCancel(null);
 		EngineLoop.Step();
 		Assert.False(answer);
-		Assert.False(window.activeSelf);
+		Assert.False(window.activeInHierarchy);
 		Assert.Same(basePanel, InputConsolidated.CurrentPanel);
+	}
+
+	[Fact]
+	public void QuittingFromTheMenuWaitsForTheConfirm()
+	{
+		var (window, yes) = confirmModal();
+		var menu = new GameObject("MainMenu");
+		menu.SetActive(false);
+		Wire(menu.AddComponent<MainMenu>(), "quitButton", ui<ButtonUI>(menu, "Quit"));
+		menu.SetActive(true);
+		EngineLoop.Step();
+		int quits = 0;
+		Events.instance.AddListener<QuitEvent>(e => quits++);
+
+		click(menu.transform.Find("Quit"));
+		EngineLoop.Step();
+		Assert.True(window.activeInHierarchy);
+		Assert.Equal(0, quits);
+		click(yes);
+		Assert.Equal(1, quits);
 	}
 
 	[Fact]
