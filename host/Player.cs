@@ -18,13 +18,17 @@ public static class Player
 		// the managers that Loader instantiates, the game state, and the splash
 		{ "Start", new[] { "LoadingModal", "GameManager", "GameState", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "ConventionManager", "AchievementsManager", "StartUI" } },
 		{ "Title", new[] { "AstarPath", "TitleManager+SpawnManager" } },
-		{ "Intro", new[] { "IntroManager" } },
-		{ "Prolog", new[] { "CutsceneManager", "PrologManager" } },
-		{ "Prolog2", new[] { "CutsceneManager", "PrologTwoManager" } },
+		{ "Intro", new[] { "AstarPath", "IntroManager+SpawnManager", "ArenaManager", "IntroCutsceneClick" } },
+		{ "Prolog", new[] { "AstarPath", "PrologManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
+		{ "Prolog2", new[] { "AstarPath", "PrologTwoManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
+		// the story's cutscene scenes (named after their cutscenes), loaded again on continue while the save is in one
+		{ "00_scrambler", new[] { "AstarPath", "ScramblerStartManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
+		{ "04_assemble_key", new[] { "AstarPath", "AssembleKeyManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
+		{ "06_finale", new[] { "AstarPath", "FinaleManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
 		{ "Base", new[] { "PanelScreenManager", "ObjectiveScreensManager", "CharacterScreensManager" } },
 		// a hand-made arena (the sub-to-sub "Arena_Floating"); the procedural arena's manager is not in the tree
 		{ "Arena", new[] { "AstarPath", "SubBattleManager+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager" } },
-		{ "Arena_Tutorial", new[] { "AstarPath", "TutorialMissionMgr+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager" } },
+		{ "Arena_Tutorial", new[] { "AstarPath", "TutorialMissionMgr+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager", "TutorialManager" } },
 	};
 
 	/// <summary>What a scene's objects take from the scene file besides their classes: serialized references, and the few
@@ -32,8 +36,14 @@ public static class Player
 	static readonly Dictionary<string, Action<Dictionary<string, GameObject>>> Wiring = new Dictionary<string, Action<Dictionary<string, GameObject>>>
 	{
 		{ "Title", WireTitle },
+		{ "Intro", WireIntro },
+		{ "Prolog", made => WireCutscene(made, "sealed_lab", new[] { "companion_doc" }, new[] { "raider_boss" }, new[] { "raider_grunt" }) },
+		{ "Prolog2", made => WireCutscene(made, "gray_green_walls", new string[0], new[] { "raider_boss" }, new string[0]) },
+		{ "00_scrambler", made => WireCutscene(made, "gray_green_walls", new[] { "companion_doc" }, new string[0], new string[0]) },
+		{ "04_assemble_key", made => WireCutscene(made, "sealed_lab", new string[0], new string[0], new[] { "turret_basic" }) },
+		{ "06_finale", made => WireCutscene(made, "rust_hull", new string[0], new[] { "raider_boss" }, new string[0]) },
 		{ "Arena", WireArena },
-		{ "Arena_Tutorial", WireArena },
+		{ "Arena_Tutorial", made => { WireArena(made); WireTutorial(made); } },
 	};
 
 	/// <summary>Sets the folders, opens the "Start" scene and creates its objects.</summary>
@@ -43,6 +53,9 @@ public static class Player
 		Directory.CreateDirectory(persistentDataPath);
 		Application.SetPersistentDataPath(persistentDataPath);
 		SceneManager.SceneContents = scene => Populate(scene.name);
+		// the story's scenes lie in the Cutscenes folder (GameManager.IsCutscene reads the path)
+		foreach (string cutscene in new[] { "Intro", "Prolog", "Prolog2", "00_scrambler", "04_assemble_key", "06_finale" })
+			SceneManager.Paths[cutscene] = "Assets/Scenes/Cutscenes/" + cutscene + ".unity";
 		SceneManager.SetActiveSceneByName("Start");
 		Populate("Start");
 	}
@@ -158,6 +171,9 @@ public static class Player
 		go.AddComponent<CharacterLayers>();
 		go.AddComponent<CharacterBattle>();
 		go.AddComponent<CharacterMove>();
+		// it takes damage and fires (its shot's projectile is art)
+		go.AddComponent<CharacterApply>();
+		go.AddComponent<WeaponController>();
 		foreach (Type t in input)
 			go.AddComponent(t);
 		return go;
@@ -179,6 +195,70 @@ public static class Player
 		Debug.Log("Player: Title holds a 24x14 map without tiles, 4 player spawn points, the runner and the crew's prefab; no theme (art), so the room stays unthemed");
 	}
 
+	// The intro: the sub sinks from the start camera point to the stop point while the lines show one by one in the
+	// line display; the bounds collider gives the map's size. The sub's body, the tiles and the backdrop are art.
+	static void WireIntro(Dictionary<string, GameObject> made)
+	{
+		var map = Map(made, 24, 14, ("PlayerSpawnPoint", new Vector2(12.5f, -7.5f)), ("Enemy Spawn Point", new Vector2(20.5f, -10.5f)));
+		var intro = made["IntroManager"].GetComponent<IntroManager>();
+		var bounds = map.gameObject.AddComponent<BoxCollider2D>();
+		bounds.size = new Vector2(24f, 14f);
+		bounds.offset = new Vector2(12f, -7f);
+		Set(intro, "boundsCollider", bounds);
+		Set(intro, "parent", Inactive("Level", made).transform);
+		Set(intro, "missionAsset", Resources.Load<MissionAsset>("Missions/MissionAssets/cutscene_intro"));
+		GameObject start = Inactive("Start Camera", made), stop = Inactive("Stop Camera", made), sub = Inactive("Sub", made);
+		start.transform.position = new Vector3(12f, 4f, 0f);
+		stop.transform.position = new Vector3(12f, -7f, 0f);
+		Set(intro, "startCam", start.transform);
+		Set(intro, "stopCam", stop.transform);
+		Set(intro, "sub", sub.transform);
+		Set(intro, "lineDisplay", Inactive("Line", made).AddComponent<TMPro.TextMeshProUGUI>());
+		var arena = made["ArenaManager"].GetComponent<ArenaManager>();
+		Set(arena, "playerPrefab", CharacterPrefab(made, "Player", "Player"));
+		Set(arena, "enemyPrefab", CharacterPrefab(made, "Enemy", "Enemy"));
+		made["Main Camera"].AddComponent<CameraFollow>();
+	}
+
+	// A cutscene scene: its map with a spawn point for each team (the crew comes from the save), the assets of the
+	// characters it shows (Characters/Companions or Characters/Assets) and their prefabs, its theme; for the prologue also
+	// the door and the points the characters move to. The lights, the tiles and the props are art.
+	static void WireCutscene(Dictionary<string, GameObject> made, string theme, string[] npc, string[] bosses, string[] enemies)
+	{
+		var map = Map(made, 24, 14, ("PlayerSpawnPoint", new Vector2(4.5f, -7.5f)), ("PlayerSpawnPoint", new Vector2(4.5f, -9.5f)));
+		var manager = made.Values.Select(go => go.GetComponent<CutsceneMissionManager>()).First(m => m != null);
+		GameObject[] points(string name, Vector2 at, int count) => Enumerable.Range(0, count).Select(i =>
+		{
+			var point = new GameObject(name);
+			point.transform.SetParent(map.transform);
+			point.transform.position = at + new Vector2(0f, -2f * i);
+			return point;
+		}).ToArray();
+		CharacterAsset[] assets(string[] ids) => ids.Select(id => Resources.Load<CharacterAsset>("Characters/Companions/" + id) ?? Resources.Load<CharacterAsset>("Characters/Assets/" + id)).ToArray();
+		Set(manager, "playerSpawnPoints", map.GetComponentsInChildren<ArenaSpawnPoint>(true).Select(p => p.gameObject).ToArray());
+		Set(manager, "npcSpawnPoints", points("NPC Spawn", new Vector2(12.5f, -5.5f), npc.Length));
+		Set(manager, "bossSpawnPoints", points("Boss Spawn", new Vector2(19.5f, -5.5f), bosses.Length));
+		Set(manager, "enemySpawnPoints", points("Enemy Spawn", new Vector2(17.5f, -9.5f), enemies.Length));
+		Set(manager, "npcAssets", assets(npc));
+		Set(manager, "bossAssets", assets(bosses));
+		Set(manager, "enemyAssets", assets(enemies));
+		Set(manager, "npcPrefab", CharacterPrefab(made, "NPC", "Companion"));
+		Set(manager, "bossPrefab", CharacterPrefab(made, "Boss", "Enemy"));
+		Set(manager, "enemyPrefab", CharacterPrefab(made, "Enemy", "Enemy"));
+		Set(manager, manager is PrologManager ? "theme" : "themeAsset", Resources.Load<ThemeAsset>("Themes/Assets/" + theme));
+		Set(made["ArenaManager"].GetComponent<ArenaManager>(), "playerPrefab", CharacterPrefab(made, "Player", "Player"));
+		if (manager is PrologManager)
+		{
+			var door = Inactive("Door", made);
+			door.transform.position = new Vector3(10f, -7f, 0f);
+			Set(manager, "door", door.AddComponent<Animator>());
+			foreach (var (field, at) in new[] { ("leaderMovePoint", new Vector2(9.5f, -7.5f)), ("gruntOneMovePoint", new Vector2(8.5f, -8.5f)), ("gruntTwoMovePoint", new Vector2(8.5f, -6.5f)),
+				("androidMovePoint", new Vector2(11.5f, -7.5f)), ("mechMovePoint", new Vector2(14.5f, -7.5f)), ("retreatMovePoint", new Vector2(2.5f, -7.5f)) })
+				Set(manager, field, points(field, at, 1)[0]);
+		}
+		made["Main Camera"].AddComponent<CameraFollow>();
+	}
+
 	// An arena: the mission manager's map with the spawn points its code looks for by tag (crew, enemies, the sub's set
 	// piece, loot), the character prefabs ArenaManager spawns, and the camera's follower. The goal and exit prefabs,
 	// the tiles and the room's theme are not written.
@@ -197,6 +277,24 @@ public static class Player
 		Set(arena, "turretPrefab", CharacterPrefab(made, "Turret", "Turret", typeof(EnemyCommander)));
 		made["Main Camera"].AddComponent<CameraFollow>();
 		Debug.Log("Player: " + SceneManager.GetActiveScene().name + " holds a 20x14 map without tiles, its spawn points and the character prefabs; no goal or exit prefab, no theme (art)");
+	}
+
+	// The tutorial arena: its enemies come in pods, one a group of enemy spawn points (the first two, then the rest).
+	// Its doors, their locks and the markers that point the way are level art and are not written.
+	static void WireTutorial(Dictionary<string, GameObject> made)
+	{
+		var manager = made["TutorialMissionMgr"].GetComponent<TutorialMissionMgr>();
+		var field = typeof(TutorialMissionMgr).GetField("podSpawnPoints", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		Type podType = field.FieldType.GetGenericArguments()[0];
+		var pods = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
+		var enemySpawns = made["Map"].GetComponentsInChildren<ArenaSpawnPoint>(true).Where(p => p.CompareTag("Enemy Spawn Point")).ToList();
+		foreach (var group in new[] { enemySpawns.Take(2), enemySpawns.Skip(2) })
+		{
+			object pod = Activator.CreateInstance(podType, true);
+			podType.GetField("SpawnPoints").SetValue(pod, group.ToList());
+			pods.Add(pod);
+		}
+		Set(manager, "podSpawnPoints", pods);
 	}
 
 	static Type Find(string name) => typeof(GameManager).Assembly.GetType(name) ?? typeof(Camera).Assembly.GetType(name);

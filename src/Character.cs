@@ -163,6 +163,7 @@ public class Character : IEntity, IStats, IPortrait, IDamageable, IPurchaseable,
 		Events.instance.AddListener<RemoveEquipmentEvent>(onRemoveEquipment);
 		Events.instance.AddListener<ReplaceEquipmentEvent>(onReplaceEquipment);
 		Events.instance.AddListener<UpdateCharacterNameEvent>(onUpdateCharacterName);
+		Events.instance.AddListener<PreviewNameEvent>(onPreviewName);
 		Events.instance.AddListener<AttackEvent>(onAttack);
 		Events.instance.AddListener<MoveToEvent>(onMoveTo);
 		Events.instance.AddListener<MoveToLocationEvent>(onMoveToLocation);
@@ -1530,6 +1531,12 @@ public class Character : IEntity, IStats, IPortrait, IDamageable, IPurchaseable,
 		{
 			e.Character.Name = e.Name;
 		}
+	}
+
+	// the name edit (CharacterNameEdit) names the character it shows
+	private static void onPreviewName(PreviewNameEvent e)
+	{
+		onUpdateCharacterName(new UpdateCharacterNameEvent { Character = e.Character, Name = e.Name });
 	}
 
 	/// <summary>

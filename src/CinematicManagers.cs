@@ -171,6 +171,8 @@ public class AchievementsManager : MonoBehaviour
 
     private void onRepairAchievements(GameEvents.RepairAchievementsEvent e)
     {
+        if (GameState.BaseInventory == null)
+            return; // no save loaded (a convention or balance mission): nothing to repair from
         List<Character> team = GameState.BaseInventory.Team;
         IEnumerable<Character> collection = GameState.BaseInventory.Lost;
         if (GameState.CurrentObjective != null)

@@ -39,6 +39,7 @@ public class CutsceneManager : MonoBehaviour {
     }
 
     private void OnDisable() {
+        IsRunning = false;
         Events.instance.RemoveListener<RegisterCutsceneCharactersEvent>(onRegisterCutsceneCharacters);
         Events.instance.RemoveListener<ShowCutsceneEvent>(onShowCutscene);
     }

@@ -39,6 +39,9 @@ public class GameState : MonoBehaviour
 	// the mission that ended in the arena, finished off once back in Base
 	private Mission returningMission;
 
+	// the encounter shown on the area map, waiting for the player's choice
+	private ShowEncounterEvent shownEncounter;
+
 	private Dictionary<PromoUI.PromoType, int> promosShown = new Dictionary<PromoUI.PromoType, int>();
 	private Dictionary<PromoUI.PromoType, int> promosShownAtMission = new Dictionary<PromoUI.PromoType, int>();
 
@@ -96,6 +99,7 @@ public class GameState : MonoBehaviour
 		Events.instance.AddListener<LaunchObjectiveEvent>(onLaunchObjective);
 		Events.instance.AddListener<LaunchMissionEvent>(onLaunchMission);
 		Events.instance.AddListener<TacticalCompletedEvent>(onTacticalCompleted);
+		Events.instance.AddListener<ObjectiveCompletedEvent>(onObjectiveCompleted);
 		Events.instance.AddListener<SceneWasLoadedEvent>(onSceneWasLoaded);
 		Events.instance.AddListener<MissionCompletedEvent>(onMissionCompleted);
 		Events.instance.AddListener<ExecuteAfterMissionEvent>(onExecuteAfterMission);
@@ -111,6 +115,11 @@ public class GameState : MonoBehaviour
 		Events.instance.AddListener<BuyPurchaseableEvent>(onBuyPurchaseable);
 		Events.instance.AddListener<RemoveCharacterEvent>(onRemoveCharacter);
 		Events.instance.AddListener<AddNewRewardEvent>(onAddNewReward);
+		Events.instance.AddListener<SetCurrentMissionNodeEvent>(onSetCurrentMissionNode);
+		Events.instance.AddListener<StartEncounterEvent>(onStartEncounter);
+		Events.instance.AddListener<ShowEncounterEvent>(onShowEncounter);
+		Events.instance.AddListener<ChooseEncounterOptionEvent>(onChooseEncounterOption);
+		Events.instance.AddListener<ExecuteEncounterOutcomeEvent>(onExecuteEncounterOutcome);
 	}
 
 	private void OnDisable()
@@ -127,6 +136,7 @@ public class GameState : MonoBehaviour
 		Events.instance.RemoveListener<LaunchObjectiveEvent>(onLaunchObjective);
 		Events.instance.RemoveListener<LaunchMissionEvent>(onLaunchMission);
 		Events.instance.RemoveListener<TacticalCompletedEvent>(onTacticalCompleted);
+		Events.instance.RemoveListener<ObjectiveCompletedEvent>(onObjectiveCompleted);
 		Events.instance.RemoveListener<SceneWasLoadedEvent>(onSceneWasLoaded);
 		Events.instance.RemoveListener<MissionCompletedEvent>(onMissionCompleted);
 		Events.instance.RemoveListener<ExecuteAfterMissionEvent>(onExecuteAfterMission);
@@ -142,6 +152,11 @@ public class GameState : MonoBehaviour
 		Events.instance.RemoveListener<BuyPurchaseableEvent>(onBuyPurchaseable);
 		Events.instance.RemoveListener<RemoveCharacterEvent>(onRemoveCharacter);
 		Events.instance.RemoveListener<AddNewRewardEvent>(onAddNewReward);
+		Events.instance.RemoveListener<SetCurrentMissionNodeEvent>(onSetCurrentMissionNode);
+		Events.instance.RemoveListener<StartEncounterEvent>(onStartEncounter);
+		Events.instance.RemoveListener<ShowEncounterEvent>(onShowEncounter);
+		Events.instance.RemoveListener<ChooseEncounterOptionEvent>(onChooseEncounterOption);
+		Events.instance.RemoveListener<ExecuteEncounterOutcomeEvent>(onExecuteEncounterOutcome);
 	}
 
 	#region Save data
@@ -507,6 +522,14 @@ public class GameState : MonoBehaviour
 		StartCoroutine(returnToBase());
 	}
 
+	// an objective given up (AbortObjectiveButton) or lost with its sub (Sub): it ends with that status, and the crew goes home
+	private void onObjectiveCompleted(ObjectiveCompletedEvent e)
+	{
+		SaveData.ProcessObjective(e.Objective, e.Status);
+		Events.instance.Raise(new SaveStateEvent());
+		Events.instance.Raise(new LoadSceneEvent { Name = "Base" });
+	}
+
 	private IEnumerator returnToBase()
 	{
 		yield return new WaitForSeconds(returnToBaseDelay);
@@ -546,6 +569,40 @@ public class GameState : MonoBehaviour
 			((MapArea)e.Node).CompleteNode();
 		}
 		Events.instance.Raise(new SaveStateEvent());
+	}
+
+	// the area map's node the team stands on is the current mission, and its encounter starts there (as TestAreaMap
+	// plays it; the map also starts the encounter of the node it opens on)
+	private void onSetCurrentMissionNode(SetCurrentMissionNodeEvent e)
+	{
+		CurrentMission = e.Mission;
+	}
+
+	private void onStartEncounter(StartEncounterEvent e)
+	{
+		CurrentMission = e.Mission;
+		e.Mission.OnStartEncounter();
+	}
+
+	// the encounter on show: the option chosen in it (MissionEncounter.ChooseOption) plays out its outcome
+	private void onShowEncounter(ShowEncounterEvent e)
+	{
+		shownEncounter = e;
+	}
+
+	private void onChooseEncounterOption(ChooseEncounterOptionEvent e)
+	{
+		if (shownEncounter != null)
+		{
+			var shown = shownEncounter;
+			shownEncounter = null;
+			Events.instance.Raise(new ExecuteEncounterOutcomeEvent { Mission = shown.Mission, Encounter = shown.Encounter });
+		}
+	}
+
+	private void onExecuteEncounterOutcome(ExecuteEncounterOutcomeEvent e)
+	{
+		e.Mission.OnExecuteEncounterOutcome(e.Encounter.FinalScriptOutcome);
 	}
 
 	// leaving a map area by its exit: on to the next area of the objective's path

@@ -127,6 +127,8 @@ public class MissionLoadoutPanel : MonoBehaviour {
 		GameEvents.Events.instance.AddListener<GameEvents.ChooseCharacterEvent>(onChooseCharacter);
 		GameEvents.Events.instance.AddListener<GameEvents.ShowLevelUpEvent>(onShowLevelUp);
 		GameEvents.Events.instance.AddListener<GameEvents.LevelUpEvent>(onLevelUp);
+		GameEvents.Events.instance.AddListener<GameEvents.ShowEquipmentChooserEvent>(onShowEquipmentChooser);
+		GameEvents.Events.instance.AddListener<GameEvents.SelectEquipmentEvent>(onSelectEquipment);
 	}
 
 	void OnDisable()
@@ -136,6 +138,8 @@ public class MissionLoadoutPanel : MonoBehaviour {
 		GameEvents.Events.instance.RemoveListener<GameEvents.ChooseCharacterEvent>(onChooseCharacter);
 		GameEvents.Events.instance.RemoveListener<GameEvents.ShowLevelUpEvent>(onShowLevelUp);
 		GameEvents.Events.instance.RemoveListener<GameEvents.LevelUpEvent>(onLevelUp);
+		GameEvents.Events.instance.RemoveListener<GameEvents.ShowEquipmentChooserEvent>(onShowEquipmentChooser);
+		GameEvents.Events.instance.RemoveListener<GameEvents.SelectEquipmentEvent>(onSelectEquipment);
 	}
 
 	public void Startup()
@@ -228,6 +232,27 @@ public class MissionLoadoutPanel : MonoBehaviour {
 	{
 		selectedCharacter = e.Character;
 		showPanels(State.LevelUp);
+	}
+
+	// a slot chosen (EquipmentTypeButton): the items that fit it, then the item chosen replaces the slot's one
+	void onShowEquipmentChooser(GameEvents.ShowEquipmentChooserEvent e)
+	{
+		selectedType = e.Type;
+		selectedItem = null;
+		showPanels(State.Equipment);
+		characterInventory.SendMessage("SetEquipment", available, SendMessageOptions.DontRequireReceiver);
+	}
+
+	void onSelectEquipment(GameEvents.SelectEquipmentEvent e)
+	{
+		if (selectedCharacter == null || selectedType == EquipmentType.None)
+		{
+			return;
+		}
+		selectedItem = e.Equipment;
+		GameEvents.Events.instance.Raise(new GameEvents.ReplaceEquipmentEvent { Character = selectedCharacter, ToAdd = selectedItem, ToRemove = currentItem });
+		selectedType = EquipmentType.None;
+		showPanels(State.Character);
 	}
 
 	void onLevelUp(GameEvents.LevelUpEvent e)

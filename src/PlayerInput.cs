@@ -8,6 +8,18 @@ public class PlayerInput : MonoBehaviour, IUserInput, ICharacter
 {
 	private Character character;
 
+	private void OnEnable()
+	{
+		GameEvents.Events.instance.AddListener<GameEvents.ChooseAttackEvent>(onChooseAttack);
+		GameEvents.Events.instance.AddListener<GameEvents.ChooseUseItemEvent>(onChooseUseItem);
+	}
+
+	private void OnDisable()
+	{
+		GameEvents.Events.instance.RemoveListener<GameEvents.ChooseAttackEvent>(onChooseAttack);
+		GameEvents.Events.instance.RemoveListener<GameEvents.ChooseUseItemEvent>(onChooseUseItem);
+	}
+
 	public void SetCharacter(Character details)
 	{
 		character = details;
@@ -36,6 +48,36 @@ public class PlayerInput : MonoBehaviour, IUserInput, ICharacter
 		if (character != null)
 		{
 			character.IsAI = false;
+		}
+	}
+
+	/// <summary>
+	/// The fire confirm's choice (FireConfirmUI, UsableConfirmUI) becomes this character's attack move
+	/// </summary>
+	private void onChooseAttack(GameEvents.ChooseAttackEvent e)
+	{
+		if (character != null && e.Attacker == character)
+		{
+			GameEvents.Events.instance.Raise(new GameEvents.MoveReadyEvent()
+			{
+				Character = character,
+				Move = new Move { Mover = character, Type = MoveType.Attack, ActionType = Move.Action.Turn, TargetCharacter = e.Target, Target = e.TargetLocation, Weapon = character.Weapon },
+			});
+		}
+	}
+
+	/// <summary>
+	/// The usable confirm's choice becomes this character's item move
+	/// </summary>
+	private void onChooseUseItem(GameEvents.ChooseUseItemEvent e)
+	{
+		if (character != null && e.Character == character)
+		{
+			GameEvents.Events.instance.Raise(new GameEvents.MoveReadyEvent()
+			{
+				Character = character,
+				Move = new Move { Mover = character, Type = MoveType.Item, ActionType = Move.Action.Turn, Item = e.Item, TargetCharacter = e.Target, Target = e.TargetLocation },
+			});
 		}
 	}
 }

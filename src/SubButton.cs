@@ -16,5 +16,6 @@ public class SubButton : ButtonUI {
 
 	protected override void onClick () {
 		GameEvents.Events.instance.Raise(new GameEvents.ShowSubEvent(){Sub = sub});
+		GameEvents.Events.instance.Raise(new GameEvents.SelectSubEvent(){Sub = sub});
 	}
 }

@@ -87,7 +87,7 @@ public class TutorialDisplayUI : MonoBehaviour {
 	}
 
 	private void showCloseButton() {
-		if (GameState.CurrentMission.IsTutorial) {
+		if (GameState.CurrentMission != null && GameState.CurrentMission.IsTutorial) {
 			hideCloseButton();
 			return;
 		}

@@ -28,12 +28,14 @@ public class WeaponController : MonoBehaviour, ICharacter
 	{
 		Events.instance.AddListener<SelectEvent>(onSelect);
 		Events.instance.AddListener<ReadyAttackEvent>(onReadyAttack);
+		Events.instance.AddListener<AttackEvent>(onAttack);
 	}
 
 	private void OnDisable()
 	{
 		Events.instance.RemoveListener<SelectEvent>(onSelect);
 		Events.instance.RemoveListener<ReadyAttackEvent>(onReadyAttack);
+		Events.instance.RemoveListener<AttackEvent>(onAttack);
 	}
 
 	public void SetCharacter(Character details)
@@ -67,6 +69,27 @@ public class WeaponController : MonoBehaviour, ICharacter
 		if (character != null && ReferenceEquals(character, e.Attacker))
 		{
 			targetGridPosition = e.TargetLocation;
+		}
+	}
+
+	/// <summary>
+	/// The shot lands where it was aimed: the damage it deals is rolled there (DamageEvent: hit chance, dodge, critical,
+	/// cover), and the attack move is done. A usable held as the weapon is thrown instead (CharacterApply).
+	/// </summary>
+	private void onAttack(AttackEvent e)
+	{
+		if (character != null && ReferenceEquals(character, e.Attacker) && !(character.Weapon is IUsable))
+		{
+			targetGridPosition = e.TargetLocation;
+			var damage = new DamageEvent
+			{
+				Attacker = character,
+				Target = e.Target,
+				TargetLocation = e.TargetLocation
+			};
+			Events.instance.Raise(new DamageImpactEvent { DamageEvent = damage });
+			Events.instance.Raise(damage);
+			e.Move.Completed = true;
 		}
 	}
 }

@@ -201,8 +201,8 @@ namespace Dialog
                 getNewOption("Close", "close"),
                 null
             };
-            options[0] = getNewOption("Repeat", "");
-            options[0].Id = branchIndex;
+            options[1] = getNewOption("Repeat", "");
+            options[1].Id = branchIndex;
             return options;
         }
 

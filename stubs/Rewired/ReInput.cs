@@ -68,6 +68,10 @@ namespace Rewired
 				("Toggle Debug", InputActionType.Button),
 				("Debug Hide Glyphs", InputActionType.Button),
 				("Debug End Objective", InputActionType.Button),
+				("Debug Kill", InputActionType.Button),
+				("Debug Kill All", InputActionType.Button),
+				("Debug Kill All But One", InputActionType.Button),
+				("Debug Unlock All", InputActionType.Button),
 			};
 
 			readonly List<InputAction> actions = new List<InputAction>();

@@ -166,13 +166,26 @@ namespace UnityEngine
 
 		/// <summary>Unity's serializer never leaves a serialized field null: arrays and lists come empty, strings "", serializable
 		/// classes as new instances (to a few levels); references to Objects stay null.</summary>
-		internal static void FillSerializedDefaults(object target, int depth = 0)
+		internal static void FillSerializedDefaults(object target, int depth = 0, bool intoExisting = false)
 		{
 			if (depth > 6) return;
 			for (Type t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !IsSerialized(f) || f.GetValue(target) != null) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !IsSerialized(f)) continue;
+					object current = f.GetValue(target);
+					if (current != null)
+					{
+						if (!intoExisting) continue;
+						// a serializable class already there (e.g. read from an asset's data) gets its own missing fields filled
+						if (current is IList items && !(current is string))
+						{
+							foreach (object item in items)
+								if (item != null && !(item is Object) && !item.GetType().IsValueType && !(item is string)) FillSerializedDefaults(item, depth + 1, true);
+						}
+						else if (!(current is Object) && !(current is string) && !current.GetType().IsValueType) FillSerializedDefaults(current, depth + 1, true);
+						continue;
+					}
 					Type ft = f.FieldType;
 					if (ft == typeof(string)) f.SetValue(target, "");
 					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));

@@ -151,7 +151,7 @@ namespace UnityEngine
 			so.name = Path.GetFileNameWithoutExtension(file);
 			cache[key] = so;
 			Populate(so, type, json);
-			Cloner.FillSerializedDefaults(so);
+			Cloner.FillSerializedDefaults(so, 0, true);
 			ScriptableObject.Register(so);
 			return so;
 		}

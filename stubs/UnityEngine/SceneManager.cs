@@ -51,7 +51,7 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public string name => sceneName;
-		public string path => sceneName == null ? "" : sceneName == "DontDestroyOnLoad" ? "" : "Assets/Scenes/" + sceneName + ".unity";
+		public string path => sceneName == null ? "" : sceneName == "DontDestroyOnLoad" ? "" : SceneManager.Paths.TryGetValue(sceneName, out string p) ? p : "Assets/Scenes/" + sceneName + ".unity";
 		public int handle => handleValue;
 		public int buildIndex => SceneManager.BuildIndexOf(sceneName);
 		public bool isLoaded => loadedFlag && SceneManager.IsLoaded(this);
@@ -86,6 +86,9 @@ namespace UnityEngine.SceneManagement
 
 		/// <summary>Creates what a scene holds (set by the host); called when the scene has become active.</summary>
 		public static Action<Scene> SceneContents;
+
+		/// <summary>Scene paths by name (set by the host, as the build settings list them); a scene not listed lies in Assets/Scenes/.</summary>
+		public static Dictionary<string, string> Paths { get; } = new Dictionary<string, string>();
 
 		/// <summary>Scene names in build order (optional, set by the host) for buildIndex and LoadScene(int).</summary>
 		public static List<string> BuildScenes { get; } = new List<string>();

@@ -1,0 +1,263 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameEvents;
+using UnityEngine;
+using Xunit;
+
+// An arena's battle as its scene holds it: the camera, the battle manager stepped by its state machine, the cinematic queue
+// that plays the attacks, the arena's manager, and characters made from a prefab carrying the character classes
+// (state machine, mover, damage taker, weapon, and the player's or the AI's input), on a small open board.
+static class Fight
+{
+	public static Mission Arena(System.Action layout = null)
+	{
+		// the game's manager (from the Start scene) loads the arena scene; its objects are made once it is loaded
+		UnityEngine.SceneManagement.SceneManager.SceneContents = null;
+		UnityEngine.SceneManagement.SceneManager.SetActiveSceneByName("Arena_Test");
+		bool loaded = false;
+		Events.instance.AddListener<SceneWasLoadedEvent>(e => loaded = true);
+		new GameObject("GameManager").AddComponent<GameManager>();
+		EngineLoop.StepUntil(() => loaded, 600);
+
+		var mission = GameState.CurrentMission = Mission.New(AssetFinder.AllMissions.First(m => m.ID == "arena"));
+		new GameObject("Mission Manager") { tag = "Mission Manager" };
+		var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+		camera.AddComponent<Camera>();
+		camera.AddComponent<CameraFollow>();
+		var manager = new GameObject("BattleManager");
+		manager.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/BattleManager");
+		manager.AddComponent<BattleManager>();
+		new GameObject("CinematicManager").AddComponent<CinematicManager>();
+		new GameObject("ArenaManager").AddComponent<ArenaManager>();
+		layout?.Invoke();
+		TestBoard.Build();
+		return mission;
+	}
+
+	public static EquipmentAsset Gun(int attack = 2, int range = 4, int ammo = 2, int critChance = 0)
+	{
+		var gun = ScriptableObject.CreateInstance<EquipmentAsset>();
+		gun.ID = "gun";
+		gun.Type = EquipmentType.Weapon;
+		gun.Tier = 1;
+		gun.DropRate = 1f;
+		gun.Stats = new Stats { Attack = attack, Range = range, Ammo = ammo, CriticalChance = critChance, StatusEffects = new StatusEffectStat[0] };
+		return gun;
+	}
+
+	/// <summary>A crew member (or, as an enemy, a pirate) at the spot, holding the gear, on the board as ArenaManager spawns it.</summary>
+	public static Character Spawn(string name, bool enemy, Vector3 at, params EquipmentAsset[] gear)
+	{
+		var asset = ScriptableObject.CreateInstance<CharacterAsset>();
+		asset.ID = asset.Name = name;
+		asset.Class = Character.ClassType.Butcher;
+		asset.Faction = enemy ? Character.Faction.Pirates : Character.Faction.None;
+		asset.Inventory = gear;
+		asset.Voice = AssetFinder.AllVoices.First();
+		var assembly = new CharacterAssembly { Asset = asset };
+		var character = enemy ? assembly.GetEnemyCharacter() : assembly.GetPlayerCharacter();
+
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var prefab = new GameObject(name) { tag = enemy ? "Enemy" : "Player" };
+		prefab.transform.SetParent(prefabs.transform);
+		prefab.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/CharacterBattle");
+		prefab.AddComponent<BoxCollider2D>();
+		prefab.AddComponent<CharacterLayers>();
+		prefab.AddComponent<CharacterBattle>();
+		prefab.AddComponent<CharacterMove>();
+		prefab.AddComponent<CharacterApply>();
+		prefab.AddComponent<WeaponController>();
+		if (enemy)
+			prefab.AddComponent<EnemyCommander>();
+		else
+			prefab.AddComponent<PlayerInput>();
+		ArenaManager.CreateCharacter(character, at, prefab);
+		return character;
+	}
+
+	/// <summary>The character's state machine waits for its input (its turn's GetInput phase).</summary>
+	public static bool Ready(Character character) => character.Object.GetComponent<CharacterBattle>().CanAcceptInput && !GameManager.IsPaused;
+
+	/// <summary>The battle as MissionManager.startBattle begins it, run until the first turn comes.</summary>
+	public static Character Start(params Character[] all)
+	{
+		Character turn = null;
+		Events.instance.AddListener<StartTurnEvent>(e => turn = e.Character);
+		EngineLoop.Step();
+		Events.instance.Raise(new SceneStartEvent());
+		Events.instance.Raise(new StartBattleEvent());
+		Events.instance.Raise(new JoinBattleEvent { Pod = all.ToList() });
+		Events.instance.Raise(new AllJoinedBattleEvent());
+		EngineLoop.StepUntil(() => turn != null && Ready(turn), 600);
+		return turn;
+	}
+}
+
+public class CombatTests : Scene
+{
+	[Fact]
+	public void AShotChosenOnItsTurnHitsTheTargetInRangeForTheWeaponsDamageSpendsARoundAndEndsTheTurn()
+	{
+		Fight.Arena();
+		var shooter = Fight.Spawn("shooter", false, new Vector3(1.5f, 1.5f), Fight.Gun(attack: 3));
+		var pirate = Fight.Spawn("pirate", true, new Vector3(4.5f, 1.5f), Fight.Gun());
+		shooter.Stats.AddStatValue(PlayerStat.Type.Speed, 5);
+		Assert.Same(shooter, Fight.Start(shooter, pirate));
+		var health = pirate.Health;
+		DamageEvent shot = null;
+		Events.instance.AddListener<DamageEvent>(e => shot = e);
+
+		// as FireConfirmUI raises it
+		Events.instance.Raise(new ChooseAttackEvent { Attacker = shooter, Target = pirate, TargetLocation = pirate.Position });
+
+		Assert.True(EngineLoop.StepUntil(() => shot != null, 600));
+		var summary = shot.GetDamageSummary(pirate);
+		Assert.Equal(100, summary.HitChance.ChanceToHit);
+		Assert.True(summary.IsHit);
+		Assert.Equal(health - summary.Damage, pirate.Health);
+		Assert.InRange(summary.Damage, 1, 99);
+		Assert.Equal(1, shooter.Weapon.AmmoLeft);
+		// a shot takes the moves left: the turn passes to the pirate
+		Assert.True(EngineLoop.StepUntil(() => BattleManager.CurrentAttacker == pirate, 600));
+		Assert.Equal(0, shooter.MovesLeft);
+	}
+
+	static int chance(Character attacker, Character defender) => new HitChance { Attacker = attacker, Defender = defender }.ChanceToHit;
+
+	[Fact]
+	public void TheChanceToHitFallsBeyondTheWeaponsRangeIsNoneBeyondTwiceItAndDefendingTakesFortyOff()
+	{
+		Fight.Arena();
+		var target = Fight.Spawn("target", true, new Vector3(0.5f, 0.5f), Fight.Gun());
+		var near = Fight.Spawn("near", false, new Vector3(3.5f, 0.5f), Fight.Gun(range: 4));
+		var far = Fight.Spawn("far", false, new Vector3(6.5f, 0.5f), Fight.Gun(range: 4));
+		var short_ = Fight.Spawn("short", false, new Vector3(5.5f, 0.5f), Fight.Gun(range: 2));
+
+		Assert.Equal(100, chance(near, target));
+		// range 4 at 6: -100 * (6 - 4) / 4
+		Assert.Equal(50, chance(far, target));
+		// beyond twice the range
+		Assert.Equal(0, chance(short_, target));
+		Assert.True(new HitChance { Attacker = short_, Defender = target }.OutOfRange);
+
+		Events.instance.Raise(new EnterDefendEvent { Character = target });
+		Assert.True(target.IsDefending);
+		Assert.Equal(60, chance(near, target));
+		Assert.Equal(10, chance(far, target));
+	}
+
+	[Fact]
+	public void AWallBetweenShooterAndTargetIsCoverThatLowersTheChanceAndFromTheOtherSideTheTargetIsFlankedAndCriticalChanceDoubles()
+	{
+		Fight.Arena(() => TestBoard.Wall(new Vector2(2.5f, 1.5f), new Vector2(1f, 1f)));
+		var target = Fight.Spawn("target", true, new Vector3(3.5f, 1.5f), Fight.Gun());
+		var west = Fight.Spawn("west", false, new Vector3(0.5f, 3.5f), Fight.Gun(critChance: 10));
+		var east = Fight.Spawn("east", false, new Vector3(6.5f, 3.5f), Fight.Gun(critChance: 10));
+
+		var covered = new HitChance { Attacker = west, Defender = target };
+		var flanked = new HitChance { Attacker = east, Defender = target };
+		Assert.Equal(100, flanked.ChanceToHit);
+		Assert.InRange(covered.ChanceToHit, 1, 99);
+		Assert.NotNull(covered.Cover);
+		Assert.True(flanked.CoverGroup.IsFlanked());
+		Assert.False(covered.CoverGroup.IsFlanked());
+		Assert.Equal(2 * covered.GetCriticalChance(), flanked.GetCriticalChance());
+		Assert.True(covered.GetCriticalChance() > 0);
+	}
+
+	[Fact]
+	public void AnEnemyOnOverwatchStopsAWalkerCrossingItsViewAndShootsIt()
+	{
+		Fight.Arena();
+		var walker = Fight.Spawn("walker", false, new Vector3(0.5f, 0.5f), Fight.Gun());
+		var watcher = Fight.Spawn("watcher", true, new Vector3(3.5f, 4.5f), Fight.Gun(attack: 1, range: 6));
+		walker.Stats.AddStatValue(PlayerStat.Type.Speed, 5);
+		Assert.Same(walker, Fight.Start(walker, watcher));
+		Events.instance.Raise(new EnterOverwatchEvent { Character = watcher });
+		Assert.True(watcher.Overwatch);
+
+		var goal = new Vector3(6.5f, 0.5f);
+		Pathfinding.Path path = null;
+		AstarPath.StartPath(Pathfinding.ABPath.Construct(walker.Position, goal, p => path = p));
+		DamageEvent shot = null;
+		Events.instance.AddListener<DamageEvent>(e => shot = e);
+		Character stopped = null;
+		Events.instance.AddListener<MovementStopEvent>(e => stopped = e.Character);
+		Events.instance.Raise(new MoveReadyEvent { Character = walker, Move = new Move { Mover = walker, Type = MoveType.Walk, Path = path, Target = goal } });
+
+		Assert.True(EngineLoop.StepUntil(() => shot != null, 900));
+		Assert.Same(watcher, shot.Attacker);
+		Assert.Same(walker, shot.Target);
+		// stopped at the waypoint it was aimed at
+		Assert.Same(walker, stopped);
+		Assert.True(EngineLoop.StepUntil(() => !walker.IsMoving, 900));
+		Assert.Equal(1, watcher.OverwatchAttacks);
+	}
+
+	[Fact]
+	public void ReloadingRefillsTheClip()
+	{
+		Fight.Arena();
+		var shooter = Fight.Spawn("shooter", false, new Vector3(0.5f, 0.5f), Fight.Gun(ammo: 3));
+		shooter.Weapon.AmmoLeft = 0;
+
+		Events.instance.Raise(new ReloadEvent { Character = shooter });
+		Assert.Equal(3, shooter.Weapon.AmmoLeft);
+	}
+
+	[Fact]
+	public void AKilledEnemyDropsCreditsAndItsGear()
+	{
+		Fight.Arena();
+		var shooter = Fight.Spawn("shooter", false, new Vector3(0.5f, 0.5f), Fight.Gun());
+		var pirate = Fight.Spawn("pirate", true, new Vector3(3.5f, 0.5f), Fight.Gun());
+		Fight.Start(shooter, pirate);
+		Loot dropped = null;
+		Events.instance.AddListener<EnemyDropLootEvent>(e => dropped = e.Loot);
+
+		// its health gone, the death animation's end tells of the death (AnimationController)
+		pirate.Damage = pirate.Health;
+		Events.instance.Raise(new DeathEvent { Character = pirate });
+
+		Assert.NotNull(dropped);
+		Assert.Same(pirate, dropped.CollectFrom);
+		Assert.InRange(dropped.Rewards.Sum(r => r.Credits), 3, 5);
+		Assert.Contains(dropped.Rewards, r => r.Equipment == pirate.Weapon);
+	}
+
+	[Fact]
+	public void ALockedDoorStaysShutUntilItsNodeIsActivatedThenOpensAndClearsItsWay()
+	{
+		UnityEngine.SceneManagement.SceneManager.SetActiveSceneByName("Arena_Test");
+		var node = new GameObject("node") { tag = "Mission/Unlock" };
+		node.AddComponent<ActivationNode>();
+		var doorObject = new GameObject("door");
+		doorObject.SetActive(false);
+		var block = doorObject.AddComponent<BoxCollider2D>();
+		var doorLock = doorObject.AddComponent<DoorLock>();
+		var door = doorObject.AddComponent<Door>();
+		Wire(door, "block", block);
+		doorObject.SetActive(true);
+		EngineLoop.Step(2);
+		string alert = null;
+		Events.instance.AddListener<OpenAlertEvent>(e => alert = e.Message);
+		DoorOpenedEvent opened = null;
+		Events.instance.AddListener<DoorOpenedEvent>(e => opened = e);
+
+		door.Interact();
+		Assert.False(door.IsOpen);
+		Assert.Equal(I2.Loc.ScriptLocalization.code_door_locked, alert);
+
+		node.GetComponent<ActivationNode>().Activate();
+		Assert.True(doorLock.IsUnlocked);
+		door.Interact();
+		Assert.True(door.IsOpen);
+
+		// the door's opening animation tells when it is done
+		door.DoorAnimDone(0.2f);
+		Assert.True(EngineLoop.StepUntil(() => opened != null, 120));
+		Assert.Same(block, opened.DoorBlock);
+		Assert.False(block.enabled);
+	}
+}
