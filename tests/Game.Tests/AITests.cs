@@ -37,6 +37,10 @@ public class AITests : SaveScene
 		Assert.Contains(turn, objective.Inventory.Team);
 		Assert.Equal(objective.Inventory.Team.Count, GameState.Team.Count(c => c.Object != null));
 		Assert.NotEmpty(ArenaManager.Enemies);
+
+		// the fog clears around the crew (FogOfWar); the enemies across the map are not seen
+		Assert.True(EngineLoop.StepUntil(() => mission.IsVisible(turn.Position), 300));
+		Assert.All(ArenaManager.Enemies, e => Assert.False(mission.IsVisible(e.Position)));
 	}
 
 	[Fact]

@@ -23,6 +23,7 @@ public class Probe : MonoBehaviour
 	void SetEquipment(object value) => Told["SetEquipment"] = value;
 	void SetClasses(object value) => Told["SetClasses"] = value;
 	void SetSaveData(object value) => Told["SetSaveData"] = value;
+	void AddClass(object value) => Told["AddClass"] = value;
 }
 
 // The campaign's screens as the Base scene holds them: world map, objective chooser and loadout, area map, mission loadout.
@@ -32,6 +33,8 @@ public abstract class CampaignScene : SaveScene
 
 	protected CampaignScene()
 	{
+		// the maps are drawn at random: the same ones each run
+		Random.InitState(11);
 		Make<InputConsolidated>();
 		EngineLoop.Step();
 		Events.instance.AddListener<OpenConfirmEvent>(confirms.Add);
@@ -266,6 +269,10 @@ public class CampaignTests : CampaignScene
 		Assert.Equal(MissionEncounter.Outcome.Eliminate, pirates.EncounterOutcome.Outcome);
 		Assert.True(missionLoadout.gameObject.activeSelf);
 		Assert.Same(pirates, missionLoadout.Told["SetMission"]);
+
+		// back to the campaign map: the panels close
+		click(child(new GameObject("Hud"), "Campaign").AddComponent<StartCampaignButton>());
+		Assert.False(missionLoadout.gameObject.activeSelf);
 	}
 
 	[Fact]

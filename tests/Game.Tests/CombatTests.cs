@@ -9,7 +9,7 @@ using Xunit;
 // (state machine, mover, damage taker, weapon, and the player's or the AI's input), on a small open board.
 static class Fight
 {
-	public static Mission Arena(System.Action layout = null)
+	public static Mission Arena(System.Action layout = null, Mission mission = null)
 	{
 		// the game's manager (from the Start scene) loads the arena scene; its objects are made once it is loaded
 		UnityEngine.SceneManagement.SceneManager.SceneContents = null;
@@ -19,7 +19,7 @@ static class Fight
 		new GameObject("GameManager").AddComponent<GameManager>();
 		EngineLoop.StepUntil(() => loaded, 600);
 
-		var mission = GameState.CurrentMission = Mission.New(AssetFinder.AllMissions.First(m => m.ID == "arena"));
+		mission = GameState.CurrentMission = mission ?? Mission.New(AssetFinder.AllMissions.First(m => m.ID == "arena"));
 		new GameObject("Mission Manager") { tag = "Mission Manager" };
 		var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 		camera.AddComponent<Camera>();
@@ -34,14 +34,14 @@ static class Fight
 		return mission;
 	}
 
-	public static EquipmentAsset Gun(int attack = 2, int range = 4, int ammo = 2, int critChance = 0)
+	public static EquipmentAsset Gun(int attack = 2, int range = 4, int ammo = 2, int critChance = 0, int critical = 0, int area = 0)
 	{
 		var gun = ScriptableObject.CreateInstance<EquipmentAsset>();
 		gun.ID = "gun";
 		gun.Type = EquipmentType.Weapon;
 		gun.Tier = 1;
 		gun.DropRate = 1f;
-		gun.Stats = new Stats { Attack = attack, Range = range, Ammo = ammo, CriticalChance = critChance, StatusEffects = new StatusEffectStat[0] };
+		gun.Stats = new Stats { Attack = attack, Range = range, Ammo = ammo, CriticalChance = critChance, Critical = critical, Area = area, StatusEffects = new StatusEffectStat[0] };
 		return gun;
 	}
 
@@ -55,11 +55,16 @@ static class Fight
 		asset.Inventory = gear;
 		asset.Voice = AssetFinder.AllVoices.First();
 		var assembly = new CharacterAssembly { Asset = asset };
-		var character = enemy ? assembly.GetEnemyCharacter() : assembly.GetPlayerCharacter();
+		return Place(enemy ? assembly.GetEnemyCharacter() : assembly.GetPlayerCharacter(), at);
+	}
 
+	/// <summary>The character on the board at the spot, from the crew's or the enemies' prefab.</summary>
+	public static Character Place(Character character, Vector3 at)
+	{
+		bool enemy = character.IsEnemyCharacter;
 		var prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
-		var prefab = new GameObject(name) { tag = enemy ? "Enemy" : "Player" };
+		var prefab = new GameObject(character.Name) { tag = enemy ? "Enemy" : "Player" };
 		prefab.transform.SetParent(prefabs.transform);
 		prefab.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/CharacterBattle");
 		prefab.AddComponent<BoxCollider2D>();
@@ -259,5 +264,49 @@ public class CombatTests : Scene
 		Assert.True(EngineLoop.StepUntil(() => opened != null, 120));
 		Assert.Same(block, opened.DoorBlock);
 		Assert.False(block.enabled);
+	}
+
+	[Fact]
+	public void ACertainCriticalDealsTheWeaponsCriticalDamageAndAShotWithNoChanceMissesForNothing()
+	{
+		Fight.Arena();
+		var target = Fight.Spawn("target", true, new Vector3(0.5f, 0.5f), Fight.Gun());
+		var sure = Fight.Spawn("sure", false, new Vector3(2.5f, 0.5f), Fight.Gun(attack: 2, critical: 5, critChance: 100));
+		var hopeless = Fight.Spawn("hopeless", false, new Vector3(6.5f, 0.5f), Fight.Gun(range: 2));
+		var health = target.Health;
+
+		// as the weapon's shot lands (WeaponController)
+		var critical = new DamageEvent { Attacker = sure, Target = target };
+		Events.instance.Raise(critical);
+		var summary = critical.GetDamageSummary(target);
+		Assert.Equal(AttackResult.Critical, summary.Result);
+		Assert.Equal(5 + sure.DamageBonus, summary.Damage);
+		Assert.Equal(health - summary.Damage, target.Health);
+
+		var miss = new DamageEvent { Attacker = hopeless, Target = target };
+		Events.instance.Raise(miss);
+		Assert.Equal(AttackResult.Miss, miss.GetDamageSummary(target).Result);
+		Assert.Equal(0, miss.GetDamageSummary(target).Damage);
+		Assert.Equal(health - summary.Damage, target.Health);
+	}
+
+	[Fact]
+	public void AnAreaShotDamagesEveryoneAroundTheSpotItLandsOnAndNoOneFurther()
+	{
+		Fight.Arena();
+		var shooter = Fight.Spawn("shooter", false, new Vector3(0.5f, 1.5f), Fight.Gun(range: 6, area: 3));
+		var target = Fight.Spawn("target", true, new Vector3(3.5f, 1.5f), Fight.Gun());
+		var beside = Fight.Spawn("beside", true, new Vector3(4.5f, 2.5f), Fight.Gun());
+		var further = Fight.Spawn("further", true, new Vector3(5.5f, 1.5f), Fight.Gun());
+		var health = further.Health;
+
+		var blast = new DamageEvent { Attacker = shooter, Target = target };
+		Events.instance.Raise(blast);
+
+		Assert.True(blast.IsDamaged(beside));
+		Assert.False(blast.IsDamaged(further));
+		Assert.True(target.Health < target.HealthMax);
+		Assert.True(beside.Health < beside.HealthMax);
+		Assert.Equal(health, further.Health);
 	}
 }
