@@ -27,7 +27,7 @@ public static class Player
 		{ "06_finale", new[] { "AstarPath", "FinaleManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
 		{ "Base", new[] { "PanelScreenManager", "ObjectiveScreensManager", "CharacterScreensManager" } },
 		// a hand-made arena (the sub-to-sub "Arena_Floating"); the procedural arena's manager is not in the tree
-		{ "Arena", new[] { "AstarPath", "SubBattleManager+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager", "Camera+FogOfWar" } },
+		{ "Arena", new[] { "AstarPath", "SubBattleManager+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager", "FogOfWar" } },
 		{ "Arena_Tutorial", new[] { "AstarPath", "TutorialMissionMgr+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager", "TutorialManager" } },
 	};
 

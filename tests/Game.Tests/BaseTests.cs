@@ -202,4 +202,38 @@ public class BaseTests : CampaignScene
 		Assert.False(subsPage.activeSelf);
 		Assert.True(pages.Find("Loadout").gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void TheTeamChooserShowsEachCharacterAsWhatTheyAreLockedHiredOrCrew()
+	{
+		newGame();
+		var go = new GameObject("TeamChooser");
+		go.SetActive(false);
+		var grid = go.AddComponent<TeamChooserGrid>();
+		GameObject prefab(string name)
+		{
+			var p = new GameObject(name);
+			p.AddComponent<Probe>();
+			return p;
+		}
+		Wire(grid, "gridItemPrefab", prefab("Merc"));
+		Wire(grid, "teamMemberPrefab", prefab("Member"));
+		Wire(grid, "lockedPrefab", prefab("Locked"));
+		go.SetActive(true);
+		var crew = GameState.BaseInventory.Team.Take(2).ToList();
+		crew[0].IsLocked = true;
+		var objective = GameState.Objectives.First();
+
+		grid.SetObjective(objective);
+		grid.SetCharacters(crew);
+		var items = go.GetComponentsInChildren<Probe>();
+		Assert.Equal(new[] { "Locked", "Member" }, items.Select(i => i.name.Replace("(Clone)", "")));
+		Assert.Equal(crew, items.Select(i => i.Told["SetCharacter"]));
+		Assert.All(items, i => Assert.Same(objective, i.Told["SetObjective"]));
+
+		crew[1].IsMerc = true;
+		grid.SetCharacters(crew.Skip(1).ToList());
+		EngineLoop.Step();
+		Assert.Equal(new[] { "Merc" }, go.GetComponentsInChildren<Probe>().Select(i => i.name.Replace("(Clone)", "")));
+	}
 }

@@ -329,4 +329,43 @@ public class CampaignTests : CampaignScene
 		Assert.True(GameState.instance.Credits > credits);
 		Assert.False(missionLoadout.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void AnOptionsOutcomeIsDrawnByItsChanceAmongThoseTheCrewTheModeAndTheSubAllow()
+	{
+		onObjective();
+		Assert.DoesNotContain(GameState.Team, c => c.Class == Character.ClassType.Deadeye);
+		var sub = GameState.CurrentObjective.Inventory.Sub;
+		Assert.Equal(sub.HealthMax, sub.Health);
+		var mission = GameState.CurrentMapArea.Missions.First(m => m.MissionType == MissionType.Pirates);
+		var encounter = MissionEncounter.New(mission, GameState.CurrentZone);
+		var draw = new MissionEncounter.ScriptOption { Outcomes = new[]
+		{
+			new MissionEncounter.ScriptOutcome { Outcome = MissionEncounter.Outcome.PositiveFuel, Chance = 75 },
+			new MissionEncounter.ScriptOutcome { Outcome = MissionEncounter.Outcome.PositiveCredits },
+			// no deadeye aboard, high alert in easy mode, repairs for a sound sub: never drawn
+			new MissionEncounter.ScriptOutcome { Outcome = MissionEncounter.Outcome.PositiveRecruit, Class = Character.ClassType.Deadeye },
+			new MissionEncounter.ScriptOutcome { Outcome = MissionEncounter.Outcome.Eliminate, Alert = MissionEncounter.Alert.High },
+			new MissionEncounter.ScriptOutcome { Outcome = MissionEncounter.Outcome.PositiveHealth },
+		} };
+		var nothingLeft = new MissionEncounter.ScriptOption { Outcomes = draw.Outcomes.Skip(2).ToArray() };
+		var deadeyesOnly = new MissionEncounter.ScriptOption { Class = Character.ClassType.Deadeye, Outcomes = draw.Outcomes.Take(1).ToArray() };
+		encounter.CurrentScript = new MissionEncounter.Script { Body = "test", Options = new[] { draw, nothingLeft, deadeyesOnly } };
+
+		var drawn = new List<MissionEncounter.Outcome>();
+		for (int i = 0; i < 400; i++)
+		{
+			encounter.FinalScriptOutcome = null;
+			encounter.ChooseOption(draw.ID);
+			drawn.Add(encounter.FinalScriptOutcome.Outcome);
+		}
+		Assert.Equal(new[] { MissionEncounter.Outcome.PositiveCredits, MissionEncounter.Outcome.PositiveFuel }.OrderBy(o => o), drawn.Distinct().OrderBy(o => o));
+		Assert.InRange(drawn.Count(o => o == MissionEncounter.Outcome.PositiveFuel), 260, 340);
+
+		encounter.FinalScriptOutcome = null;
+		encounter.ChooseOption(nothingLeft.ID);
+		Assert.Equal(MissionEncounter.Outcome.None, encounter.FinalScriptOutcome.Outcome);
+		Assert.True(deadeyesOnly.Locked);
+		Assert.False(draw.Locked);
+	}
 }

@@ -46,11 +46,13 @@ static class Fight
 	}
 
 	/// <summary>A crew member (or, as an enemy, a pirate) at the spot, holding the gear, on the board as ArenaManager spawns it.</summary>
-	public static Character Spawn(string name, bool enemy, Vector3 at, params EquipmentAsset[] gear)
+	public static Character Spawn(string name, bool enemy, Vector3 at, params EquipmentAsset[] gear) => Spawn(Character.ClassType.Butcher, name, enemy, at, gear);
+
+	public static Character Spawn(Character.ClassType klass, string name, bool enemy, Vector3 at, params EquipmentAsset[] gear)
 	{
 		var asset = ScriptableObject.CreateInstance<CharacterAsset>();
 		asset.ID = asset.Name = name;
-		asset.Class = Character.ClassType.Butcher;
+		asset.Class = klass;
 		asset.Faction = enemy ? Character.Faction.Pirates : Character.Faction.None;
 		asset.Inventory = gear;
 		asset.Voice = AssetFinder.AllVoices.First();
@@ -308,5 +310,27 @@ public class CombatTests : Scene
 		Assert.True(target.Health < target.HealthMax);
 		Assert.True(beside.Health < beside.HealthMax);
 		Assert.Equal(health, further.Health);
+	}
+
+	[Fact]
+	public void AnEnemyWhoReturnsFireShootsBackOnceTheShootersTurnIsOverBeforeTheNextTurn()
+	{
+		Fight.Arena();
+		var diver = Fight.Spawn("diver", false, new Vector3(1.5f, 1.5f), Fight.Gun(attack: 1));
+		// a soldier's rifle whose special is to return fire (the post-turn queue)
+		var rifle = Fight.Gun(range: 6);
+		rifle.Class = Weapon.ClassType.Rifle;
+		rifle.Special = UsableSpecial.ReturnFireSelf;
+		var pirate = Fight.Spawn(Character.ClassType.Soldier, "pirate", true, new Vector3(4.5f, 1.5f), rifle);
+		Fight.Start(diver, pirate);
+		var order = new List<string>();
+		Events.instance.AddListener<DamageEvent>(e => order.Add(((Character)e.Attacker).Name + " shoots"));
+		Events.instance.AddListener<PostTurnAttackEvent>(e => order.Add(e.Character.Name + " " + e.Type));
+		Events.instance.AddListener<StartTurnEvent>(e => order.Add(e.Character.Name + "'s turn"));
+
+		Events.instance.Raise(new ChooseAttackEvent { Attacker = diver, Target = pirate, TargetLocation = pirate.Position });
+
+		Assert.True(EngineLoop.StepUntil(() => order.Contains("pirate's turn"), 1200));
+		Assert.Equal(new[] { "diver shoots", "pirate ReturnFire", "pirate shoots", "pirate's turn" }, order.Take(4));
 	}
 }
