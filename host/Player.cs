@@ -26,6 +26,8 @@ public static class Player
 		{ "04_assemble_key", new[] { "AstarPath", "AssembleKeyManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
 		{ "06_finale", new[] { "AstarPath", "FinaleManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
 		{ "Base", new[] { "PanelScreenManager", "ObjectiveScreensManager", "CharacterScreensManager" } },
+		// the kiosk build's scene, where ConventionManager sends an idle player
+		{ "Convention", new[] { "ConventionLauncherUI", "ScoreboardUI" } },
 		// a hand-made arena (the sub-to-sub "Arena_Floating"); the procedural arena's manager is not in the tree
 		{ "Arena", new[] { "AstarPath", "SubBattleManager+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager", "FogOfWar" } },
 		{ "Arena_Tutorial", new[] { "AstarPath", "TutorialMissionMgr+SpawnManager", "BattleManager", "ArenaManager", "ArenaInput", "CinematicManager", "CutsceneManager", "AlertLevelManager", "TutorialManager" } },
