@@ -104,6 +104,7 @@ namespace UnityEngine.SceneManagement
 		internal static void ResetState()
 		{
 			resetCount++;
+			SceneContents = null;
 			loaded.Clear();
 			dontDestroy = new Scene(-1, "DontDestroyOnLoad", true);
 			active = NewScene("Untitled");

@@ -75,9 +75,6 @@ public abstract class CampaignScene : SaveScene
 		return b;
 	}
 
-	protected static void click(Component target) =>
-		UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
-
 	// The objective's loadout: its boxes, money buttons and the Team/Subs/Loadout pages.
 	protected static ObjectiveLoadoutPanel loadoutPanel(GameObject go)
 	{

@@ -9,26 +9,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The kiosk (convention) mode: pick a difficulty and three recruits, play, score, sign the scoreboard; and balance missions.
-public class ConventionTests : SaveScene, System.IDisposable
+public class ConventionTests : SaveScene
 {
-	// this test's own listeners, taken off the game's (static) event hub when it ends
-	readonly List<System.Action> unlisten = new List<System.Action>();
-
-	void listen<T>(Events.EventDelegate<T> listener) where T : GameEvent
-	{
-		Events.instance.AddListener(listener);
-		unlisten.Add(() => Events.instance.RemoveListener(listener));
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		unlisten.ForEach(remove => remove());
-		Dispose();
-		Directory.Delete(saves, true);
-	}
-
-	static void click(Component target) =>
-		ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
 	static GameObject child(GameObject parent, string name)
 	{

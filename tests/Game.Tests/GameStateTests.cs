@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // A scene whose saves go to a folder of its own, removed afterwards.
-public abstract class SaveScene : Scene, System.IDisposable
+public abstract class SaveScene : Scene
 {
 	protected readonly string saves = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
 
@@ -15,9 +15,9 @@ public abstract class SaveScene : Scene, System.IDisposable
 		Application.SetPersistentDataPath(saves);
 	}
 
-	void System.IDisposable.Dispose()
+	public override void Dispose()
 	{
-		Dispose();
+		base.Dispose();
 		Directory.Delete(saves, true);
 	}
 }

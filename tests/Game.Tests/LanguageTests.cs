@@ -6,7 +6,7 @@ using Xunit;
 
 // The language job: the player picks a language in LanguageUI (ChooseLanguageEvent), the game's texts come back in it and it is
 // the language of the next start.
-public class LanguageTests : Scene, System.IDisposable
+public class LanguageTests : Scene
 {
 	static readonly string saved = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-language");
 
@@ -25,10 +25,10 @@ public class LanguageTests : Scene, System.IDisposable
 	}
 
 	// back to the default language for the tests that follow
-	void System.IDisposable.Dispose()
+	public override void Dispose()
 	{
 		Fresh();
-		Dispose();
+		base.Dispose();
 	}
 
 	[Fact]

@@ -11,23 +11,8 @@ using Xunit;
 
 // The game around the missions: menus and credits, quitting, the codex, achievements, the message of the day, promos,
 // the save icon and the cursors.
-public class MetaTests : SaveScene, System.IDisposable
+public class MetaTests : SaveScene
 {
-	// this test's own listeners, taken off the game's (static) event hub when it ends
-	readonly List<System.Action> unlisten = new List<System.Action>();
-
-	void listen<T>(Events.EventDelegate<T> listener) where T : GameEvent
-	{
-		Events.instance.AddListener(listener);
-		unlisten.Add(() => Events.instance.RemoveListener(listener));
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		unlisten.ForEach(remove => remove());
-		Dispose();
-		Directory.Delete(saves, true);
-	}
 
 	public MetaTests()
 	{
@@ -47,9 +32,6 @@ public class MetaTests : SaveScene, System.IDisposable
 	}
 
 	static T ui<T>(GameObject parent, string name) where T : Component => child(parent, name).AddComponent<T>();
-
-	static void click(Component target) =>
-		ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
 	// a prefab: kept under an inactive holder, as an asset is never woken itself; its clones are
 	static GameObject prefab(string name, params System.Type[] components)

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Reflection;
+using GameEvents;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,8 +16,18 @@ public abstract class Scene : System.IDisposable
 		DG.Tweening.DOTween.KillAll();
 	}
 
-	public void Dispose()
+	// this test's own listeners, taken off the game's (static) event hub when it ends
+	readonly List<System.Action> unlisten = new List<System.Action>();
+
+	protected void listen<T>(Events.EventDelegate<T> listener) where T : GameEvent
 	{
+		Events.instance.AddListener(listener);
+		unlisten.Add(() => Events.instance.RemoveListener(listener));
+	}
+
+	public virtual void Dispose()
+	{
+		unlisten.ForEach(remove => remove());
 		EngineLoop.Reset();
 		DG.Tweening.DOTween.KillAll();
 	}
@@ -28,6 +41,10 @@ public abstract class Scene : System.IDisposable
 			info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		info.SetValue(target, value);
 	}
+
+	/// <summary>A pointer click, as the event system sends it.</summary>
+	protected static void click(Component target) =>
+		ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
 	protected static T Make<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 }

@@ -8,28 +8,10 @@ using UnityEngine.EventSystems;
 using Xunit;
 
 // The merchant (buy, sell, recruit) and the out-of-fuel choices, as the base's and the map's screens run them.
-public class ShopTests : SaveScene, System.IDisposable
+public class ShopTests : SaveScene
 {
-	// this test's own listeners, taken off the game's (static) event hub when it ends
-	readonly List<System.Action> unlisten = new List<System.Action>();
-
-	void listen<T>(Events.EventDelegate<T> listener) where T : GameEvent
-	{
-		Events.instance.AddListener(listener);
-		unlisten.Add(() => Events.instance.RemoveListener(listener));
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		unlisten.ForEach(remove => remove());
-		Dispose();
-		Directory.Delete(saves, true);
-	}
 
 	static Equipment item(string id) => (Equipment)Utils.CreateEquipmentInstance(AssetFinder.AllEquipment.First(a => a.ID == id));
-
-	static void click(Component target) =>
-		ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
 	static GameObject child(GameObject parent, string name)
 	{

@@ -24,9 +24,6 @@ public class UITests : Scene
 
 	static T ui<T>(GameObject parent, string name) where T : Component => child(parent, name).AddComponent<T>();
 
-	static void click(Component target) =>
-		ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
 	[Fact]
 	public void TheCreditsGridListsEachCreditedTrackOnceEachTimeItOpens()
 	{
