@@ -170,7 +170,15 @@ public static class Player
 		go.transform.SetParent(holder.transform);
 		go.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/CharacterBattle");
 		go.AddComponent<BoxCollider2D>();
-		go.AddComponent<CharacterLayers>();
+		// its drawn parts: CharacterLayers makes a layer of this prefab for each (the body part at least); the layers' animators run
+		// the body's controller, whose states AnimationController follows (a death among them tells of it); the frames are art
+		var body = new GameObject(name + " Layer");
+		body.transform.SetParent(holder.transform);
+		body.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+		body.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/CharacterBody");
+		body.AddComponent<ChangeAnimation>();
+		Set(go.AddComponent<CharacterLayers>(), "animatorPrefab", body);
+		go.AddComponent<AnimationController>();
 		go.AddComponent<CharacterBattle>();
 		go.AddComponent<CharacterMove>();
 		// it takes damage and fires (its shot's projectile is art)
@@ -277,8 +285,14 @@ public static class Player
 		Set(arena, "playerPrefab", CharacterPrefab(made, "Player", "Player", typeof(PlayerInput), typeof(FollowCommander)));
 		Set(arena, "enemyPrefab", CharacterPrefab(made, "Enemy", "Enemy", typeof(EnemyCommander)));
 		Set(arena, "turretPrefab", CharacterPrefab(made, "Turret", "Turret", typeof(EnemyCommander)));
+		// what a dead enemy drops (SpawnManager.SpawnLoot): the container the loot drop assets name (its look is art)
+		var drop = new GameObject("Loot Drop");
+		drop.transform.SetParent(made["Prefabs"].transform);
+		drop.AddComponent<LootDrop>();
+		foreach (LootDropAsset asset in AssetFinder.AlLootDrops)
+			asset.Prefab = drop;
 		made["Main Camera"].AddComponent<CameraFollow>();
-		Debug.Log("Player: " + SceneManager.GetActiveScene().name + " holds a 20x14 map without tiles, its spawn points and the character prefabs; no goal or exit prefab, no theme (art)");
+		Debug.Log("Player: " + SceneManager.GetActiveScene().name + " holds a 20x14 map without tiles, its spawn points, the character prefabs and the loot drop; no goal or exit prefab, no theme (art)");
 	}
 
 	// The tutorial arena: its enemies come in pods, one a group of enemy spawn points (the first two, then the rest).

@@ -1,17 +1,18 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
-// Base of the components whose phases are the states of an Animator state machine on the same object:
-// each state is named after a value of TState, and entering it calls EnterStateCallback with the state's length.
+// Base of the components whose phases are the states of an Animator state machine: the object's own, or those of its
+// layers (the body's animators CharacterLayers makes below it, all entering the same states at once: ensureSingleStateCall).
+// Each state is named after a value of TState, and entering it calls EnterStateCallback with the state's length.
 public abstract class StateController<TState> : MonoBehaviour where TState : struct, Enum
 {
-	private Animator stateAnimator;
 	private TState[] states;
 	private bool hasState;
 	private TState lastState;
-	private int lastStateHash;
-	private float lastNormalizedTime;
+	// per animator: the state it was in and how far through it, at the last look
+	private readonly Dictionary<Animator, (int hash, float time)> seen = new Dictionary<Animator, (int hash, float time)>();
 
 	protected abstract bool ensureSingleStateCall { get; }
 
@@ -19,30 +20,30 @@ public abstract class StateController<TState> : MonoBehaviour where TState : str
 
 	protected virtual void Awake()
 	{
-		stateAnimator = GetComponent<Animator>();
 		states = (TState[])Enum.GetValues(typeof(TState));
 	}
 
 	private void LateUpdate()
 	{
-		if (stateAnimator == null || !stateAnimator.isActiveAndEnabled)
+		foreach (Animator stateAnimator in GetComponentsInChildren<Animator>())
 		{
-			return;
+			if (!stateAnimator.isActiveAndEnabled)
+			{
+				continue;
+			}
+			AnimatorStateInfo info = stateAnimator.GetCurrentAnimatorStateInfo(0);
+			seen.TryGetValue(stateAnimator, out var last);
+			seen[stateAnimator] = (info.fullPathHash, info.normalizedTime);
+			// a new state, or the same one entered again (a transition to itself restarts its time)
+			if (info.fullPathHash != last.hash || info.normalizedTime < last.time)
+			{
+				enter(info);
+			}
 		}
+	}
 
-		AnimatorStateInfo info = stateAnimator.GetCurrentAnimatorStateInfo(0);
-		bool entered = info.fullPathHash != lastStateHash
-			// the same state entered again (a transition to itself restarts its time)
-			|| info.normalizedTime < lastNormalizedTime;
-
-		lastStateHash = info.fullPathHash;
-		lastNormalizedTime = info.normalizedTime;
-
-		if (!entered)
-		{
-			return;
-		}
-
+	private void enter(AnimatorStateInfo info)
+	{
 		foreach (TState state in states)
 		{
 			if (info.IsName(state.ToString()))

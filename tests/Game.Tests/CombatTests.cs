@@ -55,6 +55,7 @@ static class Fight
 		asset.Class = klass;
 		asset.Faction = enemy ? Character.Faction.Pirates : Character.Faction.None;
 		asset.Inventory = gear;
+		asset.InventoryRand = new[] { AssetFinder.AllEquipment.First(e => e.Type == EquipmentType.Body) };
 		asset.Voice = AssetFinder.AllVoices.First();
 		var assembly = new CharacterAssembly { Asset = asset };
 		return Place(enemy ? assembly.GetEnemyCharacter() : assembly.GetPlayerCharacter(), at);
@@ -70,7 +71,14 @@ static class Fight
 		prefab.transform.SetParent(prefabs.transform);
 		prefab.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/CharacterBattle");
 		prefab.AddComponent<BoxCollider2D>();
-		prefab.AddComponent<CharacterLayers>();
+		// its body: the layer CharacterLayers makes for its body part, whose animator AnimationController follows
+		var body = new GameObject("body");
+		body.transform.SetParent(prefabs.transform);
+		body.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+		body.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/CharacterBody");
+		body.AddComponent<ChangeAnimation>();
+		Scene.Wire(prefab.AddComponent<CharacterLayers>(), "animatorPrefab", body);
+		prefab.AddComponent<AnimationController>();
 		prefab.AddComponent<CharacterBattle>();
 		prefab.AddComponent<CharacterMove>();
 		prefab.AddComponent<CharacterApply>();
@@ -214,20 +222,20 @@ public class CombatTests : Scene
 	}
 
 	[Fact]
-	public void AKilledEnemyDropsCreditsAndItsGear()
+	public void AShotThatKillsTheLastEnemyDropsItsCreditsAndGear()
 	{
 		Fight.Arena();
-		var shooter = Fight.Spawn("shooter", false, new Vector3(0.5f, 0.5f), Fight.Gun());
+		var shooter = Fight.Spawn("shooter", false, new Vector3(0.5f, 0.5f), Fight.Gun(attack: 40));
 		var pirate = Fight.Spawn("pirate", true, new Vector3(3.5f, 0.5f), Fight.Gun());
-		Fight.Start(shooter, pirate);
+		shooter.Stats.AddStatValue(PlayerStat.Type.Speed, 5);
+		Assert.Same(shooter, Fight.Start(shooter, pirate));
 		Loot dropped = null;
 		Events.instance.AddListener<EnemyDropLootEvent>(e => dropped = e.Loot);
 
-		// its health gone, the death animation's end tells of the death (AnimationController)
-		pirate.Damage = pirate.Health;
-		Events.instance.Raise(new DeathEvent { Character = pirate });
-
-		Assert.NotNull(dropped);
+		// its health gone, its body's death (AnimationController) tells of the death
+		Events.instance.Raise(new ChooseAttackEvent { Attacker = shooter, Target = pirate, TargetLocation = pirate.Position });
+		Assert.True(EngineLoop.StepUntil(() => dropped != null, 600));
+		Assert.True(pirate.Dead);
 		Assert.Same(pirate, dropped.CollectFrom);
 		Assert.InRange(dropped.Rewards.Sum(r => r.Credits), 3, 5);
 		Assert.Contains(dropped.Rewards, r => r.Equipment == pirate.Weapon);

@@ -39,9 +39,8 @@ public class MissionEndTests : SaveScene
 		var ended = new List<Mission>();
 		Events.instance.AddListener<TacticalCompletedEvent>(e => ended.Add(e.Mission));
 
-		// killed, its death animation's end tells of it (AnimationController)
-		diver.Damage = diver.Health;
-		Events.instance.Raise(new DeathEvent { Character = diver });
+		// killed (by a status effect's damage), its body's death tells of it (AnimationController)
+		Events.instance.Raise(new StatusDamageEvent { Character = diver, Damage = diver.Health });
 		EngineLoop.Step(60);
 
 		Assert.Equal(new[] { mission }, ended);
@@ -64,7 +63,6 @@ public class MissionEndTests : SaveScene
 
 		Events.instance.Raise(new ChooseAttackEvent { Attacker = shooter, Target = pirate, TargetLocation = pirate.Position });
 		Assert.True(EngineLoop.StepUntil(() => pirate.Dead, 600));
-		Events.instance.Raise(new DeathEvent { Character = pirate });
 		EngineLoop.Step(10);
 		var earned = mission.Experiences[shooter];
 		Assert.Equal(1, earned.Hits);

@@ -33,7 +33,7 @@ public abstract class Scene : System.IDisposable
 	}
 
 	/// <summary>Sets a serialized field, as the scene file would.</summary>
-	protected static void Wire(object target, string field, object value)
+	internal static void Wire(object target, string field, object value)
 	{
 		var type = target.GetType();
 		FieldInfo info = null;
