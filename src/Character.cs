@@ -505,24 +505,6 @@ public class Character : IEntity, IStats, IPortrait, IDamageable, IPurchaseable,
 		}
 	}
 
-	public bool IsSelectable
-	{
-		get { return !Dead; }
-	}
-
-	/// <summary>
-	/// Shown in the UI only, not on the board
-	/// </summary>
-	public bool IsDisplayOnly
-	{
-		get { return Object == null; }
-	}
-
-	public bool CanInteract
-	{
-		get { return !Dead && Dialog != null; }
-	}
-
 	public bool CanUseCover
 	{
 		get { return !IsTurret && !IsMech; }
@@ -840,11 +822,6 @@ public class Character : IEntity, IStats, IPortrait, IDamageable, IPurchaseable,
 			default:
 				return GetStatValue(stat) + equipmentStatValue(stat, true) + skillStatValue(stat) + passiveStatValue(stat);
 		}
-	}
-
-	public string GetStatDisplayValue(PlayerStat.Type stat)
-	{
-		return GetStatValue(stat).ToString();
 	}
 
 	public string GetTotalStatDisplayValue(PlayerStat.Type stat)

@@ -13,15 +13,4 @@ public class HealthSlider : MonoBehaviour
 			slider = GetComponentInChildren<Slider>();
 		}
 	}
-
-	public void SetHealth(int health, int healthMax)
-	{
-		if (slider)
-		{
-			slider.minValue = 0;
-			slider.maxValue = healthMax;
-			slider.value = health;
-		}
-		gameObject.SetActive(health > 0 && health < healthMax);
-	}
 }

@@ -8,6 +8,5 @@ public interface ICharacterAnimation
 	void SetFloat(string name, float value);
 	float GetFloat(string name);
 	void SetInteger(string name, int value);
-	int GetInteger(string name);
 	void SetAnimationSpeed(float speed);
 }

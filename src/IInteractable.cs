@@ -6,6 +6,5 @@ using UnityEngine;
 public interface IInteractable
 {
 	bool CanInteract { get; }
-	bool CanAutoInteract(Character actor);
 	void Interact(Transform child = null);
 }

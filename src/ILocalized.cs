@@ -1,5 +1,3 @@
 public interface ILocalized
 {
-	string NameCode { get; set; }
-	string DescCode { get; set; }
 }

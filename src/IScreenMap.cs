@@ -9,7 +9,5 @@ public interface IScreenMap
 	IScreenNode StartNode { get; }
 	IScreenNode CurrentNode { get; set; }
 	List<IScreenNode> Nodes { get; }
-	Vector2 GridArea { get; }
 	Sprite Background { get; }
-	Sprite HoverBackground { get; }
 }

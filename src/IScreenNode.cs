@@ -8,12 +8,6 @@ public interface IScreenNode
 	string NodeName { get; }
 	string[] NodeConnections { get; }
 	Vector2 Position { get; }
-	Vector2 GridLocation { get; }
-	Vector2 Direction { get; set; }
-	bool Locked { get; set; }
-	bool Completed { get; }
 	Objective Objective { get; }
 	GameObject Object { get; set; }
-	void CompleteNode();
-	void Reset();
 }

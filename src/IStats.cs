@@ -5,10 +5,6 @@ public interface IStats
 {
 	bool HasSpecial(UsableSpecial special);
 	int GetStatValue(PlayerStat.Type stat);
-	int GetTotalStatValue(PlayerStat.Type stat);
-	string GetStatDisplayValue(PlayerStat.Type stat);
-	string GetTotalStatDisplayValue(PlayerStat.Type stat);
-	void SetStatValue(PlayerStat.Type stat, int value);
 	StatusEffectStat[] GetAllEffects();
 	StatusEffectStat[] GetAttackEffects();
 	UsableSpecial[] GetAllSpecials();

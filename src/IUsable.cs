@@ -9,12 +9,7 @@ public interface IUsable
 	UsableSpecial Special { get; }
 	AI.AIDecision AIDecision { get; }
 	AudioClip SoundEffect { get; }
-	int Shots { get; }
-	int MaxUses { get; set; }
-	int UsesLeft { get; }
 	int TurnsLeft { get; }
-	int Cooldown { get; }
-	int CooldownLeft { get; }
 	bool All { get; }
 	bool Self { get; }
 	bool RequireLocation { get; }
@@ -23,7 +18,6 @@ public interface IUsable
 	void Use();
 	void Increment();
 	void Reset();
-	void Extend(IUsable item);
 	int GetStatValue(PlayerStat.Type stat);
 	string GetStatDisplayValue(PlayerStat.Type stat);
 }

@@ -5,5 +5,4 @@ public interface IUserInput
 {
 	void SetCharacter(Character character);
 	void GetBattleInput();
-	void GetWorldMoveInput();
 }

@@ -17,9 +17,7 @@ public interface IWeapon
 	Weapon.ClassType Class { get; }
 	UsableSpecial Special { get; }
 	WeaponType WeaponType { get; }
-	WeaponRangedType RangedType { get; }
 	EquipmentType EquipmentType { get; }
 	AudioClip ExplosionClip { get; }
 	StatusEffectStat[] GetAttackEffects();
-	int GetEffectDefense(CharacterStatus.Effect effect);
 }

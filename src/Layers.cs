@@ -11,7 +11,6 @@ public static class Layers
 	public static readonly int MinimapBlip = LayerMask.NameToLayer("MinimapBlip");
 	public static readonly int Cover = LayerMask.NameToLayer("Cover");
 	public static readonly int Water = LayerMask.NameToLayer("Water");
-	public static readonly int Environment = LayerMask.NameToLayer("Environment");
 	public static readonly int Character = LayerMask.NameToLayer("Character");
 
 	// cover objects, and walls and ceilings (BoardManager makes these heavy cover where no cover object stands)

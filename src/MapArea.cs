@@ -22,7 +22,6 @@ public class MapArea : ISerializable, IDisplay, IScreenMap, IScreenNode
 	[SerializeField] private Vector2 direction;
 	[SerializeField] private string[] nodeConnections;
 	[SerializeField] private bool completed;
-	[SerializeField] private bool locked;
 	[SerializeField] private Objective objective;
 	[SerializeField] private List<Mission> missions;
 	[SerializeField] private string currentMissionId;
@@ -181,12 +180,6 @@ public class MapArea : ISerializable, IDisplay, IScreenMap, IScreenNode
 		set { direction = value; }
 	}
 
-	public bool Locked
-	{
-		get { return MapAreaType != MapAreaType.Start && locked; }
-		set { locked = value; }
-	}
-
 	public bool Completed { get { return completed; } }
 
 	public GameObject Object { get; set; }
@@ -226,19 +219,9 @@ public class MapArea : ISerializable, IDisplay, IScreenMap, IScreenNode
 		get { return Missions.Cast<IScreenNode>().ToList(); }
 	}
 
-	public Vector2 GridArea
-	{
-		get { return new Vector2((MapDimensions.x + 1) * nodeSpacing, (MapDimensions.y + 1) * nodeSpacing); }
-	}
-
 	public Sprite Background
 	{
 		get { return Asset != null && Asset.Background != null ? Asset.Background : (zone != null ? zone.Background : null); }
-	}
-
-	public Sprite HoverBackground
-	{
-		get { return zone != null ? zone.HoverBackground : null; }
 	}
 	#endregion
 

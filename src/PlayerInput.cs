@@ -41,17 +41,6 @@ public class PlayerInput : MonoBehaviour, IUserInput, ICharacter
 	}
 
 	/// <summary>
-	/// Out of battle the player moves the character with the cursor; keep it out of the AI's hands
-	/// </summary>
-	public void GetWorldMoveInput()
-	{
-		if (character != null)
-		{
-			character.IsAI = false;
-		}
-	}
-
-	/// <summary>
 	/// The fire confirm's choice (FireConfirmUI, UsableConfirmUI) becomes this character's attack move
 	/// </summary>
 	private void onChooseAttack(GameEvents.ChooseAttackEvent e)

@@ -5,6 +5,4 @@ using UnityEngine;
 /// </summary>
 public class StatEffectAsset : ScriptableObject
 {
-	public PlayerStat.Type Stat;
-	public Stats Stats;
 }

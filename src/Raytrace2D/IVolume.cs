@@ -9,6 +9,5 @@ namespace Raytrace2D
 	{
 		ShadowCaster Caster { get; }
 		bool Raycast(Ray ray);
-		bool Contains(Vector3 point);
 	}
 }

@@ -7,12 +7,8 @@ namespace TextureMaps
     /// </summary>
     public interface ITextureMap
     {
-        Texture2D Texture { get; }
-        int width { get; }
-        int height { get; }
         void SetPixel(int x, int y, Color color);
         void SetPixels(Color[] colors);
         Color GetPixel(int x, int y);
-        void Apply();
     }
 }

@@ -8,12 +8,9 @@ namespace WebAPI
 	{
 		private static Dictionary<string, string> settings = new Dictionary<string, string>();
 
-		public static bool IsLoaded { get; private set; }
-
 		public static void Load(Dictionary<string, string> loaded)
 		{
 			settings = loaded ?? new Dictionary<string, string>();
-			IsLoaded = loaded != null;
 		}
 
 		public static string Get(string key, string defaultValue)

@@ -8,7 +8,6 @@ namespace Pathfinding
 	{
 		public const int Precision = 1000;
 		public const float FloatPrecision = 1000f;
-		public const float PrecisionFactor = 0.001f;
 
 		public int x;
 		public int y;

@@ -15,18 +15,11 @@ namespace FullSerializer
 		internal fsData(JToken token) { this.token = token ?? JValue.CreateNull(); }
 
 		public fsData() : this(JValue.CreateNull()) { }
-		public fsData(string str) : this(str == null ? JValue.CreateNull() : new JValue(str)) { }
 
 		public static fsData Null => new fsData();
 
 		public bool IsNull => token.Type == JTokenType.Null;
-		public bool IsString => token.Type == JTokenType.String;
-		public bool IsList => token.Type == JTokenType.Array;
 		public bool IsDictionary => token.Type == JTokenType.Object;
-
-		public string AsString => token.Type == JTokenType.String ? (string)token : null;
-		public List<fsData> AsList => token is JArray a ? a.Select(t => new fsData(t)).ToList() : null;
-		public Dictionary<string, fsData> AsDictionary => token is JObject o ? o.Properties().ToDictionary(p => p.Name, p => new fsData(p.Value)) : null;
 
 		public override string ToString() => fsJsonPrinter.CompressedJson(this);
 	}
@@ -39,9 +32,7 @@ namespace FullSerializer
 		public static readonly fsResult Success = new fsResult { success = true };
 
 		public static fsResult Fail(string message) => new fsResult { success = false, messages = new List<string> { message } };
-		public static fsResult Warn(string message) => new fsResult { success = true, messages = new List<string> { message } };
 
-		public bool Succeeded => success;
 		public bool Failed => !success;
 		public bool HasWarnings => success && messages != null && messages.Count > 0;
 		public IEnumerable<string> RawMessages => messages ?? Enumerable.Empty<string>();
@@ -102,6 +93,5 @@ namespace FullSerializer
 	public static class fsJsonPrinter
 	{
 		public static string CompressedJson(fsData data) => data.token.ToString(Formatting.None);
-		public static string PrettyJson(fsData data) => data.token.ToString(Formatting.Indented);
 	}
 }

@@ -14,7 +14,6 @@ namespace FullSerializer
 {
 	public class fsSerializer
 	{
-		readonly List<fsObjectProcessor> processors = new List<fsObjectProcessor>();
 		readonly Dictionary<Type, fsObjectProcessor> attributeProcessors = new Dictionary<Type, fsObjectProcessor>();
 		readonly JsonSerializer json;
 
@@ -36,19 +35,6 @@ namespace FullSerializer
 			json.Converters.Add(new KeyValueDictionaryConverter());
 		}
 
-		// A processor that runs for every type its CanProcess accepts.
-		public void AddProcessor(fsObjectProcessor processor)
-		{
-			processors.Add(processor);
-		}
-
-		public void RemoveProcessor<TProcessor>() where TProcessor : fsObjectProcessor
-		{
-			processors.RemoveAll(p => p is TProcessor);
-		}
-
-		public fsResult TrySerialize<T>(T instance, out fsData data) => TrySerialize(typeof(T), instance, out data);
-
 		// Writes the instance as declared with storageType: "$type" is written when the object is of another type.
 		public fsResult TrySerialize(Type storageType, object instance, out fsData data)
 		{
@@ -65,14 +51,6 @@ namespace FullSerializer
 				data = null;
 				return fsResult.Fail(e.Message);
 			}
-		}
-
-		public fsResult TryDeserialize<T>(fsData data, ref T instance)
-		{
-			object result = instance;
-			fsResult r = TryDeserialize(data, typeof(T), ref result);
-			if (r.Succeeded) instance = (T)result;
-			return r;
 		}
 
 		// Reads data as storageType; an existing object in result is filled in rather than replaced.
@@ -108,7 +86,7 @@ namespace FullSerializer
 			foreach (fsObjectProcessor p in GetProcessors(instance.GetType())) p.OnAfterDeserialize(instance.GetType(), instance);
 		}
 
-		// The processor named by [fsObject] on the type or a base type, then the added ones that accept the type.
+		// The processor named by [fsObject] on the type or a base type.
 		internal List<fsObjectProcessor> GetProcessors(Type type)
 		{
 			List<fsObjectProcessor> result = new List<fsObjectProcessor>();
@@ -122,7 +100,6 @@ namespace FullSerializer
 				}
 				result.Add(processor);
 			}
-			result.AddRange(processors.Where(p => p.CanProcess(type)));
 			return result;
 		}
 

@@ -230,12 +230,6 @@ namespace I2.Loc
 			return new List<string>(languageNames);
 		}
 
-		public static bool HasLanguage(string language)
-		{
-			initialize();
-			return findLanguage(language) >= 0;
-		}
-
 		// The term's text in the current (or given) language; "---" stands for an empty text. A missing translation falls back
 		// to the languages of the same base code, then to the others in source order; a missing term gives null, as in I2.
 		public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null, bool allowLocalizedParameters = true)

@@ -24,7 +24,6 @@ namespace Rewired
 		public int id { get; }
 		public string name { get; }
 		public ControllerType type { get; }
-		public bool isConnected => type != ControllerType.Joystick || ReInput.controllers.Joysticks.Contains((Joystick)this);
 	}
 
 	public sealed class Keyboard : Controller
@@ -66,22 +65,6 @@ namespace Rewired
 			}
 			motorLevels[motorIndex] = Mathf.Clamp01(motorLevel);
 			motorUntil[motorIndex] = duration > 0f ? Time.time + duration : float.MaxValue;
-		}
-
-		public void SetVibration(int motorIndex, float motorLevel) => SetVibration(motorIndex, motorLevel, 0f);
-
-		public float GetVibration(int motorIndex)
-		{
-			if (motorIndex < 0 || motorIndex >= motorLevels.Length || Time.time >= motorUntil[motorIndex])
-			{
-				return 0f;
-			}
-			return motorLevels[motorIndex];
-		}
-
-		public void StopVibration()
-		{
-			Array.Clear(motorLevels, 0, motorLevels.Length);
 		}
 	}
 

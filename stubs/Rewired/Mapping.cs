@@ -27,7 +27,6 @@ namespace Rewired
 
 		public int id { get; }
 		public string name { get; }
-		public string descriptiveName => name;
 		public InputActionType type { get; }
 	}
 
@@ -55,16 +54,9 @@ namespace Rewired
 
 		internal readonly List<ActionElementMap> elementMaps = new List<ActionElementMap>();
 
-		public IList<ActionElementMap> AllMaps => elementMaps.AsReadOnly();
-
 		public ActionElementMap GetFirstElementMapWithAction(string actionName)
 		{
 			return elementMaps.Find(m => m.actionDescriptiveName == actionName);
-		}
-
-		public IEnumerable<ActionElementMap> ElementMapsWithAction(string actionName)
-		{
-			return elementMaps.FindAll(m => m.actionDescriptiveName == actionName);
 		}
 	}
 

@@ -29,7 +29,6 @@ namespace Rewired
 
 		public int id { get; }
 		public string name { get; }
-		public string descriptiveName => name;
 		public ControllerHelper controllers { get; }
 
 		internal Player(int id, string name)
@@ -142,12 +141,6 @@ namespace Rewired
 			return state;
 		}
 
-		static string nameOf(int actionId)
-		{
-			InputAction action = ReInput.mapping.GetAction(actionId);
-			return action != null ? action.name : null;
-		}
-
 		static bool isOn(ActionState s) => s.held || Mathf.Abs(s.axis) >= buttonAxisThreshold;
 		static bool wasOn(ActionState s) => s.previous || Mathf.Abs(s.previousAxis) >= buttonAxisThreshold;
 
@@ -199,42 +192,12 @@ namespace Rewired
 			return s.axis != 0f ? s.axis : (s.held ? 1f : 0f);
 		}
 
-		public float GetAxisRaw(string actionName) => GetAxis(actionName);
-
-		public float GetAxisPrev(string actionName)
-		{
-			ActionState s = query(actionName);
-			if (s == null)
-			{
-				return 0f;
-			}
-			return s.previousAxis != 0f ? s.previousAxis : (s.previous ? 1f : 0f);
-		}
-
-		public bool GetButton(int actionId) => GetButton(nameOf(actionId));
-		public bool GetButtonDown(int actionId) => GetButtonDown(nameOf(actionId));
-		public bool GetButtonUp(int actionId) => GetButtonUp(nameOf(actionId));
-		public float GetAxis(int actionId) => GetAxis(nameOf(actionId));
-
 		public bool GetAnyButton()
 		{
 			sync();
 			foreach (ActionState s in states.Values)
 			{
 				if (s.held)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public bool GetAnyButtonDown()
-		{
-			sync();
-			foreach (ActionState s in states.Values)
-			{
-				if (s.held && !s.previous)
 				{
 					return true;
 				}
@@ -256,8 +219,6 @@ namespace Rewired
 			}
 
 			public MapHelper maps { get; }
-			public bool hasKeyboard => true;
-			public bool hasMouse => true;
 			public Keyboard Keyboard => ReInput.controllers.Keyboard;
 			public Mouse Mouse => ReInput.controllers.Mouse;
 			public IList<Joystick> Joysticks => ReInput.controllers.Joysticks;
@@ -287,8 +248,6 @@ namespace Rewired
 				{
 					return System.Array.IndexOf(names, name);
 				}
-
-				public IEnumerable<ControllerMap> GetAllMaps() => all;
 
 				public IEnumerable<ControllerMap> GetAllMaps(ControllerType controllerType) => all.FindAll(m => m.controllerType == controllerType);
 
@@ -339,8 +298,6 @@ namespace Rewired
 						}
 					}
 				}
-
-				public void SetMapsEnabled(bool state, string categoryName) => SetMapsEnabled(state, indexOf(categories, categoryName));
 
 				internal void remove(ControllerType controllerType, int controllerId)
 				{

@@ -6,8 +6,6 @@ namespace Rewired
 {
 	public static class ReInput
 	{
-		public static bool isReady => true;
-
 		public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
 		public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
 		public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
@@ -20,7 +18,6 @@ namespace Rewired
 		{
 			readonly Dictionary<int, Player> byId = new Dictionary<int, Player>();
 
-			public int playerCount => byId.Count;
 			public IList<Player> AllPlayers => new List<Player>(byId.Values);
 
 			public Player GetPlayer(int playerId)
@@ -87,8 +84,6 @@ namespace Rewired
 				}
 			}
 
-			public IEnumerable<InputAction> Actions => actions;
-
 			public InputAction GetAction(string actionName)
 			{
 				if (actionName != null && byName.TryGetValue(actionName, out InputAction action))
@@ -96,11 +91,6 @@ namespace Rewired
 					return action;
 				}
 				return null;
-			}
-
-			public InputAction GetAction(int actionId)
-			{
-				return actionId >= 0 && actionId < actions.Count ? actions[actionId] : null;
 			}
 		}
 
@@ -112,7 +102,6 @@ namespace Rewired
 			public Mouse Mouse { get; } = new Mouse();
 			public IList<Joystick> Joysticks => joysticks.AsReadOnly();
 			public int joystickCount => joysticks.Count;
-			public int controllerCount => joysticks.Count + 2;
 		}
 
 		// Fed by the host (or a test) with the player's input; the state moves on once a frame (Time.frameCount).

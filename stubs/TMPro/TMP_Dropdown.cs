@@ -12,8 +12,6 @@ namespace TMPro
 		{
 			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
-			public OptionData(Sprite image) { this.image = image; }
-			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
 
 			public string text { get; set; }
 			public Sprite image { get; set; }
@@ -27,8 +25,6 @@ namespace TMPro
 		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
 		[SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-		public TMP_Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-		public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
 		public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		public List<OptionData> options
@@ -42,8 +38,6 @@ namespace TMPro
 			get { return m_Value; }
 			set { SetValue(value, true); }
 		}
-
-		public void SetValueWithoutNotify(int input) => SetValue(input, false);
 
 		void SetValue(int input, bool sendCallback)
 		{
@@ -66,22 +60,9 @@ namespace TMPro
 			}
 		}
 
-		public void AddOptions(List<OptionData> options)
-		{
-			m_Options.AddRange(options);
-			RefreshShownValue();
-		}
-
 		public void AddOptions(List<string> options)
 		{
 			foreach (string option in options) m_Options.Add(new OptionData(option));
-			RefreshShownValue();
-		}
-
-		public void ClearOptions()
-		{
-			m_Options.Clear();
-			m_Value = 0;
 			RefreshShownValue();
 		}
 	}

@@ -24,12 +24,7 @@ namespace TMPro
 		bool m_AllowInput;
 
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-		public SubmitEvent onSubmit { get { return m_OnSubmit; } set { m_OnSubmit = value; } }
-		public SelectionEvent onSelect { get { return m_OnSelect; } set { m_OnSelect = value; } }
-		public SelectionEvent onDeselect { get { return m_OnDeselect; } set { m_OnDeselect = value; } }
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = System.Math.Max(0, value); } }
 		public bool isFocused => m_AllowInput;
 
 		public string text
@@ -37,8 +32,6 @@ namespace TMPro
 			get { return m_Text; }
 			set { SetText(value, true); }
 		}
-
-		public void SetTextWithoutNotify(string input) => SetText(input, false);
 
 		void SetText(string value, bool sendCallback)
 		{

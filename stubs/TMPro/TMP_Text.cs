@@ -10,28 +10,10 @@ namespace TMPro
 	{
 		Normal = 0x0,
 		Bold = 0x1,
-		Italic = 0x2,
-		Underline = 0x4,
 		LowerCase = 0x8,
 		UpperCase = 0x10,
-		SmallCaps = 0x20,
-		Strikethrough = 0x40,
-		Superscript = 0x80,
-		Subscript = 0x100,
 		Highlight = 0x200
 	}
-
-	public enum TextAlignmentOptions
-	{
-		TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264,
-		Left = 513, Center = 514, Right = 516, Justified = 520,
-		BottomLeft = 1025, Bottom = 1026, BottomRight = 1028,
-		BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052,
-		MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100,
-		CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196
-	}
-
-	public class TMP_FontAsset : ScriptableObject { }
 
 	public struct TMP_CharacterInfo
 	{
@@ -60,12 +42,8 @@ namespace TMPro
 		static readonly Regex RichTextTag = new Regex(@"<[^<>]+>");
 
 		[SerializeField] protected string m_text = string.Empty;
-		[SerializeField] protected float m_fontSize = 36f;
 		[SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
-		[SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-		[SerializeField] protected TMP_FontAsset m_fontAsset;
 		[SerializeField] protected bool m_isRichText = true;
-		[SerializeField] protected bool m_enableWordWrapping = true;
 
 		int m_maxVisibleCharacters = 99999;
 		readonly TMP_TextInfo m_textInfo = new TMP_TextInfo();
@@ -84,12 +62,7 @@ namespace TMPro
 
 		public void SetText(string sourceText) => text = sourceText;
 
-		public float fontSize { get { return m_fontSize; } set { m_fontSize = value; m_havePropertiesChanged = true; } }
 		public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; m_havePropertiesChanged = true; } }
-		public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; } }
-		public TMP_FontAsset font { get { return m_fontAsset; } set { m_fontAsset = value; } }
-		public bool richText { get { return m_isRichText; } set { m_isRichText = value; m_havePropertiesChanged = true; } }
-		public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; } }
 		public int maxVisibleCharacters { get { return m_maxVisibleCharacters; } set { m_maxVisibleCharacters = value; } }
 
 		// TMP fills this when it builds the mesh; here when asked after a change, or by ForceMeshUpdate.
@@ -143,22 +116,7 @@ namespace TMPro
 			for (int i = 0; i < info.characterCount; i++) chars[i] = info.characterInfo[i].character;
 			return new string(chars);
 		}
-
-		// An estimate from the font size: half an em a character, 1.2 em a line.
-		public float preferredWidth
-		{
-			get
-			{
-				float widest = 0f;
-				foreach (string line in GetParsedText().Split('\n')) widest = Mathf.Max(widest, line.Length * m_fontSize * 0.5f);
-				return widest;
-			}
-		}
-
-		public float preferredHeight => textInfo.lineCount * m_fontSize * 1.2f;
 	}
 
 	public class TextMeshProUGUI : TMP_Text { }
-
-	public class TextMeshPro : TMP_Text { }
 }

@@ -15,16 +15,10 @@ namespace UnityEngine
 		[SerializeField] int m_SortingOrder;
 		[SerializeField] bool m_OverrideSorting;
 		[SerializeField] float m_ScaleFactor = 1f;
-		[SerializeField] float m_ReferencePixelsPerUnit = 100f;
-		[SerializeField] Camera m_Camera;
 
 		public static event System.Action willRenderCanvases;
 
-		public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-		public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
 		public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
-		public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
-		public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
 
 		// A nested canvas shares its root's order unless it overrides sorting.
 		public int sortingOrder

@@ -10,8 +10,6 @@ namespace UnityEngine.EventSystems
 		static readonly List<EventSystem> m_EventSystems = new List<EventSystem>();
 
 		[SerializeField] GameObject m_FirstSelected;
-		[SerializeField] bool m_sendNavigationEvents = true;
-		[SerializeField] int m_DragThreshold = 10;
 
 		GameObject m_CurrentSelected;
 		bool m_SelectionGuard;
@@ -35,9 +33,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
-		public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
-		public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
 		public GameObject currentSelectedGameObject => m_CurrentSelected;
 		public bool alreadySelecting => m_SelectionGuard;
 
@@ -122,15 +117,6 @@ namespace UnityEngine.EventSystems
 					worldPosition = g.transform.position
 				});
 			}
-		}
-
-		public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-
-		public bool IsPointerOverGameObject(int pointerId)
-		{
-			List<RaycastResult> results = new List<RaycastResult>();
-			RaycastAll(new PointerEventData(this) { pointerId = pointerId, position = Input.mousePosition }, results);
-			return results.Count > 0;
 		}
 
 		static int SortingOrder(Graphic g)

@@ -17,8 +17,6 @@ namespace UnityEngine.EventSystems
 	public abstract class AbstractEventData
 	{
 		protected bool m_Used;
-		public virtual bool used => m_Used;
-		public virtual void Use() { m_Used = true; }
 		public virtual void Reset() { m_Used = false; }
 	}
 
@@ -41,20 +39,8 @@ namespace UnityEngine.EventSystems
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-		public int pointerId { get; set; } = -1;
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public InputButton button { get; set; }
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
-		public bool eligibleForClick { get; set; }
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
-		public List<GameObject> hovered = new List<GameObject>();
 	}
 
 	public struct RaycastResult
@@ -62,16 +48,11 @@ namespace UnityEngine.EventSystems
 		GameObject m_GameObject;
 
 		public GameObject gameObject { get { return m_GameObject; } set { m_GameObject = value; } }
-		public float distance;
 		public float index;
 		public int depth;
 		public int sortingOrder;
 		public Vector3 worldPosition;
 		public Vector2 screenPosition;
-
-		public bool isValid => m_GameObject != null;
-
-		public void Clear() { this = default(RaycastResult); }
 
 		public override string ToString() => "Name: " + m_GameObject + "\nindex: " + index + "\ndepth: " + depth + "\nsortingOrder: " + sortingOrder;
 	}
@@ -85,13 +66,9 @@ namespace UnityEngine.EventSystems
 
 		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-		public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-		public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
 		// The components of the target that implement T and are active and enabled.
 		static List<T> GetEventList<T>(GameObject go) where T : IEventSystemHandler
@@ -108,8 +85,6 @@ namespace UnityEngine.EventSystems
 			return results;
 		}
 
-		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => GetEventList<T>(go).Count > 0;
-
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
 			List<T> handlers = GetEventList<T>(target);
@@ -125,25 +100,6 @@ namespace UnityEngine.EventSystems
 				}
 			}
 			return handlers.Count > 0;
-		}
-
-		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-		{
-			if (root == null) return null;
-			Transform t = root.transform;
-			while (t != null)
-			{
-				if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
-				t = t.parent;
-			}
-			return null;
-		}
-
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			GameObject handler = GetEventHandler<T>(root);
-			if (handler != null) Execute(handler, eventData, callbackFunction);
-			return handler;
 		}
 	}
 }

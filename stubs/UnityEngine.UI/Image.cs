@@ -1,15 +1,13 @@
-// Stand-in for Unity's Image (UnityEngine.UI): keeps its sprite, fill and hit-test settings.
+// Stand-in for Unity's Image (UnityEngine.UI): keeps its sprite and hit-test settings.
 namespace UnityEngine.UI
 {
 	public class Image : MaskableGraphic
 	{
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] bool m_PreserveAspect;
-		[SerializeField] float m_FillAmount = 1f;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
-		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 		public float alphaHitTestMinimumThreshold { get; set; }
 
 		// Sizes the rectangle to the sprite's pixel size.

@@ -16,9 +16,7 @@ namespace UnityEngine.UI
 
 		bool m_AllowInput;
 
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = System.Math.Max(0, value); } }
 		public bool isFocused => m_AllowInput;
 
 		public string text
@@ -26,8 +24,6 @@ namespace UnityEngine.UI
 			get { return m_Text; }
 			set { SetText(value, true); }
 		}
-
-		public void SetTextWithoutNotify(string input) => SetText(input, false);
 
 		void SetText(string value, bool sendCallback)
 		{

@@ -71,9 +71,7 @@ namespace UnityEngine.UI
 
 		public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
 		public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-		public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
 		public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = System.Math.Max(1, value); } }
-		public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
 
 		public override void SetLayout()
 		{
@@ -112,19 +110,6 @@ namespace UnityEngine.UI
 
 	public static class LayoutRebuilder
 	{
-		// Lays out the groups on the rectangle and under it now.
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-		{
-			if (layoutRoot == null) return;
-			foreach (LayoutGroup group in layoutRoot.GetComponentsInChildren<LayoutGroup>())
-			{
-				if (group.isActiveAndEnabled) group.SetLayout();
-			}
-		}
-
-		// Unity defers this to the next canvas update; the result is the same by the time anything reads it.
-		public static void MarkLayoutForRebuild(RectTransform rect) => ForceRebuildLayoutImmediate(rect);
-
 		internal static void RebuildAll()
 		{
 			LayoutGroup.activeGroups.RemoveAll(g => g == null);

@@ -10,8 +10,6 @@ namespace UnityEngine.UI
 
 		[SerializeField] RectTransform m_Content;
 		[SerializeField] RectTransform m_Viewport;
-		[SerializeField] bool m_Horizontal = true;
-		[SerializeField] bool m_Vertical = true;
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		// (0, 0) is the bottom-left of the content, (1, 1) its top-left shown at the viewport's top.
@@ -19,10 +17,6 @@ namespace UnityEngine.UI
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public Vector2 velocity { get; set; }
 
 		public Vector2 normalizedPosition
 		{
@@ -30,21 +24,7 @@ namespace UnityEngine.UI
 			set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); }
 		}
 
-		public float horizontalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.x; }
-			set { SetNormalizedPosition(value, 0); }
-		}
-
-		public float verticalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.y; }
-			set { SetNormalizedPosition(value, 1); }
-		}
-
 		RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
-
-		public void StopMovement() { velocity = Vector2.zero; }
 
 		// Keeps the position and moves the content by the part of it that does not fit the viewport.
 		protected virtual void SetNormalizedPosition(float value, int axis)

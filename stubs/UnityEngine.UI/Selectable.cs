@@ -8,10 +8,6 @@ namespace UnityEngine.UI
 		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 
 		public Mode mode { get; set; }
-		public Selectable selectOnUp { get; set; }
-		public Selectable selectOnDown { get; set; }
-		public Selectable selectOnLeft { get; set; }
-		public Selectable selectOnRight { get; set; }
 
 		public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
 	}
@@ -41,7 +37,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
-		protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
 		[SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
 		[SerializeField] Transition m_Transition = Transition.ColorTint;
@@ -57,7 +52,6 @@ namespace UnityEngine.UI
 		public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
 		public bool interactable
 		{
@@ -76,18 +70,6 @@ namespace UnityEngine.UI
 		// Interactable when its own flag and every canvas group above it allow it.
 		public virtual bool IsInteractable() => m_Interactable && CanvasGroup.AllowsInteraction(transform);
 
-		protected SelectionState currentSelectionState
-		{
-			get
-			{
-				if (!IsInteractable()) return SelectionState.Disabled;
-				if (isPointerDown) return SelectionState.Pressed;
-				if (hasSelection) return SelectionState.Selected;
-				if (isPointerInside) return SelectionState.Highlighted;
-				return SelectionState.Normal;
-			}
-		}
-
 		protected override void Awake()
 		{
 			base.Awake();
@@ -100,15 +82,6 @@ namespace UnityEngine.UI
 			isPointerDown = false;
 			hasSelection = false;
 			base.OnDisable();
-		}
-
-		protected bool IsHighlighted() => IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-		protected bool IsPressed() => IsActive() && IsInteractable() && isPointerDown;
-
-		public virtual void Select()
-		{
-			if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
-			EventSystem.current.SetSelectedGameObject(gameObject);
 		}
 
 		public virtual void OnPointerDown(PointerEventData eventData)

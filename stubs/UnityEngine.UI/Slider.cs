@@ -21,14 +21,6 @@ namespace UnityEngine.UI
 
 		public virtual float value { get { return m_Value; } set { Set(value); } }
 
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-			set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-		}
-
-		public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
 		float ClampValue(float input)
 		{
 			float newValue = Mathf.Clamp(input, minValue, maxValue);

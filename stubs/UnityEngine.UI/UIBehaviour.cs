@@ -10,6 +10,5 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDestroy() { }
 
 		public virtual bool IsActive() => isActiveAndEnabled;
-		public bool IsDestroyed() => this == null;
 	}
 }

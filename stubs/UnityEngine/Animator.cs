@@ -135,8 +135,6 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
 		// A trigger stays set until a transition that tests it is taken, or it is reset.
-		public void SetTrigger(string name) { triggers.Add(name); }
-		public void ResetTrigger(string name) { triggers.Remove(name); }
 
 		float normalizedTime => state == null ? 0f : (Time.time - stateStartTime) * speed / state.length;
 

@@ -6,24 +6,8 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
 		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16,
-		WebGLPlayer = 17
-	}
-
-	public enum SystemLanguage
-	{
-		English = 10,
-		French = 14,
-		German = 15,
-		Spanish = 34,
-		Unknown = 42
+		LinuxPlayer = 13
 	}
 
 	public static class Application
@@ -63,21 +47,10 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 		}
 
-		public static string dataPath { get; set; } = AppContext.BaseDirectory;
-		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-		public static string temporaryCachePath => Path.GetTempPath();
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool isPlaying { get; set; } = true;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => false;
-		public static bool isFocused => true;
 		public static bool runInBackground { get; set; }
 		public static string version { get; set; } = "1.0";
-		public static string productName { get; set; } = "Game";
-		public static string companyName { get; set; } = "Company";
-		public static string unityVersion => "2018.4.0f1";
-		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
 		/// <summary>True once Quit has been called.</summary>
 		public static bool QuitRequested { get; private set; }

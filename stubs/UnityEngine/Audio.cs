@@ -12,26 +12,11 @@ namespace UnityEngine
 		bool playing;
 		bool paused;
 		float startTime;
-		float pausedPosition;
 
 		public AudioClip clip;
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-
-		// Seconds of the clip played so far (unscaled engine time, times pitch).
-		public float time
-		{
-			get
-			{
-				if (!playing)
-					return 0f;
-				float position = paused ? pausedPosition : (Time.unscaledTime - startTime) * pitch;
-				if (loop && clip != null && clip.length > 0f)
-					position %= clip.length;
-				return position;
-			}
-		}
 
 		// Playing until the clip's length has passed, or for ever when it loops.
 		public bool isPlaying
@@ -57,22 +42,6 @@ namespace UnityEngine
 		{
 			playing = false;
 			paused = false;
-		}
-
-		public void Pause()
-		{
-			if (!isPlaying)
-				return;
-			pausedPosition = (Time.unscaledTime - startTime) * pitch;
-			paused = true;
-		}
-
-		public void UnPause()
-		{
-			if (!paused)
-				return;
-			paused = false;
-			startTime = Time.unscaledTime - (pitch != 0f ? pausedPosition / pitch : 0f);
 		}
 	}
 }

@@ -11,9 +11,6 @@ namespace UnityEngine
 
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public Color backgroundColor = Color.black;
-		public int cullingMask = -1;
-		public float depth;
 		public RenderTexture targetTexture;
 
 		// The first enabled camera tagged "MainCamera" on an active object, else the first enabled camera.
@@ -53,11 +50,6 @@ namespace UnityEngine
 			return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
 		}
 
-		Vector3 viewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-		}
-
 		// Viewport (0..1 across the view, z = distance in front of the camera) to world.
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
@@ -65,20 +57,9 @@ namespace UnityEngine
 			return new Vector3(p.x + (position.x - 0.5f) * 2f * halfWidth, p.y + (position.y - 0.5f) * 2f * halfHeight, p.z + position.z);
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 p = transform.position;
-			return new Vector3((position.x - p.x) / (2f * halfWidth) + 0.5f, (position.y - p.y) / (2f * halfHeight) + 0.5f, position.z - p.z);
-		}
-
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
 			return ViewportToWorldPoint(ScreenToViewportPoint(position));
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			return viewportToScreenPoint(WorldToViewportPoint(position));
 		}
 
 		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
@@ -95,11 +76,6 @@ namespace UnityEngine
 		{
 			if (commandBuffers.TryGetValue(evt, out List<CommandBuffer> list))
 				list.Remove(buffer);
-		}
-
-		public CommandBuffer[] GetCommandBuffers(CameraEvent evt)
-		{
-			return commandBuffers.TryGetValue(evt, out List<CommandBuffer> list) ? list.ToArray() : new CommandBuffer[0];
 		}
 	}
 }

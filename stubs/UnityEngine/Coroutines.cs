@@ -10,15 +10,6 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>A wait that lasts while keepWaiting is true (checked once a frame, after Update).</summary>
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
-	}
-
 	/// <summary>Waits the given game (scaled) time.</summary>
 	public sealed class WaitForSeconds : YieldInstruction
 	{
@@ -26,36 +17,9 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	/// <summary>Waits the given real (unscaled) time.</summary>
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting => Time.realtimeSinceStartup < until;
-	}
-
 	/// <summary>Resumes after LateUpdate, at the end of the frame.</summary>
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
-	}
-
-	/// <summary>Resumes at the next frame (there is no separate physics step here).</summary>
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
 	}
 
 	/// <summary>A running coroutine; yield it to wait for its end.</summary>
@@ -70,7 +34,7 @@ namespace UnityEngine
 		internal readonly List<Coroutine> waiters = new List<Coroutine>();
 
 		// What it waits on.
-		internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Coroutine, Custom, Async }
+		internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Coroutine, Async }
 		internal Wait wait;
 		internal int waitFrame;
 		internal float waitUntilTime;
@@ -132,10 +96,6 @@ namespace UnityEngine
 					c.wait = Coroutine.Wait.Async;
 					c.waitObject = op;
 					break;
-				case CustomYieldInstruction cy:
-					c.wait = Coroutine.Wait.Custom;
-					c.waitObject = cy;
-					break;
 				case IEnumerator nested:
 					Coroutine sub = new Coroutine { owner = c.owner, routine = nested, parent = c };
 					c.child = sub;
@@ -167,7 +127,7 @@ namespace UnityEngine
 				}
 		}
 
-		/// <summary>The pass after Update: resumes what waited on a frame, on time, on an operation or a custom wait.</summary>
+		/// <summary>The pass after Update: resumes what waited on a frame, on time or on an operation.</summary>
 		internal static void RunUpdatePass()
 		{
 			foreach (Coroutine c in running.ToArray())
@@ -179,23 +139,9 @@ namespace UnityEngine
 					case Coroutine.Wait.NextFrame: ready = Time.frameCount > c.waitFrame; break;
 					case Coroutine.Wait.Seconds: ready = Time.frameCount > c.waitFrame && Time.time + 1e-4f >= c.waitUntilTime; break;
 					case Coroutine.Wait.Async: ready = ((AsyncOperation)c.waitObject).isDone; break;
-					case Coroutine.Wait.Custom: ready = !KeepWaiting((CustomYieldInstruction)c.waitObject, c); break;
 					default: ready = false; break;
 				}
 				if (ready) Advance(c);
-			}
-		}
-
-		static bool KeepWaiting(CustomYieldInstruction cy, Coroutine c)
-		{
-			try
-			{
-				return cy.keepWaiting;
-			}
-			catch (Exception ex)
-			{
-				Debug.LogException(ex, c.owner);
-				return false;
 			}
 		}
 
@@ -207,23 +153,10 @@ namespace UnityEngine
 					Advance(c);
 		}
 
-		internal static void Stop(Coroutine c)
-		{
-			Coroutine top = c;
-			Finish(top, false);
-		}
-
 		internal static void StopByName(MonoBehaviour owner, string methodName)
 		{
 			foreach (Coroutine c in running.ToArray())
 				if (c.owner == (object)owner && c.parent == null && c.methodName == methodName)
-					Finish(c, false);
-		}
-
-		internal static void StopByRoutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in running.ToArray())
-				if (c.owner == (object)owner && c.routine == routine)
 					Finish(c, false);
 		}
 

@@ -20,8 +20,6 @@ namespace UnityEngine
 		/// <summary>When false, nothing is written to the console (the hooks still run).</summary>
 		public static bool WriteToConsole { get; set; } = true;
 
-		public static bool isDebugBuild => true;
-
 		static void Write(LogType type, string message, string stackTrace = "")
 		{
 			if (WriteToConsole)
@@ -36,33 +34,15 @@ namespace UnityEngine
 		static string Str(object o) => o == null ? "Null" : o.ToString();
 
 		public static void Log(object message) => Write(LogType.Log, Str(message));
-		public static void Log(object message, Object context) => Write(LogType.Log, Str(message));
 		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
 		public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
 		public static void LogWarning(object message) => Write(LogType.Warning, Str(message));
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, Str(message));
 		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-		public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
 		public static void LogError(object message) => Write(LogType.Error, Str(message));
-		public static void LogError(object message, Object context) => Write(LogType.Error, Str(message));
 		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-		public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
-		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
-
-		// Nothing is drawn here.
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void Break() { }
 	}
 }

@@ -3,10 +3,5 @@ namespace UnityEngine
 {
 	public class Display
 	{
-		public static Display main { get; } = new Display();
-		public static Display[] displays { get; } = new Display[] { main };
-
-		public int systemWidth { get { return Screen.width; } }
-		public int systemHeight { get { return Screen.height; } }
 	}
 }

@@ -12,7 +12,7 @@ namespace UnityEngine
 	/// <see cref="Step()"/> for one frame or <see cref="Step(int)"/> for several. A frame runs, in Unity's order: time advances by a fixed
 	/// 1/60 s (scaled by Time.timeScale); Start for behaviours that have not started; Update; the <see cref="OnFrame"/> hooks
 	/// (per-frame work of other stand-ins: tweens, input, ...); coroutines (yield null, WaitForSeconds, nested routines,
-	/// AsyncOperation, CustomYieldInstruction); LateUpdate; <see cref="OnLateFrame"/>; WaitForEndOfFrame coroutines; then the
+	/// AsyncOperation); LateUpdate; <see cref="OnLateFrame"/>; WaitForEndOfFrame coroutines; then the
 	/// objects passed to Destroy (OnDisable, OnDestroy) and a pending scene load. Destroys and scene loads asked for between
 	/// steps happen at the start of the next step.</para>
 	/// <para>An exception in any callback goes to Debug.LogException and the frame goes on. <see cref="Reset"/> destroys everything and
@@ -42,9 +42,6 @@ namespace UnityEngine
 		public static bool InFrame { get; private set; }
 
 		internal static IEnumerable<GameObject> AllGameObjects() => gameObjects.Where(g => !g.isDestroyed).ToList();
-
-		/// <summary>All live GameObjects, in creation order (for the host and tests).</summary>
-		public static IReadOnlyList<GameObject> GameObjects => gameObjects.Where(g => !g.isDestroyed).ToList();
 
 		internal static void RegisterGameObject(GameObject go) { gameObjects.Add(go); }
 

@@ -44,16 +44,11 @@ namespace UnityEngine
 
 		public static void EnableKeyword(string keyword) { keywords.Add(keyword); }
 		public static void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-		public static bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
 
 		public static void SetGlobalVector(string name, Vector4 value) { globals.Set(name, value); }
-		public static Vector4 GetGlobalVector(string name) { return globals.Get(name, Vector4.zero); }
 		public static void SetGlobalTexture(string name, Texture value) { globals.Set(name, value); }
-		public static Texture GetGlobalTexture(string name) { return globals.Get<Texture>(name, null); }
 		public static void SetGlobalColor(string name, Color value) { globals.Set(name, value); }
-		public static Color GetGlobalColor(string name) { return globals.Get(name, new Color(0f, 0f, 0f, 0f)); }
 		public static void SetGlobalFloat(string name, float value) { globals.Set(name, value); }
-		public static float GetGlobalFloat(string name) { return globals.Get(name, 0f); }
 	}
 
 	public class Material : Object
@@ -61,11 +56,6 @@ namespace UnityEngine
 		internal readonly ShaderValues values = new ShaderValues();
 
 		public Shader shader;
-
-		public Material(Shader shader)
-		{
-			this.shader = shader;
-		}
 
 		// A copy of the source material's shader and values.
 		public Material(Material source)
@@ -84,11 +74,6 @@ namespace UnityEngine
 
 		public void SetColor(string name, Color value) { values.Set(name, value); }
 		public Color GetColor(string name) { return values.Get(name, Color.white); }
-		public void SetFloat(string name, float value) { values.Set(name, value); }
-		public float GetFloat(string name) { return values.Get(name, 0f); }
-		public void SetTexture(string name, Texture value) { values.Set(name, value); }
-		public Texture GetTexture(string name) { return values.Get<Texture>(name, null); }
-		public bool HasProperty(string name) { return values.values.ContainsKey(name); }
 	}
 
 	// Per-renderer values laid over its material.
@@ -96,14 +81,9 @@ namespace UnityEngine
 	{
 		internal readonly ShaderValues values = new ShaderValues();
 
-		public bool isEmpty { get { return values.values.Count == 0; } }
-
 		public void SetColor(string name, Color value) { values.Set(name, value); }
-		public Color GetColor(string name) { return values.Get(name, new Color(0f, 0f, 0f, 0f)); }
 		public void SetFloat(string name, float value) { values.Set(name, value); }
-		public float GetFloat(string name) { return values.Get(name, 0f); }
 		public void SetTexture(string name, Texture value) { values.Set(name, value); }
-		public Texture GetTexture(string name) { return values.Get<Texture>(name, null); }
 		public void Clear() { values.values.Clear(); }
 	}
 

@@ -24,8 +24,6 @@ namespace UnityEngine
 
 		int mask;
 
-		public int value { get => mask; set => mask = value; }
-
 		public static implicit operator int(LayerMask m) => m.mask;
 		public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
 
@@ -49,27 +47,18 @@ namespace UnityEngine
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
 	}
 
 	public class UnityException : Exception
 	{
 		public UnityException() { }
-		public UnityException(string message) : base(message) { }
-		public UnityException(string message, Exception inner) : base(message, inner) { }
 	}
 
 	public class MissingReferenceException : Exception
 	{
 		public MissingReferenceException() { }
 		public MissingReferenceException(string message) : base(message) { }
-		public MissingReferenceException(string message, Exception inner) : base(message, inner) { }
 	}
 }
 
@@ -79,14 +68,10 @@ namespace UnityEngine.CrashReportHandler
 	{
 		static readonly Dictionary<string, string> metadata = new Dictionary<string, string>();
 
-		public static bool enableCaptureExceptions { get; set; } = true;
-
 		public static void SetUserMetadata(string key, string value)
 		{
 			if (value == null) metadata.Remove(key);
 			else metadata[key] = value;
 		}
-
-		public static string GetUserMetadata(string key) => metadata.TryGetValue(key, out string v) ? v : null;
 	}
 }

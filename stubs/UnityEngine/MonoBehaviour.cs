@@ -12,8 +12,6 @@ namespace UnityEngine
 		internal bool started;
 		internal bool onEnableCalled;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
@@ -47,29 +45,5 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) => Coroutines.StopByName(this, methodName);
-		public void StopCoroutine(IEnumerator routine) => Coroutines.StopByRoutine(this, routine);
-		public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
-		public void StopAllCoroutines() => Coroutines.StopAll(this);
-
-		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			StartCoroutine(InvokeRoutine(methodName, time, repeatRate));
-		}
-
-		IEnumerator InvokeRoutine(string methodName, float time, float repeatRate)
-		{
-			yield return new WaitForSeconds(time);
-			while (true)
-			{
-				MethodInfo m = Messages.FindMethod(GetType(), methodName, null, false);
-				if (m != null) Messages.Invoke(this, m, null);
-				if (repeatRate < 0f) yield break;
-				yield return new WaitForSeconds(repeatRate);
-			}
-		}
-
-		public static void print(object message) => Debug.Log(message);
 	}
 }

@@ -45,16 +45,8 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
 
 		// ---- Destroy ----
 
@@ -77,9 +69,6 @@ namespace UnityEngine
 			EngineLoop.DestroyNow(obj);
 		}
 
-		// Internal hook: called once when the object is really destroyed (after callbacks).
-		internal virtual void OnDestroyedInternal() { isDestroyed = true; }
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			if (IsNull(target)) return;
@@ -92,8 +81,6 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() => FindObjectsOfTypeInternal(typeof(T)).OfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() => FindObjectsOfTypeInternal(typeof(T)).OfType<T>().ToArray();
-		public static Object FindObjectOfType(Type type) => FindObjectsOfTypeInternal(type).FirstOrDefault();
-		public static Object[] FindObjectsOfType(Type type) => FindObjectsOfTypeInternal(type).ToArray();
 
 		// Objects of active GameObjects (components, or the GameObjects themselves), then live ScriptableObjects.
 		static IEnumerable<Object> FindObjectsOfTypeInternal(Type type)

@@ -188,7 +188,6 @@ namespace UnityEngine
 		public Vector2 point { get; internal set; }
 		public float distance { get; internal set; }
 		public float fraction { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 
 		// A hit converts to true when it found a collider.
 		public static implicit operator bool(RaycastHit2D hit)

@@ -18,17 +18,6 @@ namespace UnityEngine
 			s3 = s2 * 1812433253u + 1u;
 		}
 
-		public struct State
-		{
-			internal uint s0, s1, s2, s3;
-		}
-
-		public static State state
-		{
-			get => new State { s0 = s0, s1 = s1, s2 = s2, s3 = s3 };
-			set { s0 = value.s0; s1 = value.s1; s2 = value.s2; s3 = value.s3; }
-		}
-
 		static uint Next()
 		{
 			uint t = s0 ^ (s0 << 11);
@@ -50,26 +39,5 @@ namespace UnityEngine
 			if (max < min) return max + (int)(Next() % (uint)(min - max)) + 1;
 			return min + (int)(Next() % (uint)(max - min));
 		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float a = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
-
-		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
 	}
 }

@@ -85,8 +85,6 @@ namespace UnityEngine
 
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 
 		// The drawn size in local units (for tiled or sliced sprites): the sprite's own size until set.
 		public Vector2 size
@@ -132,10 +130,7 @@ namespace UnityEngine
 
 		public Color startColor = Color.white;
 		public Color endColor = Color.white;
-		public float startWidth = 1f;
-		public float endWidth = 1f;
 		public bool useWorldSpace = true;
-		public bool loop;
 
 		public int positionCount
 		{
@@ -156,11 +151,6 @@ namespace UnityEngine
 				return;
 			}
 			positions[index] = position;
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return positions[index];
 		}
 
 		public override Bounds bounds

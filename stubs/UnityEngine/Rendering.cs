@@ -5,42 +5,15 @@ namespace UnityEngine.Rendering
 {
 	public enum CameraEvent
 	{
-		BeforeDepthTexture,
-		AfterDepthTexture,
-		BeforeDepthNormalsTexture,
-		AfterDepthNormalsTexture,
-		BeforeGBuffer,
-		AfterGBuffer,
-		BeforeLighting,
-		AfterLighting,
-		BeforeFinalPass,
-		AfterFinalPass,
 		BeforeForwardOpaque,
-		AfterForwardOpaque,
-		BeforeImageEffectsOpaque,
-		AfterImageEffectsOpaque,
-		BeforeSkybox,
-		AfterSkybox,
-		BeforeForwardAlpha,
-		AfterForwardAlpha,
-		BeforeImageEffects,
-		AfterImageEffects,
-		AfterEverything,
-		BeforeReflections,
-		AfterReflections,
-		BeforeHaloAndLensFlares,
-		AfterHaloAndLensFlares
+		AfterEverything
 	}
 
 	public enum BuiltinRenderTextureType
 	{
 		PropertyName = -4,
-		BufferPtr = -3,
 		RenderTexture = -2,
-		BindableTexture = -1,
-		None = 0,
-		CurrentActive = 1,
-		CameraTarget = 2
+		None = 0
 	}
 
 	// Names a render target: a built-in one, a shader property id or a texture.
@@ -95,9 +68,6 @@ namespace UnityEngine.Rendering
 		readonly Dictionary<int, (int width, int height)> temporaryRTs = new Dictionary<int, (int width, int height)>();
 
 		public string name = "";
-
-		public IList<Command> Commands { get { return commands.AsReadOnly(); } }
-		public bool HasTemporaryRT(int nameID) { return temporaryRTs.ContainsKey(nameID); }
 
 		void record(string command, params object[] args)
 		{

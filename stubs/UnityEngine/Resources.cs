@@ -35,8 +35,6 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
-		public static Object Load(string path) => Load(path, typeof(Object));
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			path = Normalize(path);
@@ -49,8 +47,6 @@ namespace UnityEngine
 		}
 
 		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
 
 		/// <summary>Every asset in the folder (recursively) or the file at that path whose type is assignable to the type asked for.</summary>
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
@@ -67,18 +63,6 @@ namespace UnityEngine
 				if (asset != null && systemTypeInstance.IsInstanceOfType(asset)) result.Add(asset);
 			}
 			return result.ToArray();
-		}
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load<T>(path));
-		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(Load(path, type));
-
-		public static void UnloadAsset(Object assetToUnload) { }
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.Complete();
-			return op;
 		}
 
 		static string Normalize(string path) => (path ?? "").Replace('\\', '/').Trim('/');
@@ -268,18 +252,5 @@ namespace UnityEngine
 
 		/// <summary>Assets that Resources can give here: text and ScriptableObjects (art and prefabs are not written).</summary>
 		static bool IsLoadableAssetType(Type t) => typeof(ScriptableObject).IsAssignableFrom(t) || typeof(TextAsset).IsAssignableFrom(t);
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		readonly Object loaded;
-
-		internal ResourceRequest(Object asset)
-		{
-			loaded = asset;
-			Complete();
-		}
-
-		public Object asset => loaded;
 	}
 }

@@ -11,10 +11,8 @@ namespace UnityEngine
 		float progressValue;
 		bool done;
 
-		public float progress => progressValue;
 		public bool isDone => done;
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 
 		public event Action<AsyncOperation> completed;
 
@@ -52,11 +50,7 @@ namespace UnityEngine.SceneManagement
 
 		public string name => sceneName;
 		public string path => sceneName == null ? "" : sceneName == "DontDestroyOnLoad" ? "" : SceneManager.Paths.TryGetValue(sceneName, out string p) ? p : "Assets/Scenes/" + sceneName + ".unity";
-		public int handle => handleValue;
-		public int buildIndex => SceneManager.BuildIndexOf(sceneName);
-		public bool isLoaded => loadedFlag && SceneManager.IsLoaded(this);
 		public bool IsValid() => handleValue != 0;
-		public int rootCount => GetRootGameObjects().Length;
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -90,9 +84,6 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Scene paths by name (set by the host, as the build settings list them); a scene not listed lies in Assets/Scenes/.</summary>
 		public static Dictionary<string, string> Paths { get; } = new Dictionary<string, string>();
 
-		/// <summary>Scene names in build order (optional, set by the host) for buildIndex and LoadScene(int).</summary>
-		public static List<string> BuildScenes { get; } = new List<string>();
-
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		public static event Action<Scene> sceneUnloaded;
 		public static event Action<Scene, Scene> activeSceneChanged;
@@ -118,14 +109,8 @@ namespace UnityEngine.SceneManagement
 		// New objects go to the scene being built, else to the active scene.
 		static Scene? building;
 		internal static Scene SceneForNewObjects() => building ?? active;
-		internal static bool IsLoaded(Scene s) => loaded.Contains(s) || s == dontDestroy;
-		internal static int BuildIndexOf(string name) => BuildScenes.IndexOf(name);
-
-		public static int sceneCount => loaded.Count;
-		public static int sceneCountInBuildSettings => BuildScenes.Count;
 
 		public static Scene GetActiveScene() => active;
-		public static Scene GetSceneAt(int index) => loaded[index];
 		public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
 		public static bool SetActiveScene(Scene scene)
@@ -150,18 +135,7 @@ namespace UnityEngine.SceneManagement
 			return s;
 		}
 
-		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
-		public static void LoadScene(string sceneName, LoadSceneMode mode)
-		{
-			EngineLoop.AtEndOfFrame(() => DoLoad(sceneName, mode));
-		}
-
-		public static void LoadScene(int sceneBuildIndex) => LoadScene(BuildScenes[sceneBuildIndex]);
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(BuildScenes[sceneBuildIndex], mode);
-
 		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(BuildScenes[sceneBuildIndex], LoadSceneMode.Single);
 
 		/// <summary>Progress goes up over a few frames to 0.9; then, once allowSceneActivation is true, the scene loads and the operation is done.</summary>
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -185,15 +159,6 @@ namespace UnityEngine.SceneManagement
 				});
 			};
 			EngineLoop.OnLateFrame += tick;
-			return op;
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			AsyncOperation op = new AsyncOperation();
-			Scene s = GetSceneByName(sceneName);
-			if (s.IsValid()) Unload(s);
-			op.Complete();
 			return op;
 		}
 

@@ -12,14 +12,6 @@ namespace UnityEngine
 		public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
 	}
 
-	public enum FullScreenMode
-	{
-		ExclusiveFullScreen = 0,
-		FullScreenWindow = 1,
-		MaximizedWindow = 2,
-		Windowed = 3
-	}
-
 	public static class Screen
 	{
 		static int w = 1920, h = 1080;
@@ -35,9 +27,7 @@ namespace UnityEngine
 
 		public static int width => w;
 		public static int height => h;
-		public static float dpi => 96f;
 		public static bool fullScreen { get => full; set => full = value; }
-		public static FullScreenMode fullScreenMode { get => full ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; set => full = value != FullScreenMode.Windowed; }
 		public static Resolution currentResolution => new Resolution { width = w, height = h, refreshRate = 60 };
 
 		public static void SetResolution(int width, int height, bool fullscreen)
@@ -46,9 +36,6 @@ namespace UnityEngine
 			h = height;
 			full = fullscreen;
 		}
-
-		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
-		public static void SetResolution(int width, int height, FullScreenMode mode) => SetResolution(width, height, mode != FullScreenMode.Windowed);
 	}
 
 	public enum CursorLockMode

@@ -20,16 +20,6 @@ namespace UnityEngine
 			return so;
 		}
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = asm.GetType(className);
-				if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-			}
-			return null;
-		}
-
 		// Awake and OnEnable, as Unity does when a ScriptableObject is created or loaded.
 		internal static void Register(ScriptableObject so)
 		{
@@ -40,8 +30,6 @@ namespace UnityEngine
 
 		/// <summary>Creates the instance without Awake/OnEnable, for the Resources loader to fill fields first.</summary>
 		internal static ScriptableObject CreateUnregistered(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
-
-		internal static void RegisterWithoutCallbacks(ScriptableObject so) { live.Add(so); }
 
 		internal static IEnumerable<ScriptableObject> Live() => live.ToArray();
 		internal static void Forget(ScriptableObject so) { live.Remove(so); }
@@ -69,8 +57,6 @@ namespace UnityEngine
 		}
 
 		public string text => content;
-		public byte[] bytes => data;
-		public long dataSize => data.Length;
 		public override string ToString() => content;
 	}
 }

@@ -14,19 +14,9 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
 		RGB24 = 3,
 		RGBA32 = 4,
-		ARGB32 = 5,
-		RGB565 = 7,
-		R16 = 9,
-		DXT1 = 10,
-		DXT5 = 12,
-		RGBA4444 = 13,
-		BGRA32 = 14,
-		RFloat = 18,
-		RGBAFloat = 20
+		RGB565 = 7
 	}
 
 	public class Texture : Object
@@ -282,14 +272,6 @@ namespace UnityEngine
 	// A texture the camera can draw into; here only its size is kept.
 	public class RenderTexture : Texture
 	{
-		public int depth;
-
-		public RenderTexture(int width, int height, int depth)
-		{
-			_width = width;
-			_height = height;
-			this.depth = depth;
-		}
 	}
 }
 

@@ -9,20 +9,8 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float timeSinceLevelLoad => time - levelLoadTime;
-		public static float realtimeSinceStartup => unscaledTime;
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => time;
-		public static float smoothDeltaTime => deltaTime;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		static float levelLoadTime;
-
-		public static float timeScale
-		{
-			get { return scale; }
-			set { scale = value < 0f ? 0f : value; }
-		}
 
 		internal static void BeginFrame(float frame)
 		{

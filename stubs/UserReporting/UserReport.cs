@@ -41,7 +41,6 @@ namespace Unity.Cloud.UserReporting
 		public int Height { get; set; }
 		// The PNG, base 64.
 		public string DataBase64 { get; set; }
-		public string DataIdentifier { get; set; }
 	}
 
 	public class UserReport
