@@ -156,11 +156,7 @@ public class ConventionTests : SaveScene
 				email.text = "visitor@example.com";
 				Assert.True(signUp.Interactable);
 				click(signUp);
-				for (int i = 0; i < 1000 && !thanks.activeSelf; i++)
-				{
-					System.Threading.Thread.Sleep(5);
-					EngineLoop.Step();
-				}
+				waitFor(() => thanks.activeSelf);
 				Assert.True(thanks.activeSelf);
 				Assert.False(form.activeSelf);
 

@@ -221,21 +221,11 @@ public class GameStateTests : SaveScene
 		return port;
 	}
 
-	// the server answers in its own time
-	static void wait(System.Func<bool> done)
-	{
-		for (int i = 0; i < 1000 && !done(); i++)
-		{
-			System.Threading.Thread.Sleep(5);
-			EngineLoop.Step();
-		}
-	}
-
 	static bool? connect(GameState state)
 	{
 		bool? connected = null;
 		state.StartCoroutine(WebAPI.Request.CheckConnection(ok => connected = ok));
-		wait(() => connected.HasValue);
+		waitFor(() => connected.HasValue);
 		return connected;
 	}
 
@@ -261,12 +251,12 @@ public class GameStateTests : SaveScene
 
 				string[] errors = null;
 				state.SubmitEmail("diver@example.com", (ok, e) => errors = e);
-				wait(() => errors != null);
+				waitFor(() => errors != null);
 				Assert.Empty(errors);
 				Assert.Equal(new[] { "diver@example.com" }, server.SignUps);
 				errors = null;
 				state.SubmitEmail("diver@example.com", (ok, e) => errors = e);
-				wait(() => errors != null);
+				waitFor(() => errors != null);
 				Assert.Equal(new[] { GameServer.Server.AlreadyAdded }, errors);
 			}
 		}

@@ -483,15 +483,6 @@ public class MetaTests : SaveScene
 		return (promo, email, signUp, status, never, remind);
 	}
 
-	static void waitFor(System.Func<bool> done)
-	{
-		for (int i = 0; i < 1000 && !done(); i++)
-		{
-			System.Threading.Thread.Sleep(5);
-			EngineLoop.Step();
-		}
-	}
-
 	[Fact]
 	public void TheSignUpPromoSendsAValidAddressAndOnceSignedUpIsNotShownAgain()
 	{

@@ -42,6 +42,16 @@ public abstract class Scene : System.IDisposable
 		info.SetValue(target, value);
 	}
 
+	/// <summary>Steps the engine until done, for what answers in its own time (the web server); gives up after 20 s.</summary>
+	protected static void waitFor(System.Func<bool> done)
+	{
+		for (int i = 0; i < 4000 && !done(); i++)
+		{
+			System.Threading.Thread.Sleep(5);
+			EngineLoop.Step();
+		}
+	}
+
 	/// <summary>A pointer click, as the event system sends it.</summary>
 	protected static void click(Component target) =>
 		ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
