@@ -189,6 +189,22 @@ public static class Player
 		return go;
 	}
 
+	/// <summary>The prefabs the assets name: what a dead enemy drops (SpawnManager.SpawnLoot), the container the loot drop
+	/// assets name (its look is art); and the subs', whose look is art too, so a blank placeholder stands at the map's
+	/// set-piece point for the objective's sub.</summary>
+	static void AssetPrefabs(Dictionary<string, GameObject> made)
+	{
+		var drop = new GameObject("Loot Drop");
+		drop.transform.SetParent(made["Prefabs"].transform);
+		drop.AddComponent<LootDrop>();
+		foreach (LootDropAsset asset in AssetFinder.AlLootDrops)
+			asset.Prefab = drop;
+		var sub = new GameObject("Sub");
+		sub.transform.SetParent(made["Prefabs"].transform);
+		foreach (SubAsset asset in AssetFinder.AllSubs)
+			asset.Prefab = sub;
+	}
+
 	// The title: the mission manager's map (its size only), the spots the crew stands on, the runner that wanders
 	// between them, and the crew's prefab. Its theme (ThemeAsset: art) is not written, so the room stays unthemed.
 	static void WireTitle(Dictionary<string, GameObject> made)
@@ -257,6 +273,7 @@ public static class Player
 		Set(manager, "enemyPrefab", CharacterPrefab(made, "Enemy", "Enemy"));
 		Set(manager, manager is PrologManager ? "theme" : "themeAsset", Resources.Load<ThemeAsset>("Themes/Assets/" + theme));
 		Set(made["ArenaManager"].GetComponent<ArenaManager>(), "playerPrefab", CharacterPrefab(made, "Player", "Player"));
+		AssetPrefabs(made);
 		if (manager is PrologManager)
 		{
 			var door = Inactive("Door", made);
@@ -285,14 +302,9 @@ public static class Player
 		Set(arena, "playerPrefab", CharacterPrefab(made, "Player", "Player", typeof(PlayerInput), typeof(FollowCommander)));
 		Set(arena, "enemyPrefab", CharacterPrefab(made, "Enemy", "Enemy", typeof(EnemyCommander)));
 		Set(arena, "turretPrefab", CharacterPrefab(made, "Turret", "Turret", typeof(EnemyCommander)));
-		// what a dead enemy drops (SpawnManager.SpawnLoot): the container the loot drop assets name (its look is art)
-		var drop = new GameObject("Loot Drop");
-		drop.transform.SetParent(made["Prefabs"].transform);
-		drop.AddComponent<LootDrop>();
-		foreach (LootDropAsset asset in AssetFinder.AlLootDrops)
-			asset.Prefab = drop;
+		AssetPrefabs(made);
 		made["Main Camera"].AddComponent<CameraFollow>();
-		Debug.Log("Player: " + SceneManager.GetActiveScene().name + " holds a 20x14 map without tiles, its spawn points, the character prefabs and the loot drop; no goal or exit prefab, no theme (art)");
+		Debug.Log("Player: " + SceneManager.GetActiveScene().name + " holds a 20x14 map without tiles, its spawn points, the character prefabs, the loot drop and the sub; no goal or exit prefab, no theme (art)");
 	}
 
 	// The tutorial arena: its enemies come in pods, one a group of enemy spawn points (the first two, then the rest).

@@ -25,6 +25,8 @@ public abstract class CutsceneMissionManager : MissionManagerStatic
     protected List<Character> bosses;
     protected List<Character> enemies;
     protected List<Character> npc;
+    // the cutscene's own mission is the current one while its scene lasts; the one before comes back after
+    private Mission previousMission;
 
     protected override void Awake()
     {
@@ -45,12 +47,15 @@ public abstract class CutsceneMissionManager : MissionManagerStatic
     {
         base.OnDisable();
         Events.instance.RemoveListener<CutsceneAnimateEvent>(onCutsceneAnimate);
+        GameState.CurrentMission = previousMission;
     }
 
     protected abstract void animate(string value);
 
     public override IEnumerator SetupMission()
     {
+        previousMission = GameState.CurrentMission;
+        GameState.CurrentMission = mission;
         players.AddRange(spawnCharacters(Cutscene.Team.Player));
         enemies.AddRange(spawnCharacters(Cutscene.Team.Enemy));
         bosses.AddRange(spawnCharacters(Cutscene.Team.Boss));
@@ -137,6 +142,7 @@ public abstract class CutsceneMissionManager : MissionManagerStatic
             {
                 character.Object.GetComponent<CharacterBattle>().IsInBattle = true;
             }
+            Events.instance.Raise(new JoinBattleEvent() { Pod = characters.ToList() });
         }
     }
 

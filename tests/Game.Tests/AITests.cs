@@ -11,6 +11,7 @@ public class AITests : SaveScene
 	[Fact]
 	public void AMissionLaunchedFromTheGameLoadsItsArenaWhereTheBattleStartsAndTheFirstTurnComes()
 	{
+		var errors = errorsLogged();
 		// the start, through the title to a new game at the base
 		Player.Boot(saves);
 		EngineLoop.StepUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Title", 3000);
@@ -37,6 +38,9 @@ public class AITests : SaveScene
 		Assert.Contains(turn, objective.Inventory.Team);
 		Assert.Equal(objective.Inventory.Team.Count, GameState.Team.Count(c => c.Object != null));
 		Assert.NotEmpty(ArenaManager.Enemies);
+		// the objective's sub waits at the map's set piece point (its look is art: a blank placeholder)
+		Assert.NotNull(GameObject.Find("Sub(Clone)"));
+		Assert.Empty(errors);
 
 		// the fog clears around the crew (FogOfWar); the enemies across the map are not seen
 		Assert.True(EngineLoop.StepUntil(() => mission.IsVisible(turn.Position), 300));

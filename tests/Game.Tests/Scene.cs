@@ -25,6 +25,20 @@ public abstract class Scene : System.IDisposable
 		unlisten.Add(() => Events.instance.RemoveListener(listener));
 	}
 
+	/// <summary>The errors and exceptions the game logs from now until the test ends.</summary>
+	protected List<string> errorsLogged()
+	{
+		var errors = new List<string>();
+		System.Action<string, LogType> log = (message, type) =>
+		{
+			if (type == LogType.Exception || type == LogType.Error)
+				errors.Add(message);
+		};
+		Debug.LogHook += log;
+		unlisten.Add(() => Debug.LogHook -= log);
+		return errors;
+	}
+
 	public virtual void Dispose()
 	{
 		unlisten.ForEach(remove => remove());

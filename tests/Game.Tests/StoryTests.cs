@@ -26,6 +26,7 @@ public class StoryTests : Scene
 	public void ANewGameWithTheTutorialPlaysTheIntroLinesAndThePrologueIntoTheBase()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "story-" + System.Guid.NewGuid().ToString("N"));
+		var errors = errorsLogged();
 		try
 		{
 			BootToTitle(data);
@@ -69,6 +70,9 @@ public class StoryTests : Scene
 			EngineLoop.StepUntil(() => Object.FindObjectOfType<PanelScreenManager>() != null && GameState.instance.SaveData.CurrentCutscene == "", 600);
 			Assert.Equal("", GameState.instance.SaveData.CurrentCutscene);
 			Assert.False(CutsceneManager.IsRunning);
+			// the prologue's shots counted for its own mission, which ends with its scenes
+			Assert.Empty(errors);
+			Assert.Null(GameState.CurrentMission);
 		}
 		finally
 		{
@@ -89,13 +93,7 @@ public class StoryTests : Scene
 	public void AGameLeftInAStoryCutsceneGoesOnThereAndItsEndOrAdvanceTakesTheCrewToTheBase()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "story-" + System.Guid.NewGuid().ToString("N"));
-		var errors = new List<string>();
-		System.Action<string, LogType> log = (message, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error)
-				errors.Add(message);
-		};
-		Debug.LogHook += log;
+		var errors = errorsLogged();
 		try
 		{
 			BootToTitle(data);
@@ -136,7 +134,6 @@ public class StoryTests : Scene
 		}
 		finally
 		{
-			Debug.LogHook -= log;
 			EngineLoop.Reset();
 			Directory.Delete(data, true);
 		}
