@@ -1,7 +1,7 @@
 // The start: plays the Unity player's part. It sets the data folders, makes "Start" the active scene, creates what each scene
 // holds (the game's own classes, from the table below: scenes themselves are not written), runs the player loop, and reads
 // standard input as the player's keyboard: an action name presses that Rewired action for one frame, `wait N` runs N frames,
-// `quit` (or the end of input) ends.
+// `quit` (or the end of input) ends. `--kiosk` starts the kiosk (convention) build.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,8 +15,8 @@ public static class Player
 	/// written "A+B" (scene names as the game's code names them).</summary>
 	public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 	{
-		// the managers that Loader instantiates, the game state, and the splash
-		{ "Start", new[] { "LoadingModal", "GameManager", "GameState", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "ConventionManager", "AchievementsManager", "StartUI" } },
+		// the managers that Loader instantiates, the game state, and the splash (the kiosk build's Loader adds ConventionManager)
+		{ "Start", new[] { "LoadingModal", "GameManager", "GameState", "SoundManager", "InputConsolidated", "PoolManager", "ScreenResolutionManager", "AchievementsManager", "StartUI" } },
 		{ "Title", new[] { "AstarPath", "TitleManager+SpawnManager" } },
 		{ "Intro", new[] { "AstarPath", "IntroManager+SpawnManager", "ArenaManager", "IntroCutsceneClick" } },
 		{ "Prolog", new[] { "AstarPath", "PrologManager+SpawnManager", "ArenaManager", "CutsceneManager" } },
@@ -48,8 +48,9 @@ public static class Player
 		{ "Arena_Tutorial", made => { WireArena(made); WireTutorial(made); } },
 	};
 
-	/// <summary>Sets the folders, opens the "Start" scene and creates its objects.</summary>
-	public static void Boot(string persistentDataPath)
+	/// <summary>Sets the folders, opens the "Start" scene and creates its objects; the kiosk (convention) build's also holds
+	/// ConventionManager, whose idle timer sends a player left alone to the Convention scene.</summary>
+	public static void Boot(string persistentDataPath, bool kiosk = false)
 	{
 		Resources.Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Directory.CreateDirectory(persistentDataPath);
@@ -59,12 +60,13 @@ public static class Player
 		foreach (string cutscene in new[] { "Intro", "Prolog", "Prolog2", "00_scrambler", "04_assemble_key", "06_finale" })
 			SceneManager.Paths[cutscene] = "Assets/Scenes/Cutscenes/" + cutscene + ".unity";
 		SceneManager.SetActiveSceneByName("Start");
-		Populate("Start");
+		Populate("Start", kiosk ? "ConventionManager" : null);
 	}
 
-	/// <summary>Adds the objects the named scene holds; a scene not in the table holds what its kind holds. As a scene
-	/// file does, all objects are made and wired first and woken (Awake, OnEnable) after, in the table's order.</summary>
-	public static void Populate(string scene)
+	/// <summary>Adds the objects the named scene holds (and the extra class, when one is given); a scene not in the table holds
+	/// what its kind holds. As a scene file does, all objects are made and wired first and woken (Awake, OnEnable) after, in the
+	/// table's order.</summary>
+	public static void Populate(string scene, string extra = null)
 	{
 		string key = Scenes.ContainsKey(scene) ? scene : scene.Contains("Arena") ? "Arena" : null;
 		if (key == null)
@@ -78,7 +80,7 @@ public static class Player
 		camera.AddComponent<Camera>();
 		Inactive("EventSystem", made).AddComponent<UnityEngine.EventSystems.EventSystem>();
 		var classes = new List<GameObject>();
-		foreach (string entry in Scenes[key])
+		foreach (string entry in extra == null ? Scenes[key] : Scenes[key].Append(extra))
 		{
 			string[] names = entry.Split('+');
 			GameObject go = Inactive(names[0], made);
@@ -355,8 +357,10 @@ public static class Player
 
 	public static int Main(string[] args)
 	{
+		bool kiosk = args.Contains("--kiosk");
+		args = args.Where(a => a != "--kiosk").ToArray();
 		string data = args.Length > 0 ? args[0] : Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".subgame");
-		Boot(data);
+		Boot(data, kiosk);
 		Run(Console.In);
 		Console.WriteLine("Player: stopped at frame " + Time.frameCount + " in scene " + SceneManager.GetActiveScene().name);
 		return 0;

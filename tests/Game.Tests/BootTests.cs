@@ -22,6 +22,8 @@ public class BootTests : Scene
 
 			Assert.Equal("Title", SceneManager.GetActiveScene().name);
 			Assert.NotNull(Object.FindObjectOfType<TitleManager>());
+			// the kiosk's idle timer is the kiosk build's only
+			Assert.Null(Object.FindObjectOfType<ConventionManager>());
 			// the crew: three mercs, each a character on one of the title's spawn points
 			var crew = Object.FindObjectsOfType<CharacterBattle>().Where(c => c.CompareTag("Player")).ToArray();
 			Assert.Equal(3, crew.Length);

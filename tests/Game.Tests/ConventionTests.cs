@@ -239,30 +239,30 @@ public class ConventionTests : SaveScene
 	}
 
 	[Fact]
-	public void AnIdleKioskPlaysItsVideoAndAMissionLeftIdleGoesBackToTheKiosk()
+	public void TheKioskStartLeftIdleGoesToTheKioskSceneWhereItsVideoPlaysTillTheMouseMoves()
 	{
-		SceneManager.SetActiveSceneByName("Convention");
-		Make<ConventionManager>();
 		var videos = new List<bool>();
 		var scenes = new List<string>();
 		listen<ConventionVideoEvent>(e => videos.Add(e.Show));
 		listen<LoadSceneEvent>(e => scenes.Add(e.Name));
+		// the kiosk start: its splash goes on to the title; 150 s without the mouse, the kiosk's scene is loaded
+		Player.Boot(saves, kiosk: true);
+		EngineLoop.Step(149 * 60);
+		Assert.Equal("Title", SceneManager.GetActiveScene().name);
+		Assert.DoesNotContain("Convention", scenes);
+		EngineLoop.Step(2 * 60);
+		Assert.Equal("Convention", scenes.Last());
+		Assert.True(EngineLoop.StepUntil(() => SceneManager.GetActiveScene().name == "Convention", 600));
 
+		// there, still idle, the video plays; the mouse stops it, and 30 s more idle plays it again
+		Assert.True(videos.Last());
+		Rewired.ReInput.Feed.SetAxis("Mouse Horizontal", 1f);
+		EngineLoop.Step();
+		Rewired.ReInput.Feed.SetAxis("Mouse Horizontal", 0f);
+		Assert.False(videos.Last());
 		EngineLoop.Step(29 * 60);
-		Assert.Empty(videos);
+		Assert.False(videos.Last());
 		EngineLoop.Step(2 * 60);
 		Assert.True(videos.Last());
-		Input.SetAxis("Mouse X", 1f);
-		EngineLoop.Step();
-		Input.SetAxis("Mouse X", 0f);
-		Assert.False(videos.Last());
-		videos.Clear();
-
-		SceneManager.SetActiveSceneByName("Arena_Floating");
-		EngineLoop.Step(149 * 60);
-		Assert.Empty(scenes);
-		EngineLoop.Step(2 * 60);
-		Assert.Equal("Convention", scenes.First());
-		Assert.Empty(videos);
 	}
 }

@@ -14,6 +14,8 @@ public abstract class Scene : System.IDisposable
 	{
 		EngineLoop.Reset();
 		DG.Tweening.DOTween.KillAll();
+		// a test that ends on a loading screen (Base, Convention) leaves the game's input restricted, a static: each test starts without
+		typeof(InputConsolidated).GetField("isInputRestricted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 	}
 
 	// this test's own listeners, taken off the game's (static) event hub when it ends
