@@ -294,6 +294,7 @@ public class AnimationController : StateController<AnimationController.State>, I
         GameEvents.Events.instance.AddListener<GameEvents.TurretActivatedEvent>(new GameEvents.Events.EventDelegate<GameEvents.TurretActivatedEvent>(this.onTurretActivated));
         GameEvents.Events.instance.AddListener<GameEvents.HideCharacterEvent>(new GameEvents.Events.EventDelegate<GameEvents.HideCharacterEvent>(this.onHideCharacter));
         GameEvents.Events.instance.AddListener<GameEvents.MoveToEvent>(new GameEvents.Events.EventDelegate<GameEvents.MoveToEvent>(this.onMoveTo));
+        GameEvents.Events.instance.AddListener<GameEvents.ReloadEvent>(new GameEvents.Events.EventDelegate<GameEvents.ReloadEvent>(this.onReload));
     }
 
     private void OnDisable()
@@ -322,6 +323,7 @@ public class AnimationController : StateController<AnimationController.State>, I
         GameEvents.Events.instance.RemoveListener<GameEvents.TurretActivatedEvent>(new GameEvents.Events.EventDelegate<GameEvents.TurretActivatedEvent>(this.onTurretActivated));
         GameEvents.Events.instance.RemoveListener<GameEvents.HideCharacterEvent>(new GameEvents.Events.EventDelegate<GameEvents.HideCharacterEvent>(this.onHideCharacter));
         GameEvents.Events.instance.RemoveListener<GameEvents.MoveToEvent>(new GameEvents.Events.EventDelegate<GameEvents.MoveToEvent>(this.onMoveTo));
+        GameEvents.Events.instance.RemoveListener<GameEvents.ReloadEvent>(new GameEvents.Events.EventDelegate<GameEvents.ReloadEvent>(this.onReload));
 	}
 
 	private void Start()
@@ -633,7 +635,7 @@ public class AnimationController : StateController<AnimationController.State>, I
 		}
 
 		CoverGrouping characterCoverGroup = CoverGrouping.New(character);
-		Cover coverInDirection = characterCoverGroup.GetCoverInDirection(facing);
+		Cover coverInDirection = characterCoverGroup.GetCoverInDirection(Utils.GetNormalizedDirection(direction));
 
 		if (coverInDirection != null && coverInDirection.Type != CoverType.None)
 		{
