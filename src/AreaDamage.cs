@@ -42,14 +42,14 @@ public class AreaDamage : IEntity {
 	public string Name { get { return Attacker.Name; } }
 	public Sprite Avatar { get { return null; } }
 
-	public int Attack { get { return weapon.Attack; } }
-	public int Critical { get { return weapon.Critical; } }
+	public int Attack { get { return Weapon.Attack; } }
+	public int Critical { get { return Weapon.Critical; } }
 	public int Armor { get { return 0; } }
 	public int Strength { get { return 0; } }
 	public int Dexterity { get { return 0; } }
 	public int Agility { get { return 0; } }
 	public int Speed { get { return 0; } }
-	public float Range { get { return weapon.AreaAttackRange; } }
+	public float Range { get { return Weapon.AreaAttackRange; } }
 	
 	public bool IsVisible { get { return true; } set { } }
 	public bool IsDefending { get { return false; } set { } }
