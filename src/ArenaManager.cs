@@ -444,6 +444,7 @@ public class ArenaManager : MonoBehaviour {
 			}
 			yield return new WaitForSeconds(0.1f);
 			Character toShow = sightedQueue.Where(c => c.IsVisible && !c.Dead).OrderByDescending(c => (GameState.instance.IsNewEnemy(c) ? 100 : 0) + c.Level).FirstOrDefault();
+			if (sightedBy == null || toShow == null) isShowingPod = false;
 			if (sightedBy != null && toShow != null) {
 				Events.instance.Raise(new CinematicEvent() {
 					Cinematic = new Cinematic() {
@@ -526,7 +527,7 @@ public class ArenaManager : MonoBehaviour {
 	}
 
 	private void onCheckEnemyPodAlerted(CheckEnemyPodAlertedEvent e) {
-		if (e.Character.CompareTag("Player") && Utils.PercentChance(100)) {
+		if (e.Character.CompareTag("Player") && enemyPods != null && Utils.PercentChance(100)) {
 			foreach (EnemyPod pod in enemyPods) {
 				if (!pod.Activated && !pod.Dispersed) {
 					foreach (Character enemy in pod.Characters) {
