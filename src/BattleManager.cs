@@ -685,6 +685,10 @@ public class BattleManager : StateController<BattleManager.BattleMgrPhase>
             battleQueue.AddFirst(e.Character);
             e.Character.WasDead = true;
         }
+        else if (e.Character != activePlayer)
+        {
+            battleQueue.AddLast(e.Character);
+        }
 
         if (Participants.Contains(e.Character) == false)
         {
