@@ -209,8 +209,10 @@ public class BattleQueue : ItemGrid
         //clear
         foreach (Transform transform in parent)
         {
-            Destroy(transform.gameObject);
+            if (transform.gameObject != hiddenEnemy)
+                Destroy(transform.gameObject);
         }
+        reusableCards.Clear();
 
         foreach (Character kernel in GameState.Team)
         {
