@@ -250,7 +250,7 @@ public class BugReportForm : MonoBehaviour {
 			}
 		}, delegate ( bool success, UserReport br2 ) {
 			this.onClickCancel();
-			this.StartCoroutine( ShowSuccess() );
+			this.StartCoroutine( success ? ShowSuccess() : ShowError() );
 		} );
 	}
 
