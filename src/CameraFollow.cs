@@ -13,7 +13,7 @@ public class CameraFollow : MonoBehaviour
 	{
 		get
 		{
-			return new Bounds(new Vector3(base.transform.position.x, base.transform.position.y, 0f), new Vector3(this.cam.orthographicSize * ScreenResolutionManager.CurrentAspect, this.cam.orthographicSize, 0f));
+			return new Bounds(new Vector3(base.transform.position.x, base.transform.position.y, 0f), new Vector3(this.cam.orthographicSize * ScreenResolutionManager.CurrentAspect * 2f, this.cam.orthographicSize * 2f, 0f));
 		}
 	}
 
