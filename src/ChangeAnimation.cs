@@ -98,7 +98,7 @@ public class ChangeAnimation : MonoBehaviour, ICharacter, FogSystem.IFogClipped
 
   void onReplaceEquipment(GameEvents.ReplaceEquipmentEvent e)
   {
-    if(character == e.Character)
+    if((character == e.Character) && ((null != e.ToAdd) || ((null != e.ToRemove) && (e.ToRemove.Type == type))))
     {
       equipItem(e.ToAdd);
     }
@@ -119,12 +119,13 @@ public class ChangeAnimation : MonoBehaviour, ICharacter, FogSystem.IFogClipped
       item = e;
       isEnabled = (item.Sprites.Length > 0);
       sprites = new Dictionary<string, Sprite>();
+      frameHashes = new Dictionary<int, string>();
       foreach(Sprite s in item.Sprites) {
         sprites.Add(s.name, s);
       }
       updateSprite();
     }
-    else if(e.Type == type) {
+    else if((null == e) || (e.Type == type)) {
       item = null;
       isEnabled = false;
     }
@@ -199,7 +200,7 @@ public class ChangeAnimation : MonoBehaviour, ICharacter, FogSystem.IFogClipped
       coll.enabled = !isClipped;
     }
 
-    int currentFrameHash = sr.sprite.GetHashCode();
+    int currentFrameHash = (null != sr.sprite) ? sr.sprite.GetHashCode() : 0;
 
     if(isEnabled && item != null && 
       item.Sprites != null && item.Sprites.Length != 0 && 
