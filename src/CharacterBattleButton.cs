@@ -37,8 +37,8 @@ public class CharacterBattleButton : ButtonUI, ICharacter
         }
         set
         {
-            Active = value;
-            Interactable = value;
+            Active = Active && !value;
+            Interactable = !value;
             _disabled = value;
         }
     }
