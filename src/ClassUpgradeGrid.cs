@@ -60,6 +60,8 @@ public class ClassUpgradeGrid : ItemGrid
 
     public void SetClasses(List<CharacterClass> klasses)
     {
+        clearGrid(false);
+
         classes = new List<CharacterClass>();
 
         foreach (var c in klasses)
