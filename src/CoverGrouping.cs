@@ -154,7 +154,7 @@ public class CoverGrouping
 
     public int GetAverageCover()
     {
-        if (allCover.Count > 0)
+        if (allCover != null && allCover.Count > 0)
         {
             return Mathf.RoundToInt(allCover.Select(c => c.AverageCoverUtilization).Sum() / allCover.Count);
         }
