@@ -107,7 +107,10 @@ public class CutsceneManager : MonoBehaviour {
                 if (line.Camera == CameraFollow.State.Pan) {
                     Events.instance.Raise(new FocusOnEvent() { Location = getPoint(line.Speaker), PanTime = line.PanTime, OverrideManual = true });
                 } else if (line.Camera == CameraFollow.State.Follow) {
-                    Events.instance.Raise(new FocusOnEvent() { Target = getCharacter(line.Speaker).Object.transform, OverrideManual = true });
+                    Character followed = getCharacter(line.Speaker);
+                    if (followed != null && followed.Object != null) {
+                        Events.instance.Raise(new FocusOnEvent() { Target = followed.Object.transform, OverrideManual = true });
+                    }
                 }
 
                 if (line.Face != null && line.Face.Team != Cutscene.Team.None) {
