@@ -68,7 +68,11 @@ public abstract class CutsceneMissionManager : MissionManagerStatic
         Events.instance.Raise(new ShowCutsceneEvent() { Mission = this.mission });
     }
 
-    protected override void startBattle() { }
+    // no battle starts; the crew joins the cutscene's own mission once the board is set up, as in MissionManager.startBattle
+    protected override void startBattle()
+    {
+        Events.instance.Raise(new JoinBattleEvent() { Pod = players.ToList() });
+    }
     protected override void spawnEnemies() { }
     protected override void spawnTeam() { }
 
@@ -124,7 +128,7 @@ public abstract class CutsceneMissionManager : MissionManagerStatic
                 break;
         }
         Events.instance.Raise(new RegisterCutsceneCharactersEvent() { Characters = characters, Team = team });
-        activateCharacters(team);
+        activateCharacters(team, characters);
         return characters;
     }
 
@@ -133,16 +137,14 @@ public abstract class CutsceneMissionManager : MissionManagerStatic
         return team != Cutscene.Team.NPC || activateNPC;
     }
 
-    protected void activateCharacters(Cutscene.Team team)
+    protected void activateCharacters(Cutscene.Team team, IEnumerable<Character> characters)
     {
         if (shouldActivate(team))
         {
-            var characters = getTeam(team);
             foreach (var character in characters)
             {
                 character.Object.GetComponent<CharacterBattle>().IsInBattle = true;
             }
-            Events.instance.Raise(new JoinBattleEvent() { Pod = characters.ToList() });
         }
     }
 
