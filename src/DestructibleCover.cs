@@ -78,7 +78,10 @@ public class DestructibleCover : Environment
             if (_explosion == null && entity != null)
             {
                 _explosion = GetComponent<Explosion>();
-                _explosion.SetEntity(entity);
+                if (_explosion != null)
+                {
+                    _explosion.SetEntity(entity);
+                }
             }
             return _explosion;
         }
