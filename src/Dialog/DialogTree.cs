@@ -91,9 +91,9 @@ namespace Dialog
             {
                 DialogLine line = branches[branchIndex].Dialog[lineIndex];
                     line.DisplayOptions = filterOptions(line.Options);
-                if (line.Function == "random")
+                if (line.Function == "random" && line.DisplayOptions.Length > 0)
                 {
-                    branches[branchIndex].Dialog[lineIndex].DisplayOptions = getRandomOption(line.Options);
+                    branches[branchIndex].Dialog[lineIndex].DisplayOptions = getRandomOption(line.DisplayOptions);
                 }
                 // if the dialog line has no available options, present default options
                 else if (line.DisplayOptions == null || line.DisplayOptions.Length == 0)
