@@ -25,7 +25,7 @@ public class DifficultyButton : MissionLauncherButton
     if (currentFaction != Character.Faction.Human && currentMissionAsset != null)
     {
       var factionMatches = getEnemyStatus(currentFaction, difficulty);
-      var difficultyIsAllOrMatches = (currentMissionAsset != null && (currentMissionAsset.Difficulty == Mission.Difficulty.None || currentMissionAsset.Difficulty == currentDifficulty));
+      var difficultyIsAllOrMatches = (currentMissionAsset != null && (currentMissionAsset.Difficulty == Mission.Difficulty.None || currentMissionAsset.Difficulty == difficulty));
       Interactable = factionMatches && difficultyIsAllOrMatches;
 
       if (Selected && !Interactable)
