@@ -363,7 +363,7 @@ public class Door : Environment, IInteractable {
 	private void setLightSpriteColor () {
 
 		if (lightSprite != null) {
-			lightSprite.color = unlockable.IsUnlocked ? GameColors.BlueBright : GameColors.BrightRed;
+			lightSprite.color = (unlockable == null || unlockable.IsUnlocked) ? GameColors.BlueBright : GameColors.BrightRed;
 		}
 	}
 }
