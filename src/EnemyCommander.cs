@@ -116,7 +116,7 @@ public class EnemyCommander : MonoBehaviour, IUserInput, ICharacter {
 	void setNextPatrolWaypoint() {
 		if (isPatrolling && !battle.IsInBattle && patrolPath.Count > 0) {
 			var options = Enumerable.Range(0, patrolPath.Count).Where(p => p != patrolIndex).ToArray();
-			patrolIndex = options[UnityEngine.Random.Range(0, options.Length)];
+			patrolIndex = options.Length > 0 ? options[UnityEngine.Random.Range(0, options.Length)] : patrolIndex;
 			GameEvents.Events.instance.Raise(new GameEvents.MoveToLocationEvent() { Location = patrolPath.ElementAt(patrolIndex), Character = character, Speed = 2f, OnComplete = () => {
 				DOVirtual.DelayedCall(0.5f, () => { if (!isDestroyed) setNextPatrolWaypoint(); });
 			} });
@@ -208,8 +208,10 @@ public class EnemyCommander : MonoBehaviour, IUserInput, ICharacter {
 		isGettingMove = true;
 
 		var hitChances = AIUtil.GetCachedEnemyHitChance(character, character.Position).Values;
-		if (!hitChances.Any())
+		if (!hitChances.Any()) {
+			isGettingMove = false;
 			yield break;
+		}
 
 		var getMove_timer = Stopwatch.StartNew();
 		var options = new List<WalkOption>();
