@@ -475,7 +475,7 @@ public class Equipment : IEquipment, IStats, IDisplay, IPurchaseable, ISerializa
     {
         for (int i = 0; i < AssetFinder.AllEquipment.Length; i++)
         {
-            if (AssetFinder.AllEquipment[i].ID == filename)
+            if (AssetFinder.AllEquipment[i].ID == id)
             {
                 this.Asset = AssetFinder.AllEquipment[i];
                 break;
