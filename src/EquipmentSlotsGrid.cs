@@ -24,6 +24,8 @@ public class EquipmentSlotsGrid : ItemGrid
 
     public void SetEquipment( List<IEquipment> equipment )
     {
+        clearGrid( false );
+
         foreach( IEquipment e in equipment )
         {
             addSlot( e.Type, e );
