@@ -11,13 +11,22 @@ public class FishSpawner : MonoBehaviour
     {
         if (boundingObjects != null && bounds.extents == Vector3.zero)
         {
+            bool hasBounds = false;
             foreach (var b in boundingObjects)
             {
                 if (b == null) continue;
                 var renderer = b.GetComponent<Renderer>();
                 if (renderer != null)
                 {
-                    bounds.Encapsulate(renderer.bounds);
+                    if (hasBounds)
+                    {
+                        bounds.Encapsulate(renderer.bounds);
+                    }
+                    else
+                    {
+                        bounds = renderer.bounds;
+                        hasBounds = true;
+                    }
                 }
             }
 
