@@ -251,6 +251,7 @@ public class FogOfWar : MonoBehaviour {
 
         if(GameState.CurrentMission == null || GameState.CurrentMission.TacticalCompleted) {
             Debug.LogWarning("no current mission so can't clear fog");
+            isClearRunning = false;
             yield break;
         } 
 
