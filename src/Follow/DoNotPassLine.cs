@@ -32,7 +32,7 @@ namespace Follow
 
         public bool HasAnyOptionsOnCorrectSideOfLine(IEnumerable<WalkOption> options)
         {
-            return options == null || !options.Any(o => plane.GetSide(o.TilePos));
+            return options == null || options.Any(o => plane.GetSide(o.TilePos));
         }
 
         public float GetDistanceToPoint(IEnumerable<WalkOption> options, Vector3 point)
