@@ -86,7 +86,7 @@ namespace Follow
                     }
                 }
                 yield return owner.StartCoroutine(selected.ComputeMoves());
-                IMoveOption option = selected.OrderBy(a => a.Move != null ? a.Move.Path.vectorPath.Count : 0).FirstOrDefault();
+                IMoveOption option = selected.OrderBy(a => a.Move != null ? a.Move.Path.vectorPath.Count : int.MaxValue).FirstOrDefault();
                 if (character.CanMove && option != null && option.Move != null)
                 {
                     // We found a candidate move - do it
