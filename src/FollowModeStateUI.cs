@@ -42,6 +42,7 @@ public class FollowModeStateUI : MonoBehaviour
 		}
 		else {
 			GameState.FollowModeEnabled = !GameState.FollowModeEnabled;
+			GameEvents.Events.instance.Raise(new GameEvents.SyncFollowModeEvent());
 		}
 		updateButtonState();
 	}
