@@ -63,7 +63,7 @@ namespace GameEvents
 						Type = MoveType.Attack,
 						ActionType = global::Move.Action.Turn,
 						TargetCharacter = Target,
-						Target = TargetLocation,
+						Target = Target != null ? Target.Object.transform.position : targetLocation,
 						Weapon = Attacker.Weapon
 					};
 				}
