@@ -118,7 +118,7 @@ namespace GameEvents {
                     var attacker = Attacker as Character;
                     if (attacker != null && attacker.IsEnemyCharacter && Balancing.CanEnemyCritical && Utils.PercentChance (summary.HitChance.GetCriticalChance ())) {
                         summary.Result = AttackResult.Critical;
-                    } else if (Utils.PercentChance (summary.HitChance.GetCriticalChance ())) {
+                    } else if (!(attacker != null && attacker.IsEnemyCharacter) && Utils.PercentChance (summary.HitChance.GetCriticalChance ())) {
                         summary.Result = AttackResult.Critical;
                     } else {
                         summary.Result = AttackResult.Hit;
