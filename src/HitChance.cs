@@ -359,17 +359,30 @@ public class HitChance
             Dictionary<Vector3, int> chances = new Dictionary<Vector3, int>();
             foreach(Vector3 temp in attackNode.SurroundingNodesFree)
             {
+                altAttackLocation = temp;
+                clearLocationCache();
                 int hitChance = getTempHitChance();
                 chances.Add(temp, hitChance);
             }
             altAttackLocation = null;
+            clearLocationCache();
             KeyValuePair<Vector3, int> max = chances.OrderByDescending(h => h.Value).FirstOrDefault();
             if(max.Value > 0)
             {
-                AttackLocation = max.Key;
+                altAttackLocation = max.Key;
+                clearLocationCache();
             }
         }
         return getTempHitChance();
+    }
+
+    private void clearLocationCache()
+    {
+        _distance = null;
+        _hasLineOfSight = null;
+        _isViewReallyObstructed = null;
+        cover = null;
+        coverGroup = null;
     }
 
     int getTempHitChance()
