@@ -286,7 +286,7 @@ public class InputConsolidated : MonoBehaviour
 		{
 			dragging = true;
 		}
-		if (dragging && !isClickingMouse(index))
+		if (!isClickingMouse(index))
 		{
 			dragging = false;
 			mouseClickStart = null;
