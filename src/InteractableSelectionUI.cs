@@ -18,7 +18,7 @@ public class InteractableSelectionUI : SelectionUI
             if(InputConsolidated.IsButtonDown("Toggle Outline")) {
                 toggleOutline(true);
             }
-            if(InputConsolidated.IsButtonDown("Toggle Outline")) {
+            if(InputConsolidated.IsButtonUp("Toggle Outline")) {
                 toggleOutline(false);
             }
         }
