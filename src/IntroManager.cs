@@ -155,6 +155,7 @@ public class IntroManager : MissionManagerStatic
 			SoundManager.PlayClip(SoundEffects.Type.TextCrawl);
 
 			this.isLineDisplaying = true;
+			var shownIndex = this.lineIndex;
 
 			for (var i = 0; i < this.lineDisplay.textInfo.characterCount; i++)
 			{
@@ -192,7 +193,10 @@ public class IntroManager : MissionManagerStatic
 			yield return new WaitForSeconds(3.0f);
 
 			this.lineDisplay.maxVisibleCharacters = 0;
-			this.onClick();
+			if (this.lineIndex == shownIndex)
+			{
+				this.onClick();
+			}
 		}
 	}
 
