@@ -41,7 +41,13 @@ public class MapManager : MonoBehaviour
 		}
 		if (hoverLineParent == null)
 		{
-			hoverLineParent = lineParent;
+			RectTransform hover = new GameObject("HoverLines", typeof(RectTransform)).GetComponent<RectTransform>();
+			hover.SetParent(lineParent, false);
+			hover.anchorMin = Vector2.zero;
+			hover.anchorMax = Vector2.one;
+			hover.offsetMin = Vector2.zero;
+			hover.offsetMax = Vector2.zero;
+			hoverLineParent = hover;
 		}
 	}
 
