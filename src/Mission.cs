@@ -1848,7 +1848,7 @@ public class Mission : ISerializable, IDisplay, IScreenNode, IRoomElements, ISce
     {
         get
         {
-           return lightColor == null ? theme.Asset.LightColor : lightColor.Value;
+           return lightColor == null ? Theme.Asset.LightColor : lightColor.Value;
         }
     }
 
