@@ -41,7 +41,7 @@ public class MissionEncounter : IDisplay {
 
   public List<Character> Team {
     get { return _team == null ? GameState.Team : _team; }
-    set { }
+    set { _team = value; }
   }
 
   Scenario scenario;
@@ -274,6 +274,8 @@ public class MissionEncounter : IDisplay {
         Debug.LogFormat("available outcomes {0}", options.Count());
         if (options.Count() == 1) {
           _outcome = options.First();
+          if (_outcome.After == null && CurrentScript.After != null)
+            _outcome.After = CurrentScript.After;
           return _outcome;
         }
 
