@@ -1078,7 +1078,7 @@ public abstract class MissionManager : MonoBehaviour, IMission
             points = points.Where(s => s.IsClipped);
         }
 
-        if (points.Count() == 0)
+        if (clipped && points.Count() == 0)
         {
             return getAllSpawnPoints(tag, false);
         }
