@@ -249,7 +249,7 @@ public class MissionReward : IDisplay, ISerializable, IPurchaseable
         {
             return Credits == other.Credits;
         }
-        if (QuestItem != null)
+        if (QuestItem != null && other.QuestItem != null)
         {
             return QuestItem.ID == other.QuestItem.ID;
         }
