@@ -260,6 +260,7 @@ public class MissionRewardUtils
                     amount = Mathf.Clamp(Mathf.RoundToInt(GameState.CurrentObjective.Inventory.Credits * UnityEngine.Random.Range(0.09f, 0.11f)), 20, 999);
                     break;
             }
+            amount *= (int)Mission.DifficultyLevel;
             if (GameState.CurrentObjective != null)
             {
                 amount = Mathf.Clamp(amount, 0, GameState.CurrentObjective.Inventory.Credits);
@@ -280,7 +281,7 @@ public class MissionRewardUtils
                     break;
             }
         }
-        return amount * (int)Mission.DifficultyLevel * (sign == OutcomeSign.Negative ? -1 : 1);
+        return sign == OutcomeSign.Negative ? -amount : amount * (int)Mission.DifficultyLevel;
     }
 
     public List<IPurchaseable> GetStoreItems()
