@@ -213,7 +213,7 @@ public class Move
                     return ((Mover.MovesLeft >= RequiredMoves && !NoChanceToHit && Mover.Weapon.AmmoLeft > 0 && Mover.CanFire())
                         || Mover.Overwatch);
                 case MoveType.Item:
-                    return Mover.MovesLeft >= RequiredMoves && Item != null;
+                    return Item != null && Mover.MovesLeft >= RequiredMoves;
                 default:
                     return Mover.MovesLeft >= RequiredMoves;
             }
