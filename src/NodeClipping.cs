@@ -69,7 +69,7 @@ public class NodeClipping : MonoBehaviour, IFogClipped
                 hasBeenSeen = true;
                 Events.instance.Raise(new NodeVisibleEvent() { Node = this.node });
             }
-            else if (clipped && hasBeenSeen)
+            else if (!clipped && value && hasBeenSeen)
             {
 
                 // node has been rehidden after being visible
