@@ -15,6 +15,7 @@ public class NotificationButtons : MonoBehaviour
 
 	int levelUpCount;
 	int equipmentFoundCount;
+	bool hiddenForNoObjective;
 
 	void Awake()
 	{
@@ -66,9 +67,15 @@ public class NotificationButtons : MonoBehaviour
 			if (GameState.CurrentObjective == null)
 			{
 				levelUpButton.gameObject.SetActive(false);
+				hiddenForNoObjective = true;
 			}
 			else 
 			{
+				if (hiddenForNoObjective)
+				{
+					hiddenForNoObjective = false;
+					levelUpButton.gameObject.SetActive(true);
+				}
 				yield return null;
 				if (levelUpCount != GameState.Team.Where(c => c.IsLevelUp).Count())
 				{
