@@ -346,7 +346,7 @@ public class Objective : ISerializable, IDisplay {
         Inventory.DepositCredits(money);
         if (Inventory.Sub == null && GameState.SubRentals.Count > 2) {
             Debug.Log("add best sub");
-            var sub = GameState.SubRentals.Where(s => s.CostRent < Inventory.Credits).Last();
+            var sub = GameState.SubRentals.Where(s => s.CostRent < Inventory.Credits).LastOrDefault();
             Inventory.AddSub(sub);
         }
         else if (Inventory.Sub == null && GameState.SubRentals.Count == 2) {
