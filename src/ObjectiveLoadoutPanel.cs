@@ -471,7 +471,7 @@ public class ObjectiveLoadoutPanel : ScreenManager<ObjectiveLoadoutPanel.Screen>
 			}
 
 			// if renting a sub, make sure they have enough credits
-			if (!e.Sub.IsRented || (e.Sub.IsRented && e.Sub.CostRent <= objective.SpendLeft || e.Sub.GetStatValue(PlayerStat.Type.TeamSize) <= objective.Inventory.Team.Count))
+			if (!e.Sub.IsRented || (e.Sub.IsRented && e.Sub.CostRent <= objective.SpendLeft && e.Sub.GetStatValue(PlayerStat.Type.TeamSize) >= objective.Inventory.Team.Count))
 			{
 				objective.Inventory.AddSub(e.Sub);
 				loadoutBox.SendMessage("SetCharacters", objective.Inventory.Team);
