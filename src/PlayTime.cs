@@ -21,6 +21,7 @@ public class PlayTime {
 
         playStopWatch.Stop();
         actualTime += playStopWatch.ElapsedMilliseconds;
+        playStopWatch.Reset();
     }
 
     public void Resume() {
