@@ -73,12 +73,12 @@ public class PlayerStateDisplay : MonoBehaviour
 
     private void Start()
     {
-        if (sub) sub.SendMessage("SetSub", GameState.CurrentObjective.Inventory.Sub);
+        if (sub && GameState.CurrentObjective != null) sub.SendMessage("SetSub", GameState.CurrentObjective.Inventory.Sub);
     }
 
     private void onEarnExperience(EarnExperienceEvent e)
     {
-        if (characterCards.ContainsKey(e.Character))
+        if (characterCards != null && characterCards.ContainsKey(e.Character))
         {
             showReduction(characterCards[e.Character], e.Experience);
         }
