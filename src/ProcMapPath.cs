@@ -112,7 +112,7 @@ public class ProcMapPath
         while (!end.Equals(start))
         {
             path.Add(end);
-            end = cameFrom[end];
+            if (!cameFrom.TryGetValue(end, out end)) return new List<Vector2>();
         }
 
         path.Add(start);

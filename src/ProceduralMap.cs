@@ -93,7 +93,12 @@ public class ProceduralMap
 			{
 				try
 				{
-					mapGraph.GetShortestPath(start_room.MapCoordinate.Value, kvp.Key);
+					if (mapGraph.GetShortestPath(start_room.MapCoordinate.Value, kvp.Key).Count == 0)
+					{
+						Debug.LogWarningFormat("No path between {0} and {1}", start_room.MapCoordinate.Value, kvp.Key);
+						is_valid = false;
+						break;
+					}
 				}
 				catch (System.NullReferenceException)
 				{
