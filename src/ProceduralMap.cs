@@ -650,7 +650,7 @@ public class ProceduralMap
 		}
 		if (GetRooms(type).Count() < count)
 		{
-			createRooms(type, Scenario.SpawnPattern.Random, (count - GetRooms(type).Count()));
+			createRooms(type, Scenario.SpawnPattern.Random, count);
 		}
 	}
 
@@ -782,7 +782,7 @@ public class ProceduralMap
 		Map mapOption = null;
 		if (mapOptionsFilter.Count() == 0)
 		{
-			mapOption = mapOptions.Where(o => o.TotalRooms >= RoomsNeeded).OrderBy(o => o.MapSize).First();
+			mapOption = mapOptions.Where(o => o.TotalRooms >= RoomsNeeded).OrderBy(o => o.MapSize).FirstOrDefault() ?? mapOptions.OrderBy(o => o.TotalRooms).Last();
 		}
 		else
 		{
@@ -843,10 +843,10 @@ public class ProceduralMap
 
 			if (rooms.Count < TotalRooms)
 			{
-				for (int i = 0; i < TotalRooms - rooms.Count; i++)
+				for (int i = 0, missing = TotalRooms - rooms.Count; i < missing; i++)
 				{
 					var corridor = corridors.Where(c => getRoomsInCorridor(c.Key).Count() < MaxCorridorSize).Select(kvp => kvp.Key).GetRandom();
-					addRandomConnectingRooms(corridor, 1);
+					addRandomConnectingRooms(corridor, getRoomsInCorridor(corridor).Count() + 1);
 				}
 			}
 		}
