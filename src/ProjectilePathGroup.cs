@@ -33,7 +33,7 @@ public class ProjectilePathGroup : MonoBehaviour, IProjectile
 
     public IEnumerator Fire(Vector3 target, float duration)
     {
-        for(int i=0; i<paths.Count; i += 2)
+        for(int i=0; i<paths.Count; i++)
         {
             pathGameObjects[i].SetActive(true);
             if (i+1 == paths.Count)
