@@ -23,7 +23,7 @@ public class RoomSetAsset : ScriptableObject {
     public RoomAsset GetRoom(Room.Type type) {
         var rooms = RoomAssets.Where(r => r.RoomType == type);
 
-        if (type == Room.Type.Entry && this.GetRoom(Room.Type.Exit) != null) {
+        if (type == Room.Type.Entry && RoomAssets.Any(r => r.RoomType == Room.Type.Exit)) {
             rooms = RoomAssets.Where(r => r.RoomType == Room.Type.General);
         }
 
