@@ -338,7 +338,7 @@ public class SaveData : ISerializable
         {
             WorldMap.CurrentObjective.Inventory.AddEquipment(item.Equipment);
         }
-        else if(item != null)
+        else if(item != null && item.Equipment != null)
         {
             Inventory.Equipment.Add(item.Equipment);
         }
