@@ -295,7 +295,9 @@ public class ScreenResolutionManager : MonoBehaviour
                     .ToArray();
         }
         
-        windowedResolutions = windowedResolutions.Where(r => r.width < displayResolution.width && r.height < displayResolution.height).ToArray();
+        windowedResolutions = windowedResolutions.Where(r => r.width < displayResolution.width && r.height < displayResolution.height)
+            .DefaultIfEmpty(new Resolution() { width = displayResolution.width, height = displayResolution.height })
+            .ToArray();
         
         if (Settings.FullscreenWidth == 0 || Settings.FullscreenHeight == 0 || Settings.WindowedWidth == 0 ||
             Settings.WindowedHeight == 0)
