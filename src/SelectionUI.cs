@@ -60,9 +60,6 @@ public class SelectionUI : MonoBehaviour, FogSystem.IFogClipped {
                 if(!Utils.Approximately(transform.rotation.eulerAngles.y, 0)) {
                     o.transform.Rotate(new Vector3(0f, gameObject.transform.rotation.eulerAngles.y, 0f));
                 }
-                if(!Utils.Approximately(transform.rotation.eulerAngles.y, 0)) {
-                    _uiParent.Rotate(new Vector3(0f, gameObject.transform.rotation.eulerAngles.y, 0f));
-                }
             }
             return _uiParent;
         }
