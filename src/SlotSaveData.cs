@@ -153,9 +153,9 @@ public class SlotSaveData : SaveSlot
 	private string getPlayTime(float playTime)
 	{
 		TimeSpan span = TimeSpan.FromMilliseconds(playTime);
-		if(span.Hours > 0)
+		if((int)span.TotalHours > 0)
 		{
-			float time = (span.Hours * 1.0f) + span.Minutes / 60.0f;
+			float time = ((int)span.TotalHours * 1.0f) + span.Minutes / 60.0f;
 			return string.Format("{0:0.0} hr{1}", time, time >= 2 ? "s" : "");
 		}
 		return string.Format("{0} min{1}", span.Minutes, span.Minutes > 1 ? "s" : "");
