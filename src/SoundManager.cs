@@ -183,6 +183,7 @@ public class SoundManager : MonoBehaviour
     {
         if (!Settings.MuteMusic)
         {
+            DOTween.Complete(musicSource);
             AudioSource from = musicSource.PlayingSource;
             AudioSource to = musicSource.AvailableSource;
             if (from != null)
@@ -209,7 +210,7 @@ public class SoundManager : MonoBehaviour
             source.Play();
         }
 
-        source.DOFade(to, fadeDuration).OnComplete(() =>
+        source.DOFade(to, fadeDuration).SetId(musicSource).OnComplete(() =>
         {
             if (fade == Fade.Out)
             {

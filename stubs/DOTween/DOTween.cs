@@ -111,6 +111,14 @@ namespace DG.Tweening
 			return count;
 		}
 
+		/// <summary>Completes the tweens whose id or target is <paramref name="targetOrId"/>; returns how many.</summary>
+		public static int Complete(object targetOrId)
+		{
+			var done = TweenManager.Filter(targetOrId);
+			foreach (Tween t in done) t.Complete();
+			return done.Count;
+		}
+
 		/// <summary>Kills every running tween, completing them first if asked; returns how many.</summary>
 		public static int KillAll(bool complete = false) => Kill(null, complete);
 
