@@ -26,6 +26,7 @@ public class TestZoneMapController : MonoBehaviour
 
 	private void OnEnable()
 	{
+		Events.instance.AddListener<ShowScreenEvent<ObjectiveScreensManager.Screen>>(onShowScreen);
 		Events.instance.AddListener<LoadoutObjectiveEvent>(onShowObjective);
 		Events.instance.AddListener<LaunchObjectiveEvent>(onLaunchObjective);
 
