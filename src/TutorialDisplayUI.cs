@@ -72,6 +72,11 @@ public class TutorialDisplayUI : MonoBehaviour {
 		GameEvents.Events.instance.AddListener<GameEvents.HideAllTutorialBoxesEvent>(onHideAllTutorialBoxes);
 		GameEvents.Events.instance.AddListener<GameEvents.SwitchInputEvent>(onSwitchInputEvent);
 		GameEvents.Events.instance.AddListener<GameEvents.LanguageUpdatedEvent>(onLanguageUpdated);
+
+		//a tutorial cut short by a disable starts again
+		if (isShowing) {
+			showTutorial(currentTutorial);
+		}
 	}
 
 	private void OnDisable() {
