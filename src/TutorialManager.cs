@@ -176,13 +176,13 @@ public class TutorialManager : MonoBehaviour
         if (!walkedToLootOne)
         {
             if (lootOne == null && e.Container is LootBox) lootOne = (LootBox)e.Container;
-            walkedToLootOne = true;
+            walkedToLootOne = lootOne != null;
         }
         // if player doesn't have loot 2 and they have grabbed the first one we need to set the second one to the pts
         else if (!walkedToLootTwo)
         {
             if (lootTwo == null && e.Container is LootBox) lootTwo = (LootBox)e.Container;
-            walkedToLootTwo = true;
+            walkedToLootTwo = lootTwo != null;
         }
 
         updateTutorial();
