@@ -89,6 +89,7 @@ public class TutorialMissionMgr : MissionManagerStatic
             {
                 Debug.LogFormat("spawn {0} enemies at {1}", enemies.Count, pod.SpawnPoints.First().gameObject.name);
                 var p = spawnEnemies(enemies.Take(pod.SpawnPoints.Count).ToList(), pod.SpawnPoints);
+                enemies.RemoveRange(0, Mathf.Min(pod.SpawnPoints.Count, enemies.Count));
                 GameEvents.Events.instance.Raise(new GameEvents.EnemyPodSpawnedEvent { Pod = p });
             }
         }
