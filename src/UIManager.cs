@@ -171,14 +171,14 @@ public class UIManager : MonoBehaviour
             while (node.node == null || !node.node.Walkable)
             {
                 // walks the 4 directions around the offset position
-                // and keeps the last walkable one before a blocked direction
+                // and keeps the last walkable one found
                 foreach (Vector3 vec in facingLocs)
                 {
                     facingLoc = position + offset + (vec * 3);
                     NNInfo newNode = AstarData.active.GetNearest(facingLoc);
                     if (newNode.node == null || !newNode.node.Walkable) 
                     {
-                        break;
+                        continue;
                     }
                     node = newNode;
                 }
