@@ -92,6 +92,7 @@ public class UsableConfirmUI : ActionConfirmUI
     public void SetTarget(IEntity target)
     {
         this.targetLocation = target.Object.transform.position;
+        this.target = target as Character;
 
         if (targetDisplay)
         {
