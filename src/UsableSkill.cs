@@ -111,7 +111,7 @@ public class UsableSkill : Skill, IUsable {
     /// </summary>
     public int Cooldown {
         get {
-            return Asset.Cooldown + cooldownReduction;
+            return Asset.Cooldown - cooldownReduction;
         }
     }
 
