@@ -80,7 +80,11 @@ public class VoicePack : ScriptableObject
         if (clip != null) return clip;
         else
         {
-            return GetRandomClip();
+            foreach (Phrase p in Enum.GetValues(typeof(Phrase)))
+            {
+                if (GetClip(p) != null) return GetRandomClip();
+            }
+            return null;
         }
     }
 
