@@ -14,9 +14,9 @@ public class WeaponSpriteFrames : MonoBehaviour {
     {
         if(canUpdate())
         {
-            foreach (Transform child in transform)
+            for (int c = transform.childCount - 1; c >= 0; c--)
             {
-                DestroyImmediate(child.gameObject);
+                DestroyImmediate(transform.GetChild(c).gameObject);
             }
 
             foreach (int i in getFrames())
