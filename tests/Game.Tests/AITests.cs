@@ -90,4 +90,26 @@ public class AITests : SaveScene
 		Assert.DoesNotContain(MoveType.Attack, moves);
 		Assert.Equal(pirate.Weapon.AmmoCount, pirate.Weapon.AmmoLeft);
 	}
+
+	[Fact]
+	public void AnEnemyOnPatrolWithASingleWaypointNearWalksToIt()
+	{
+		// the title's board, with one patrol waypoint near the enemy (its EnemyCommander gathers those within 5)
+		var errors = errorsLogged();
+		UnityEngine.SceneManagement.SceneManager.SetActiveSceneByName("Title");
+		new GameObject("Mission Manager") { tag = "Mission Manager" };
+		var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+		camera.AddComponent<Camera>();
+		camera.AddComponent<CameraFollow>();
+		TestBoard.Build();
+		var waypoint = new GameObject("waypoint") { tag = "Patrol Waypoint" };
+		waypoint.transform.position = new Vector3(4.5f, 1.5f);
+		var guard = Fight.Spawn("guard", true, new Vector3(1.5f, 1.5f), Fight.Gun());
+		EngineLoop.Step(10);
+
+		// as TitleManager.StartMonitoring sets its characters patrolling
+		guard.Object.SendMessage("SetPatrolling", true);
+		Assert.True(EngineLoop.StepUntil(() => guard.Position == waypoint.transform.position, 600));
+		Assert.Empty(errors);
+	}
 }

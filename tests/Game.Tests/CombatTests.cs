@@ -109,7 +109,8 @@ static class Fight
 	}
 }
 
-public class CombatTests : Scene
+// SaveScene: a game mode is a save's (GameState)
+public class CombatTests : SaveScene
 {
 	[Fact]
 	public void AShotChosenOnItsTurnHitsTheTargetInRangeForTheWeaponsDamageSpendsARoundAndEndsTheTurn()
@@ -298,6 +299,50 @@ public class CombatTests : Scene
 		Assert.Equal(AttackResult.Miss, miss.GetDamageSummary(target).Result);
 		Assert.Equal(0, miss.GetDamageSummary(target).Damage);
 		Assert.Equal(health - summary.Damage, target.Health);
+
+		// fired at the target's spot (WeaponController.FireWeapon: a spot, no target, no move), the shot lands there and fells it
+		sure.Object.GetComponent<WeaponController>().FireWeapon(sure, target.Position);
+		Assert.True(target.Dead);
+
+		// in Easy the enemies roll no criticals (Balancing): the pirate's certain critical is a plain hit
+		Make<GameState>();
+		EngineLoop.Step();
+		Events.instance.Raise(new SetGameModeEvent { GameMode = GameMode.Easy });
+		var pirate = Fight.Spawn("pirate", true, new Vector3(2.5f, 3.5f), Fight.Gun(critChance: 100));
+		var plain = new DamageEvent { Attacker = pirate, Target = sure };
+		Events.instance.Raise(plain);
+		Assert.Equal(AttackResult.Hit, plain.GetDamageSummary(sure).Result);
+	}
+
+	[Fact]
+	public void ACrewMemberWhoGetsBackUpOnTheEnemysTurnStaysInTheQueueAndHasItsTurnAgain()
+	{
+		Fight.Arena();
+		var pirate = Fight.Spawn("pirate", true, new Vector3(4.5f, 1.5f), Fight.Gun(attack: 40, range: 6));
+		// gear that revives once: the fallen gets back up after the turn it fell in (the post-turn queue)
+		var revive = Fight.Gun();
+		revive.Special = UsableSpecial.Revive1;
+		var diver = Fight.Spawn("diver", false, new Vector3(1.5f, 1.5f), revive);
+		var mate = Fight.Spawn("mate", false, new Vector3(1.5f, 3.5f), Fight.Gun());
+		diver.Stats.AddStatValue(PlayerStat.Type.Speed, 5);
+		// an empty clip: on its turn the pirate reloads and shoots no one
+		pirate.Weapon.AmmoLeft = 0;
+		Assert.Same(diver, Fight.Start(pirate, diver, mate));
+		Events.instance.Raise(new ChooseEndTurnEvent { Character = diver });
+		Assert.True(EngineLoop.StepUntil(() => BattleManager.CurrentAttacker == mate && Fight.Ready(mate), 600));
+		Events.instance.Raise(new ChooseEndTurnEvent { Character = mate });
+		Assert.True(EngineLoop.StepUntil(() => BattleManager.CurrentAttacker == pirate, 600));
+
+		// felled on the pirate's turn, by a shot that lands (as WeaponController raises it)
+		Events.instance.Raise(new DamageEvent { Attacker = pirate, Target = diver });
+		Assert.True(diver.Dead);
+
+		// back up at the end of the pirate's turn, it waits in the queue for its turn after the mate's
+		Assert.True(EngineLoop.StepUntil(() => BattleManager.CurrentAttacker == mate && Fight.Ready(mate), 3000));
+		Assert.False(diver.Dead);
+		Assert.True(BattleManager.IsInBattle(diver));
+		Events.instance.Raise(new ChooseEndTurnEvent { Character = mate });
+		Assert.True(EngineLoop.StepUntil(() => BattleManager.CurrentAttacker == diver && Fight.Ready(diver), 600));
 	}
 
 	[Fact]
