@@ -67,6 +67,12 @@ public class MapTests : SaveScene
 		var start = area.CurrentMission;
 		var next = connected(area, start).First(m => m.FuelRequired > 0);
 		var far = area.Missions.First(m => m != start && !start.NodeConnections.Contains(m.NodeName));
+		// hovering a node draws the way there; moving off it takes that away and leaves the map's connection lines
+		var lines = screen.transform.Cast<Transform>().Count(t => t.name == "Line");
+		Assert.True(lines > 0);
+		Events.instance.Raise(new HoverMapNodeEvent { Node = far });
+		Events.instance.Raise(new HoverMapNodeEvent { Node = null });
+		Assert.Equal(lines, screen.transform.Cast<Transform>().Count(t => t.name == "Line"));
 		var fuel = state.Fuel;
 		Assert.True(fuel > 0);
 		Events.instance.Raise(new SelectMapNodeEvent { Node = far });

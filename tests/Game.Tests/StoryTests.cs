@@ -47,6 +47,9 @@ public class StoryTests : Scene
 			Assert.Equal(line.textInfo.characterCount, line.maxVisibleCharacters);
 			click.OnPointerClick(null);
 			Assert.StartsWith("Domes, wrecks and rigs", line.text);
+			// the clicked-on line waits out its pause and crawls in; the pause does not skip it
+			EngineLoop.Step(240);
+			Assert.StartsWith("Domes, wrecks and rigs", line.text);
 			Assert.False(GameManager.instance.IntroComplete);
 
 			// the last lines go by themselves; then the prologue, a cutscene scene the save remembers
