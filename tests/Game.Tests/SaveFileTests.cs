@@ -50,11 +50,14 @@ public class SaveFileTests : Scene
 	}
 
 	// a save cut short (the game stopped while writing) is listed as an empty slot, like a missing one, and the others still load
+	// and show their play time in whole hours, past a day too
 	[Fact]
 	public void ACutShortSlotIsListedEmpty()
 	{
 		var good = new SerializedFile<SaveData> { Filename = "DOE_SaveData005_2" };
-		good.MakeCopy(NewGame());
+		var game = NewGame();
+		game.PlayTime = 25 * 3600 * 1000f;
+		good.MakeCopy(game);
 		var text = File.ReadAllText(good.FilePath);
 		File.WriteAllText(Path.Combine(folder, "DOE_SaveData005_0.dat"), text.Substring(0, text.Length / 2));
 
@@ -63,6 +66,11 @@ public class SaveFileTests : Scene
 		EngineLoop.Step(GameState.SlotCount + 1);
 
 		Assert.Equal(new[] { false, false, true }, state.SaveSlots.Select(s => s != null));
+		var slot = Make<SlotSaveData>();
+		var playTime = Make<TextMeshProUGUI>();
+		Wire(slot, "playTime", playTime);
+		slot.SetSaveData(state.SaveSlots[2]);
+		Assert.Equal("25.0 hrs", playTime.text);
 	}
 
 	[Fact]

@@ -54,6 +54,25 @@ public class SettingsUITests : Scene
 		Assert.Equal(0.7f, Settings.SoundFXVolume, 3);
 	}
 
+	// on a display no bigger than the smallest windowed size (1024x576) the resolution manager still starts and picks a window size
+	[Fact]
+	public void OnASmallDisplayTheResolutionManagerStartsAndPicksAWindowSize()
+	{
+		var errors = errorsLogged();
+		Screen.SetResolution(1024, 576, true);
+		try
+		{
+			Make<ScreenResolutionManager>();
+			EngineLoop.Step(10);
+		}
+		finally
+		{
+			Screen.SetResolution(1920, 1080, true);
+		}
+		Assert.Empty(errors);
+		Assert.Equal((1024, 576), (Settings.WindowedWidth, Settings.WindowedHeight));
+	}
+
 	[Fact]
 	public void SelectingASettingsRowMovesTheHighlightToIt()
 	{
