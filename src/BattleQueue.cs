@@ -207,16 +207,16 @@ public class BattleQueue : ItemGrid
         CardsPopulating = true;
 
         //clear
-        foreach (Transform transform in parent)
+        foreach (Transform child in parent)
         {
-            if (transform.gameObject != hiddenEnemy)
-                Destroy(transform.gameObject);
+            if (child.gameObject != hiddenEnemy)
+                Destroy(child.gameObject);
         }
         reusableCards.Clear();
 
-        foreach (Character kernel in GameState.Team)
+        foreach (Character character in GameState.Team)
         {
-            addCardToQueue(kernel);
+            addCardToQueue(character);
 
             yield return null;
         }
