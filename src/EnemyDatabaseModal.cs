@@ -47,15 +47,15 @@ public class EnemyDatabaseModal : MonoBehaviour {
 					if( factionIndex > factions.Count() - 1 ) {
 						factionIndex = 0;
 					}
-					var trade = factions.ElementAtOrDefault( factionIndex );
-					GameEvents.Events.instance.Raise(new GameEvents.SelectFactionEvent() { Faction = (trade == null ? Character.Faction.None : trade.Faction) });
+					var faction = factions.ElementAtOrDefault( factionIndex );
+					GameEvents.Events.instance.Raise(new GameEvents.SelectFactionEvent() { Faction = (faction == null ? Character.Faction.None : faction.Faction) });
 				}else if(InputConsolidated.IsButtonDown( "UIShoulderPrevious", InputConsolidated.InputLayer.Modal, false )) {
 					factionIndex--;
 					if( factionIndex < 0 ) {
 						factionIndex = factions.Count() - 1;
 					}
-					var trade = factions.ElementAtOrDefault( factionIndex );
-					GameEvents.Events.instance.Raise(new GameEvents.SelectFactionEvent() { Faction = (trade == null ? Character.Faction.None : trade.Faction) });
+					var faction = factions.ElementAtOrDefault( factionIndex );
+					GameEvents.Events.instance.Raise(new GameEvents.SelectFactionEvent() { Faction = (faction == null ? Character.Faction.None : faction.Faction) });
 				}
 			}
 		}
