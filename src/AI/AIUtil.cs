@@ -182,9 +182,9 @@ namespace AI {
 			float u = AITuning.GetHitChanceWeight(character);
 			float chanceWeight = newHitChance * u + newSafetyChance * (1 - u);
 			float endMod       = endsTurn && character.MovesLeft > 1 ? 0.5f : 1;
-			float deseperation = Mathf.Clamp(Mathf.InverseLerp(0, 20f, newHitChance), 0, 1.0f);
-			float desperation  = Mathf.Clamp(Mathf.InverseLerp(0, 20f, newSafetyChance), 0, 1.0f);
-			return chanceWeight * endMod * deseperation * desperation;
+			float hitDesperation    = Mathf.Clamp(Mathf.InverseLerp(0, 20f, newHitChance), 0, 1.0f);
+			float safetyDesperation = Mathf.Clamp(Mathf.InverseLerp(0, 20f, newSafetyChance), 0, 1.0f);
+			return chanceWeight * endMod * hitDesperation * safetyDesperation;
 		}
 
 		private static Vector3 GetSimPosition(IEntity c, Dictionary<IEntity, WalkOption> simPositions) {
