@@ -228,7 +228,7 @@ public class EnemyCommander : MonoBehaviour, IUserInput, ICharacter {
 			neutralOptions = options.Where(o => !lastMovedFromPos.HasValue || !Utils.Approximately(o.TilePos, lastMovedFromPos.Value))
 				.ToList();
 		}
-		var betterUtilities = AIUtil.DropOptions(options, 16);
+		var betterUtilities = AIUtil.DropOptions(options, AITuning.MaxOptions);
 		var lookaheadOptions = betterUtilities.Count > 0 ? betterUtilities.Take(AITuning.MaxLookaheadOptions).ToList() : new List<WalkOption>();
 		int pathDistance;
 		stayPutOption = WalkOption.New(character, character.Position);
@@ -267,7 +267,7 @@ public class EnemyCommander : MonoBehaviour, IUserInput, ICharacter {
 		// Determine if this is our last move of the turn
 		var lastMoveOfTurn = false;
 		if (!character.IsMech) {
-			lastMoveOfTurn = chanceOfHit < 20 && chanceOfSafety < 20;
+			lastMoveOfTurn = chanceOfHit < AITuning.TerribleShot && chanceOfSafety < AITuning.TerribleSafety;
 		}
 
 		var movesLeftAfterThis = character.MovesLeft > 1 || bestMove.OutOfRange || character.CanMoveOnly || (lastMoveOfTurn && character.HasSpecial(UsableSpecial.OverwatchOnSprint));
@@ -315,7 +315,7 @@ public class EnemyCommander : MonoBehaviour, IUserInput, ICharacter {
 		}
 
 		// Can't improve existing position, and far away enough to safely approach blindly
-		else if (character.CanMove && bestMove.OutOfRange && Vector3.Distance(character.Position, stayPutOption.TargetPos) > 30f) {
+		else if (character.CanMove && bestMove.OutOfRange && Vector3.Distance(character.Position, stayPutOption.TargetPos) > AITuning.MinBlindApproachDistance) {
 			Log("I'm out of range and couldn't improve my safety or hit chance. I'm so far from the player that it's safe to blindly approach without fear of them catching me.");
 			var approachOption = ApproachOption.New(character, stayPutOption.Target.Position);
 			yield return StartCoroutine(approachOption.ComputeMove());
@@ -326,7 +326,7 @@ public class EnemyCommander : MonoBehaviour, IUserInput, ICharacter {
 		else if (character.CanMove && bestMove.OutOfRange) {
 			yield return StartCoroutine(AIUtil.ComputePathDistances(neutralOptions));
 			var bestOption = neutralOptions
-				.Where(o => o.PathDistance < pathDistance && o.ChanceOfSafety > 20)
+				.Where(o => o.PathDistance < pathDistance && o.ChanceOfSafety > AITuning.TerribleSafety)
 				.OrderByDescending(o => o.ChanceOfSafety)
 				.ThenByDescending(o => 100f * (pathDistance - o.PathDistance) / Move.MovesToSteps(character, character.MovesLeft));
 			if (bestOption.Any()) {
@@ -453,7 +453,7 @@ public class EnemyCommander : MonoBehaviour, IUserInput, ICharacter {
 		yield return StartCoroutine(AIUtil.GetWalkOptions(character, (result) => {
 			options = result.Where(o => !forbidden.Contains(new Int3(o.TilePos))).ToList();
 		}, null));
-		var betterUtilities = AIUtil.DropOptions(options, 16);
+		var betterUtilities = AIUtil.DropOptions(options, AITuning.MaxOptions);
 		var lookaheadOptions = betterUtilities.Count > 0 ? betterUtilities.Take(AITuning.MaxLookaheadOptions).ToList() : new List<WalkOption>();
 		stayPutOption = WalkOption.New(character, character.Position);
 		Dictionary<IEntity, List<WalkOption>> oppTeamReachable = null;

@@ -172,7 +172,7 @@ namespace AI {
 				return Mathf.Approximately(myProposedDir.x, dir.x) && Mathf.Approximately(myProposedDir.y, dir.y);
 			});
 			bool needsFlank = currentDirShared || Vector3.Distance(targetPos, character.Position) > character.Range * 2f;
-			if (!proposedDirShared && needsFlank) return 1.5f;
+			if (!proposedDirShared && needsFlank) return AITuning.SquadFlankingBonus;
 
 			return 1f;
 		}
@@ -284,7 +284,7 @@ namespace AI {
 			}));
 		}
 
-		public static List<WalkOption> DropOptions(List<WalkOption> options, int max = 16) {
+		public static List<WalkOption> DropOptions(List<WalkOption> options, int max = AITuning.MaxOptions) {
 			if (options.Count == 0) return options;
 
 			options.Sort();

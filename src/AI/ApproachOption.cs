@@ -94,7 +94,7 @@ namespace AI
                         }
                         }), false);
                     counter ++;
-                    stopTIme = Time.time + 2.0f;
+                    stopTIme = Time.time + AITuning.loopBreakTime;
                     if (counter > 1)
                     {
                         Debug.LogErrorFormat("Path from {0} to {1} never returned so trying again {2}", Character.Position, Target, counter);

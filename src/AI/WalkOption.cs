@@ -168,7 +168,7 @@ namespace AI
                         isDone = true;
                     });
                     counter ++;
-                    stopTIme = Time.time + 2.0f;
+                    stopTIme = Time.time + AITuning.loopBreakTime;
                     if (counter > 1)
                     {
                         Debug.LogError("Path never returned so trying again " + counter);
@@ -206,7 +206,7 @@ namespace AI
                         isReady = true;
                     }), false);
                     counter ++;
-                    stopTIme = Time.time + 2.0f;
+                    stopTIme = Time.time + AITuning.loopBreakTime;
                     if (counter > 1)
                     {
                         Debug.LogError("Path never returned so trying again " + counter);
