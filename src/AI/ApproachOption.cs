@@ -29,12 +29,12 @@ namespace AI
 
         public IEnumerator ComputeMove()
         {
-            float stopTIme = Time.time;
+            float stopTime = Time.time;
             int counter = 0;
             bool isReady = false;
             while (isReady == false)
             {
-                if (Time.time >= stopTIme)
+                if (Time.time >= stopTime)
                 {
                     AstarPath.StartPath(Pathfinding.ABPath.Construct(Character.Position, Target, 
                         (p) => {
@@ -94,7 +94,7 @@ namespace AI
                         }
                         }), false);
                     counter ++;
-                    stopTIme = Time.time + AITuning.loopBreakTime;
+                    stopTime = Time.time + AITuning.loopBreakTime;
                     if (counter > 1)
                     {
                         Debug.LogErrorFormat("Path from {0} to {1} never returned so trying again {2}", Character.Position, Target, counter);

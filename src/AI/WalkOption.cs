@@ -155,12 +155,12 @@ namespace AI
 
         public IEnumerator ComputePathDistance()
         {
-            float stopTIme = Time.time;
+            float stopTime = Time.time;
             int counter = 0;
             bool isDone = false;
             while (isDone == false)
             {
-                if (Time.time >= stopTIme)
+                if (Time.time >= stopTime)
                 {
                     AIUtil.GetPathDistance(TilePos, TargetPos, (len) => 
                     {
@@ -168,7 +168,7 @@ namespace AI
                         isDone = true;
                     });
                     counter ++;
-                    stopTIme = Time.time + AITuning.loopBreakTime;
+                    stopTime = Time.time + AITuning.loopBreakTime;
                     if (counter > 1)
                     {
                         Debug.LogError("Path never returned so trying again " + counter);
@@ -180,12 +180,12 @@ namespace AI
 
         public IEnumerator ComputeMove()
         {
-            float stopTIme = Time.time;
+            float stopTime = Time.time;
             int counter = 0;
             bool isReady = false;
             while (isReady == false)
             {
-                if (Time.time >= stopTIme)
+                if (Time.time >= stopTime)
                 {
                     AstarPath.StartPath(Pathfinding.ABPath.Construct(Character.Position, TilePos, (p) => 
                     {
@@ -206,7 +206,7 @@ namespace AI
                         isReady = true;
                     }), false);
                     counter ++;
-                    stopTIme = Time.time + AITuning.loopBreakTime;
+                    stopTime = Time.time + AITuning.loopBreakTime;
                     if (counter > 1)
                     {
                         Debug.LogError("Path never returned so trying again " + counter);
