@@ -44,23 +44,23 @@ public class AllEncounters {
     }
 
     foreach (var asset in AssetFinder.AllObjectiveEncounterScripts) {
-      var obj = Utils.DeserializeResource<MissionEncounter.EncounterScripts>(asset);
-      if (obj.Objectives != null) {
-        foreach (var scripts in obj.Objectives) {
-          foreach (var body in scripts.Encounter.Bodies) {
+      var scripts = Utils.DeserializeResource<MissionEncounter.EncounterScripts>(asset);
+      if (scripts.Objectives != null) {
+        foreach (var objective in scripts.Objectives) {
+          foreach (var body in objective.Encounter.Bodies) {
             Objectives.Add(new MissionEncounter.Objective {
-              Id = scripts.Id,
-              Name = scripts.Name,
-              Description = scripts.Description,
-              Short = scripts.Short,
-              Success = scripts.Success,
-              Failed = scripts.Failed,
+              Id = objective.Id,
+              Name = objective.Name,
+              Description = objective.Description,
+              Short = objective.Short,
+              Success = objective.Success,
+              Failed = objective.Failed,
               Encounter = new MissionEncounter.Script() {
                 ID = body.ID,
-                Title = string.IsNullOrEmpty(body.Title) ? scripts.Encounter.Title : body.Title,
-                Subtitle = string.IsNullOrEmpty(body.Subtitle) ? scripts.Encounter.Subtitle : body.Subtitle,
+                Title = string.IsNullOrEmpty(body.Title) ? objective.Encounter.Title : body.Title,
+                Subtitle = string.IsNullOrEmpty(body.Subtitle) ? objective.Encounter.Subtitle : body.Subtitle,
                 Body = body.Body,
-                Options = scripts.Encounter.Options,
+                Options = objective.Encounter.Options,
               }
             });
           }
