@@ -155,7 +155,7 @@ public static class CharacterUtils
         return go != null && go.CompareTag("Player");
     }
 
-    public static bool CanAssignClass(CharacterClass weaponClass, Character character)
+    public static bool CanAssignClass(CharacterClass characterClass, Character character)
     {
         return character.Class == Character.ClassType.None;
     }

@@ -86,18 +86,18 @@ namespace GameEvents {
             }
         }
 
-        CharacterClass weaponClass;
+        CharacterClass characterClass;
         public CharacterClass Class {
             get {
-                if (weaponClass != null) {
-                    return weaponClass;
+                if (characterClass != null) {
+                    return characterClass;
                 } else if (displayItem != null && displayItem is CharacterClass) {
                     return (CharacterClass)displayItem;
                 }
                 return null;
             }
             set {
-                weaponClass = value;
+                characterClass = value;
             }
         }
 
