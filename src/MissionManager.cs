@@ -328,13 +328,13 @@ public abstract class MissionManager : MonoBehaviour, IMission
 
         if (GameManager.DebugMode && ArenaInput.IsActionTriggered(ArenaInput.ActionDebugKillAllButOne))
         {
-            var character = Utils.GetRandom(GameState.Team);
-            foreach (var allButOne in new List<Character>(GameState.Team))
+            var survivor = Utils.GetRandom(GameState.Team);
+            foreach (var member in new List<Character>(GameState.Team))
             {
-                if (allButOne != character)
+                if (member != survivor)
                 {
-                    allButOne.Damage = allButOne.Health;
-                    GameEvents.Events.instance.Raise(new GameEvents.DeathEvent() { Character = allButOne });
+                    member.Damage = member.Health;
+                    GameEvents.Events.instance.Raise(new GameEvents.DeathEvent() { Character = member });
                 }
             }
 
