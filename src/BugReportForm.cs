@@ -200,11 +200,11 @@ public class BugReportForm : MonoBehaviour {
 			br.DeviceMetadata.Add(new UserReportNamedValue( "Store", Utils.GetStoreType() ));
 			string Platform = "Unknown";
 			string Version = "0.0";
-			foreach (UserReportNamedValue userReport in br.DeviceMetadata) {
-				if(userReport.Name == "Platform") {
-					Platform = userReport.Value;
-				} else if(userReport.Name == "Version") {
-					Version = userReport.Value;
+			foreach (UserReportNamedValue namedValue in br.DeviceMetadata) {
+				if(namedValue.Name == "Platform") {
+					Platform = namedValue.Value;
+				} else if(namedValue.Name == "Version") {
+					Version = namedValue.Value;
 				}
 			}
 			br.Dimensions.Add(new UserReportNamedValue( "Platform.Version", string.Format("{0}.{1}", Platform, Version ) ));
