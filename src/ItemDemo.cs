@@ -46,9 +46,9 @@ public class ItemDemo : MonoBehaviour, ICharacter
     private void Start()
     {
         usables = new System.Collections.Generic.List<UsableItem>();
-        foreach (EquipmentAsset thing in AssetFinder.AllEquipment.Where(e => e.Type == EquipmentType.Usable && e.Prefab != null).ToList())
+        foreach (EquipmentAsset asset in AssetFinder.AllEquipment.Where(e => e.Type == EquipmentType.Usable && e.Prefab != null).ToList())
         {
-            usables.Add((UsableItem)(object)Utils.CreateEquipmentInstance(thing, CharacterBody.GenderType.None));
+            usables.Add((UsableItem)(object)Utils.CreateEquipmentInstance(asset, CharacterBody.GenderType.None));
         }
     }
 
