@@ -142,7 +142,7 @@ public class CharacterEffects : MonoBehaviour, ICharacter, FogSystem.IFogClipped
 
     private Vector3 getAdjustment(Vector3 facing, Position position = Position.None)
     {
-        var dir = (Vector3)Utils.GetNormalizedDirection(facing);
+        var dir = Utils.GetNormalizedDirection(facing);
         if (position == Position.Cover && Mathf.Abs(dir.x) > 0)
         {
             return new Vector3(dir.x * 0.4f, -0.5f, 0.0f);

@@ -113,7 +113,7 @@ public class CharacterLayers : MonoBehaviour, ICharacterAnimation, ICharacter
 			{
 				if (!string.IsNullOrEmpty(equip.SpriteID))
 				{
-					var layer = (GameObject)Instantiate(animatorPrefab);
+					var layer = Instantiate(animatorPrefab);
 					layer.transform.localScale = character.SpriteScale;
                     layer.SendMessage("SetCharacter", character);
                     layer.SendMessage("SetType", equip.Type);

@@ -267,7 +267,7 @@ public class FogOfWar : MonoBehaviour {
 
         foreach (var target in clearTargets) {
             if (target.Object != null && !target.Dead) {
-                var location = (Vector3)AstarData.active.GetNearest((Vector3)target.Position).node.position;
+                var location = (Vector3)AstarData.active.GetNearest(target.Position).node.position;
                 yield return StartCoroutine(computeVisibility(location, target.VisibleRange));
 
                 var corners = BoardUtility.GetCornerVisibleNodes(location, Layers.GetWallLayers());

@@ -89,7 +89,7 @@ public class ModalManager : MonoBehaviour
 			template.gameObject.SetActive(true);
 			return template;
 		}
-		GameObject copy = (GameObject)Instantiate(template.gameObject);
+		GameObject copy = Instantiate(template.gameObject);
 		copy.transform.SetParent(template.transform.parent, false);
 		copy.SetActive(true);
 		T modal = copy.GetComponent<T>();

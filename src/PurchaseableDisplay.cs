@@ -83,10 +83,10 @@ public class PurchaseableDisplay : MonoBehaviour
 			if (mr.Equipment != null) {
 				if (mr.Equipment.Type == EquipmentType.Weapon && weaponDisplay) {
 					weaponDisplay.SetActive(true);
-					weaponDisplay.SendMessage("SetEquipment", (IEquipment)mr.Equipment);
+					weaponDisplay.SendMessage("SetEquipment", mr.Equipment);
 				} else {
 					equipmentDisplay.SetActive(true);
-					equipmentDisplay.SendMessage("SetEquipment", (IEquipment)mr.Equipment);
+					equipmentDisplay.SendMessage("SetEquipment", mr.Equipment);
 				}
 			} else if (mr.Character != null) {
 				characterDisplay.SetActive(true);

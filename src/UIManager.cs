@@ -88,7 +88,7 @@ public class UIManager : MonoBehaviour
     {
         updateCanvasResolution();
         hudPanel.SetActive(true);
-        areaAttackCircle = (GameObject)Instantiate(areaAttackPrefab);
+        areaAttackCircle = Instantiate(areaAttackPrefab);
         areaAttackCircle.SetActive(false);
     }
 
