@@ -40,7 +40,6 @@ public abstract class MissionLauncherButton : ButtonUI
 
   protected bool getEnemyStatus(Character.Faction f, Mission.Difficulty d)
   {
-    var selected = AssetFinder.AllEnemyGroupings.Any(g => g.Faction == f && g.Difficulty == d);
-    return selected;
+    return AssetFinder.AllEnemyGroupings.Any(g => g.Faction == f && g.Difficulty == d);
   }
 }

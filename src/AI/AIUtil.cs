@@ -227,8 +227,7 @@ namespace AI {
 
 			var maxChance = 100 - maxHC;
 			totalCover = Mathf.Clamp(totalCover, 0, 100);
-			var r = Mathf.RoundToInt(chance * 0.33f + maxChance * 0.33f + totalCover * 0.33f);
-			return r;
+			return Mathf.RoundToInt(chance * 0.33f + maxChance * 0.33f + totalCover * 0.33f);
 		}
 
 		public static IEnumerator ComputePathDistances(this IEnumerable<WalkOption> options) {
