@@ -645,8 +645,8 @@ public class CameraFollow : MonoBehaviour
 
 	private Vector3 getPixelPerfectPosition(Vector3 position)
 	{
-		position.x = Mathf.Round(position.x * 32f) / 32f;
-		position.y = Mathf.Round(position.y * 32f) / 32f;
+		position.x = Mathf.Round(position.x * pixelsPerUnit) / pixelsPerUnit;
+		position.y = Mathf.Round(position.y * pixelsPerUnit) / pixelsPerUnit;
 		position.z = base.transform.position.z;
 		return position;
 	}
