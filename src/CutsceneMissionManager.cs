@@ -148,18 +148,6 @@ public abstract class CutsceneMissionManager : MissionManagerStatic
         }
     }
 
-    protected IEnumerable<Character> getTeam(Cutscene.Team team)
-    {
-        switch (team)
-        {
-            case Cutscene.Team.Player: return players;
-            case Cutscene.Team.Enemy: return enemies;
-            case Cutscene.Team.Boss: return bosses;
-            case Cutscene.Team.NPC: return npc;
-        }
-        return new List<Character>();
-    }
-
     protected List<Character> spawnCharacters(GameObject[] spawns, CharacterAsset[] assets, GameObject prefab = null)
     {
         var characters = new List<Character>();
