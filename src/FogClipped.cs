@@ -9,11 +9,11 @@ public class FogClipped : MonoBehaviour, FogSystem.IFogClipped, ICharacter
 
 	void Awake()
 	{
-		IsClipped = true;
 		if (renderers.Length == 0)
 		{
 			renderers = GetComponentsInChildren<SpriteRenderer>();
 		}
+		IsClipped = true;
 	}
 
 	void Start()

@@ -48,6 +48,19 @@ public class AITests : SaveScene
 	}
 
 	[Fact]
+	public void AThingClippedByTheFogWithItsLookOnAChildIsHiddenFromTheStart()
+	{
+		var thing = new GameObject("crate");
+		var look = new GameObject("look");
+		look.transform.SetParent(thing.transform);
+		var sprite = look.AddComponent<SpriteRenderer>();
+
+		thing.AddComponent<FogClipped>();
+		EngineLoop.Step(1);
+		Assert.False(sprite.enabled);
+	}
+
+	[Fact]
 	public void OnItsTurnAnEnemyInRangeOfTheCrewChoosesAndMakesItsMovesThenTheTurnPassesToTheCrew()
 	{
 		Fight.Arena();
